@@ -1,0 +1,509 @@
+using System;
+using System.IO;
+using Opc.Types;
+using Opc.Utils;
+
+namespace Opc.Serializing
+{
+  public partial class Serialize
+  {
+    /// <summary>
+    /// Reads one value of the type named by objtype from the current stream position and returns it
+    /// boxed as object. Callers must already know the type identifier, since nothing here reads it
+    /// from the stream; the stream is left positioned after whatever the chosen decoder consumed.
+    /// </summary>
+    public static object Decode(NodeIds objtype, Stream stream)
+    {
+      // Each case maps a binary encoding identifier to the decoder for that one structure. A type
+      // that has a decoder method but no case here is still rejected by the default branch, so
+      // adding a new structure needs both the method and a case.
+      switch (objtype)
+      {
+        case NodeIds.RequestHeader_Encoding_DefaultBinary:
+          return DecodeRequestHeader(stream);
+        case NodeIds.SignatureData_Encoding_DefaultBinary:
+          return DecodeSignatureData(stream);
+        case NodeIds.SignedSoftwareCertificate_Encoding_DefaultBinary:
+          return DecodeSignedSoftwareCertificate(stream);
+        case NodeIds.ActivateSessionRequest_Encoding_DefaultBinary:
+          return DecodeActivateSessionRequest(stream);
+        case NodeIds.ResponseHeader_Encoding_DefaultBinary:
+          return DecodeResponseHeader(stream);
+        case NodeIds.ActivateSessionResponse_Encoding_DefaultBinary:
+          return DecodeActivateSessionResponse(stream);
+        case NodeIds.AddNodesItem_Encoding_DefaultBinary:
+          return DecodeAddNodesItem(stream);
+        case NodeIds.AddNodesRequest_Encoding_DefaultBinary:
+          return DecodeAddNodesRequest(stream);
+        case NodeIds.AddNodesResult_Encoding_DefaultBinary:
+          return DecodeAddNodesResult(stream);
+        case NodeIds.AddNodesResponse_Encoding_DefaultBinary:
+          return DecodeAddNodesResponse(stream);
+        case NodeIds.AddReferencesItem_Encoding_DefaultBinary:
+          return DecodeAddReferencesItem(stream);
+        case NodeIds.AddReferencesRequest_Encoding_DefaultBinary:
+          return DecodeAddReferencesRequest(stream);
+        case NodeIds.AddReferencesResponse_Encoding_DefaultBinary:
+          return DecodeAddReferencesResponse(stream);
+        case NodeIds.AggregateFilter_Encoding_DefaultBinary:
+          return DecodeAggregateFilter(stream);
+        case NodeIds.AggregateFilterResult_Encoding_DefaultBinary:
+          return DecodeAggregateFilterResult(stream);
+        case NodeIds.Annotation_Encoding_DefaultBinary:
+          return DecodeAnnotation(stream);
+        case NodeIds.ApplicationDescription_Encoding_DefaultBinary:
+          return DecodeApplicationDescription(stream);
+        case NodeIds.Argument_Encoding_DefaultBinary:
+          return DecodeArgument(stream);
+        case NodeIds.EnumValueInfo_Encoding_DefaultBinary:
+          return DecodeEnumValueInfo(stream);
+        case NodeIds.ArrayTestType_Encoding_DefaultBinary:
+          return DecodeArrayTestType(stream);
+        case NodeIds.RelativePathElement_Encoding_DefaultBinary:
+          return DecodeRelativePathElement(stream);
+        case NodeIds.RelativePath_Encoding_DefaultBinary:
+          return DecodeRelativePath(stream);
+        case NodeIds.AttributeOperand_Encoding_DefaultBinary:
+          return DecodeAttributeOperand(stream);
+        case NodeIds.BrowseDescription_Encoding_DefaultBinary:
+          return DecodeBrowseDescription(stream);
+        case NodeIds.BrowseNextRequest_Encoding_DefaultBinary:
+          return DecodeBrowseNextRequest(stream);
+        case NodeIds.ReferenceDescription_Encoding_DefaultBinary:
+          return DecodeReferenceDescription(stream);
+        case NodeIds.BrowseResult_Encoding_DefaultBinary:
+          return DecodeBrowseResult(stream);
+        case NodeIds.BrowseNextResponse_Encoding_DefaultBinary:
+          return DecodeBrowseNextResponse(stream);
+        case NodeIds.BrowsePath_Encoding_DefaultBinary:
+          return DecodeBrowsePath(stream);
+        case NodeIds.BrowsePathTarget_Encoding_DefaultBinary:
+          return DecodeBrowsePathTarget(stream);
+        case NodeIds.BrowsePathResult_Encoding_DefaultBinary:
+          return DecodeBrowsePathResult(stream);
+        case NodeIds.ViewDescription_Encoding_DefaultBinary:
+          return DecodeViewDescription(stream);
+        case NodeIds.BrowseRequest_Encoding_DefaultBinary:
+          return DecodeBrowseRequest(stream);
+        case NodeIds.BrowseResponse_Encoding_DefaultBinary:
+          return DecodeBrowseResponse(stream);
+        case NodeIds.BuildInfo_Encoding_DefaultBinary:
+          return DecodeBuildInfo(stream);
+        case NodeIds.CallMethodRequest_Encoding_DefaultBinary:
+          return DecodeCallMethodRequest(stream);
+        case NodeIds.CallMethodResult_Encoding_DefaultBinary:
+          return DecodeCallMethodResult(stream);
+        case NodeIds.CallRequest_Encoding_DefaultBinary:
+          return DecodeCallRequest(stream);
+        case NodeIds.CallResponse_Encoding_DefaultBinary:
+          return DecodeCallResponse(stream);
+        case NodeIds.CancelRequest_Encoding_DefaultBinary:
+          return DecodeCancelRequest(stream);
+        case NodeIds.CancelResponse_Encoding_DefaultBinary:
+          return DecodeCancelResponse(stream);
+        case NodeIds.ChannelSecurityToken_Encoding_DefaultBinary:
+          return DecodeChannelSecurityToken(stream);
+        case NodeIds.CloseSecureChannelRequest_Encoding_DefaultBinary:
+          return DecodeCloseSecureChannelRequest(stream);
+        case NodeIds.CloseSecureChannelResponse_Encoding_DefaultBinary:
+          return DecodeCloseSecureChannelResponse(stream);
+        case NodeIds.CloseSessionRequest_Encoding_DefaultBinary:
+          return DecodeCloseSessionRequest(stream);
+        case NodeIds.CloseSessionResponse_Encoding_DefaultBinary:
+          return DecodeCloseSessionResponse(stream);
+        case NodeIds.ScalarTestType_Encoding_DefaultBinary:
+          return DecodeScalarTestType(stream);
+        case NodeIds.CompositeTestType_Encoding_DefaultBinary:
+          return DecodeCompositeTestType(stream);
+        case NodeIds.ContentFilterElement_Encoding_DefaultBinary:
+          return DecodeContentFilterElement(stream);
+        case NodeIds.ContentFilter_Encoding_DefaultBinary:
+          return DecodeContentFilter(stream);
+        case NodeIds.ContentFilterElementResult_Encoding_DefaultBinary:
+          return DecodeContentFilterElementResult(stream);
+        case NodeIds.ContentFilterResult_Encoding_DefaultBinary:
+          return DecodeContentFilterResult(stream);
+        case NodeIds.ReadValueId_Encoding_DefaultBinary:
+          return DecodeReadValueId(stream);
+        case NodeIds.MonitoringParameters_Encoding_DefaultBinary:
+          return DecodeMonitoringParameters(stream);
+        case NodeIds.MonitoredItemCreateRequest_Encoding_DefaultBinary:
+          return DecodeMonitoredItemCreateRequest(stream);
+        case NodeIds.CreateMonitoredItemsRequest_Encoding_DefaultBinary:
+          return DecodeCreateMonitoredItemsRequest(stream);
+        case NodeIds.MonitoredItemCreateResult_Encoding_DefaultBinary:
+          return DecodeMonitoredItemCreateResult(stream);
+        case NodeIds.CreateMonitoredItemsResponse_Encoding_DefaultBinary:
+          return DecodeCreateMonitoredItemsResponse(stream);
+        case NodeIds.CreateSessionRequest_Encoding_DefaultBinary:
+          return DecodeCreateSessionRequest(stream);
+        case NodeIds.UserTokenPolicy_Encoding_DefaultBinary:
+          return DecodeUserTokenPolicy(stream);
+        case NodeIds.EndpointDescription_Encoding_DefaultBinary:
+          return DecodeEndpointDescription(stream);
+        case NodeIds.CreateSessionResponse_Encoding_DefaultBinary:
+          return DecodeCreateSessionResponse(stream);
+        case NodeIds.CreateSubscriptionRequest_Encoding_DefaultBinary:
+          return DecodeCreateSubscriptionRequest(stream);
+        case NodeIds.CreateSubscriptionResponse_Encoding_DefaultBinary:
+          return DecodeCreateSubscriptionResponse(stream);
+        case NodeIds.DataChangeFilter_Encoding_DefaultBinary:
+          return DecodeDataChangeFilter(stream);
+        case NodeIds.MonitoredItemNotification_Encoding_DefaultBinary:
+          return DecodeMonitoredItemNotification(stream);
+        case NodeIds.DataChangeNotification_Encoding_DefaultBinary:
+          return DecodeDataChangeNotification(stream);
+        case NodeIds.DataTypeAttributes_Encoding_DefaultBinary:
+          return DecodeDataTypeAttributes(stream);
+        case NodeIds.ReferenceNode_Encoding_DefaultBinary:
+          return DecodeReferenceNode(stream);
+        case NodeIds.DataTypeNode_Encoding_DefaultBinary:
+          return DecodeDataTypeNode(stream);
+        case NodeIds.DeleteAtTimeDetails_Encoding_DefaultBinary:
+          return DecodeDeleteAtTimeDetails(stream);
+        case NodeIds.DeleteEventDetails_Encoding_DefaultBinary:
+          return DecodeDeleteEventDetails(stream);
+        case NodeIds.DeleteMonitoredItemsRequest_Encoding_DefaultBinary:
+          return DecodeDeleteMonitoredItemsRequest(stream);
+        case NodeIds.DeleteMonitoredItemsResponse_Encoding_DefaultBinary:
+          return DecodeDeleteMonitoredItemsResponse(stream);
+        case NodeIds.DeleteNodesItem_Encoding_DefaultBinary:
+          return DecodeDeleteNodesItem(stream);
+        case NodeIds.DeleteNodesRequest_Encoding_DefaultBinary:
+          return DecodeDeleteNodesRequest(stream);
+        case NodeIds.DeleteNodesResponse_Encoding_DefaultBinary:
+          return DecodeDeleteNodesResponse(stream);
+        case NodeIds.DeleteRawModifiedDetails_Encoding_DefaultBinary:
+          return DecodeDeleteRawModifiedDetails(stream);
+        case NodeIds.DeleteReferencesItem_Encoding_DefaultBinary:
+          return DecodeDeleteReferencesItem(stream);
+        case NodeIds.DeleteReferencesRequest_Encoding_DefaultBinary:
+          return DecodeDeleteReferencesRequest(stream);
+        case NodeIds.DeleteReferencesResponse_Encoding_DefaultBinary:
+          return DecodeDeleteReferencesResponse(stream);
+        case NodeIds.DeleteSubscriptionsRequest_Encoding_DefaultBinary:
+          return DecodeDeleteSubscriptionsRequest(stream);
+        case NodeIds.DeleteSubscriptionsResponse_Encoding_DefaultBinary:
+          return DecodeDeleteSubscriptionsResponse(stream);
+        case NodeIds.ElementOperand_Encoding_DefaultBinary:
+          return DecodeElementOperand(stream);
+        case NodeIds.EndpointConfiguration_Encoding_DefaultBinary:
+          return DecodeEndpointConfiguration(stream);
+        case NodeIds.EUInformation_Encoding_DefaultBinary:
+          return DecodeEUInformation(stream);
+        case NodeIds.EventFieldList_Encoding_DefaultBinary:
+          return DecodeEventFieldList(stream);
+        case NodeIds.SimpleAttributeOperand_Encoding_DefaultBinary:
+          return DecodeSimpleAttributeOperand(stream);
+        case NodeIds.EventFilter_Encoding_DefaultBinary:
+          return DecodeEventFilter(stream);
+        case NodeIds.EventFilterResult_Encoding_DefaultBinary:
+          return DecodeEventFilterResult(stream);
+        case NodeIds.FindServersRequest_Encoding_DefaultBinary:
+          return DecodeFindServersRequest(stream);
+        case NodeIds.FindServersResponse_Encoding_DefaultBinary:
+          return DecodeFindServersResponse(stream);
+        case NodeIds.GetEndpointsRequest_Encoding_DefaultBinary:
+          return DecodeGetEndpointsRequest(stream);
+        case NodeIds.GetEndpointsResponse_Encoding_DefaultBinary:
+          return DecodeGetEndpointsResponse(stream);
+        case NodeIds.HistoryData_Encoding_DefaultBinary:
+          return DecodeHistoryData(stream);
+        case NodeIds.HistoryEvent_Encoding_DefaultBinary:
+          return DecodeHistoryEvent(stream);
+        case NodeIds.HistoryReadValueId_Encoding_DefaultBinary:
+          return DecodeHistoryReadValueId(stream);
+        case NodeIds.HistoryReadRequest_Encoding_DefaultBinary:
+          return DecodeHistoryReadRequest(stream);
+        case NodeIds.HistoryReadResult_Encoding_DefaultBinary:
+          return DecodeHistoryReadResult(stream);
+        case NodeIds.HistoryReadResponse_Encoding_DefaultBinary:
+          return DecodeHistoryReadResponse(stream);
+        case NodeIds.HistoryUpdateDetails_Encoding_DefaultBinary:
+          return DecodeHistoryUpdateDetails(stream);
+        case NodeIds.HistoryUpdateRequest_Encoding_DefaultBinary:
+          return DecodeHistoryUpdateRequest(stream);
+        case NodeIds.HistoryUpdateResult_Encoding_DefaultBinary:
+          return DecodeHistoryUpdateResult(stream);
+        case NodeIds.HistoryUpdateResponse_Encoding_DefaultBinary:
+          return DecodeHistoryUpdateResponse(stream);
+        case NodeIds.LiteralOperand_Encoding_DefaultBinary:
+          return DecodeLiteralOperand(stream);
+        case NodeIds.MethodAttributes_Encoding_DefaultBinary:
+          return DecodeMethodAttributes(stream);
+        case NodeIds.MethodNode_Encoding_DefaultBinary:
+          return DecodeMethodNode(stream);
+        case NodeIds.ModelChangeStructureDataType_Encoding_DefaultBinary:
+          return DecodeModelChangeStructureDataType(stream);
+        case NodeIds.MonitoredItemModifyRequest_Encoding_DefaultBinary:
+          return DecodeMonitoredItemModifyRequest(stream);
+        case NodeIds.ModifyMonitoredItemsRequest_Encoding_DefaultBinary:
+          return DecodeModifyMonitoredItemsRequest(stream);
+        case NodeIds.MonitoredItemModifyResult_Encoding_DefaultBinary:
+          return DecodeMonitoredItemModifyResult(stream);
+        case NodeIds.ModifyMonitoredItemsResponse_Encoding_DefaultBinary:
+          return DecodeModifyMonitoredItemsResponse(stream);
+        case NodeIds.ModifySubscriptionRequest_Encoding_DefaultBinary:
+          return DecodeModifySubscriptionRequest(stream);
+        case NodeIds.ModifySubscriptionResponse_Encoding_DefaultBinary:
+          return DecodeModifySubscriptionResponse(stream);
+        case NodeIds.Node_Encoding_DefaultBinary:
+          return DecodeNode(stream);
+        case NodeIds.NodeAttributes_Encoding_DefaultBinary:
+          return DecodeNodeAttributes(stream);
+        case NodeIds.NodeReference_Encoding_DefaultBinary:
+          return DecodeNodeReference(stream);
+        case NodeIds.QueryDataDescription_Encoding_DefaultBinary:
+          return DecodeQueryDataDescription(stream);
+        case NodeIds.NodeTypeDescription_Encoding_DefaultBinary:
+          return DecodeNodeTypeDescription(stream);
+        case NodeIds.NotificationMessage_Encoding_DefaultBinary:
+          return DecodeNotificationMessage(stream);
+        case NodeIds.ObjectAttributes_Encoding_DefaultBinary:
+          return DecodeObjectAttributes(stream);
+        case NodeIds.ObjectNode_Encoding_DefaultBinary:
+          return DecodeObjectNode(stream);
+        case NodeIds.ObjectTypeAttributes_Encoding_DefaultBinary:
+          return DecodeObjectTypeAttributes(stream);
+        case NodeIds.ObjectTypeNode_Encoding_DefaultBinary:
+          return DecodeObjectTypeNode(stream);
+        case NodeIds.OpenSecureChannelRequest_Encoding_DefaultBinary:
+          return DecodeOpenSecureChannelRequest(stream);
+        case NodeIds.OpenSecureChannelResponse_Encoding_DefaultBinary:
+          return DecodeOpenSecureChannelResponse(stream);
+        case NodeIds.ParsingResult_Encoding_DefaultBinary:
+          return DecodeParsingResult(stream);
+        case NodeIds.StatusResult_Encoding_DefaultBinary:
+          return DecodeStatusResult(stream);
+        case NodeIds.ProgramDiagnosticDataType_Encoding_DefaultBinary:
+          return DecodeProgramDiagnosticDataType(stream);
+        case NodeIds.SubscriptionAcknowledgement_Encoding_DefaultBinary:
+          return DecodeSubscriptionAcknowledgement(stream);
+        case NodeIds.PublishRequest_Encoding_DefaultBinary:
+          return DecodePublishRequest(stream);
+        case NodeIds.PublishResponse_Encoding_DefaultBinary:
+          return DecodePublishResponse(stream);
+        case NodeIds.QueryDataSet_Encoding_DefaultBinary:
+          return DecodeQueryDataSet(stream);
+        case NodeIds.QueryFirstRequest_Encoding_DefaultBinary:
+          return DecodeQueryFirstRequest(stream);
+        case NodeIds.QueryFirstResponse_Encoding_DefaultBinary:
+          return DecodeQueryFirstResponse(stream);
+        case NodeIds.QueryNextRequest_Encoding_DefaultBinary:
+          return DecodeQueryNextRequest(stream);
+        case NodeIds.QueryNextResponse_Encoding_DefaultBinary:
+          return DecodeQueryNextResponse(stream);
+        case NodeIds.Range_Encoding_DefaultBinary:
+          return DecodeRange(stream);
+        case NodeIds.ReadAtTimeDetails_Encoding_DefaultBinary:
+          return DecodeReadAtTimeDetails(stream);
+        case NodeIds.ReadEventDetails_Encoding_DefaultBinary:
+          return DecodeReadEventDetails(stream);
+        case NodeIds.ReadProcessedDetails_Encoding_DefaultBinary:
+          return DecodeReadProcessedDetails(stream);
+        case NodeIds.ReadRawModifiedDetails_Encoding_DefaultBinary:
+          return DecodeReadRawModifiedDetails(stream);
+        case NodeIds.ReadRequest_Encoding_DefaultBinary:
+          return DecodeReadRequest(stream);
+        case NodeIds.ReadResponse_Encoding_DefaultBinary:
+          return DecodeReadResponse(stream);
+        case NodeIds.RedundantServerDataType_Encoding_DefaultBinary:
+          return DecodeRedundantServerDataType(stream);
+        case NodeIds.ReferenceTypeAttributes_Encoding_DefaultBinary:
+          return DecodeReferenceTypeAttributes(stream);
+        case NodeIds.ReferenceTypeNode_Encoding_DefaultBinary:
+          return DecodeReferenceTypeNode(stream);
+        case NodeIds.RegisteredServer_Encoding_DefaultBinary:
+          return DecodeRegisteredServer(stream);
+        case NodeIds.RegisterNodesRequest_Encoding_DefaultBinary:
+          return DecodeRegisterNodesRequest(stream);
+        case NodeIds.RegisterNodesResponse_Encoding_DefaultBinary:
+          return DecodeRegisterNodesResponse(stream);
+        case NodeIds.RegisterServerRequest_Encoding_DefaultBinary:
+          return DecodeRegisterServerRequest(stream);
+        case NodeIds.RegisterServerResponse_Encoding_DefaultBinary:
+          return DecodeRegisterServerResponse(stream);
+        case NodeIds.RepublishRequest_Encoding_DefaultBinary:
+          return DecodeRepublishRequest(stream);
+        case NodeIds.RepublishResponse_Encoding_DefaultBinary:
+          return DecodeRepublishResponse(stream);
+        case NodeIds.SemanticChangeStructureDataType_Encoding_DefaultBinary:
+          return DecodeSemanticChangeStructureDataType(stream);
+        case NodeIds.ServerDiagnosticsSummaryDataType_Encoding_DefaultBinary:
+          return DecodeServerDiagnosticsSummaryDataType(stream);
+        case NodeIds.ServerStatusDataType_Encoding_DefaultBinary:
+          return DecodeServerStatusDataType(stream);
+        case NodeIds.ServiceCounterDataType_Encoding_DefaultBinary:
+          return DecodeServiceCounterDataType(stream);
+        case NodeIds.ServiceFault_Encoding_DefaultBinary:
+          return DecodeServiceFault(stream);
+        case NodeIds.SessionDiagnosticsDataType_Encoding_DefaultBinary:
+          return DecodeSessionDiagnosticsDataType(stream);
+        case NodeIds.SessionSecurityDiagnosticsDataType_Encoding_DefaultBinary:
+          return DecodeSessionSecurityDiagnosticsDataType(stream);
+        case NodeIds.SetMonitoringModeRequest_Encoding_DefaultBinary:
+          return DecodeSetMonitoringModeRequest(stream);
+        case NodeIds.SetMonitoringModeResponse_Encoding_DefaultBinary:
+          return DecodeSetMonitoringModeResponse(stream);
+        case NodeIds.SetPublishingModeRequest_Encoding_DefaultBinary:
+          return DecodeSetPublishingModeRequest(stream);
+        case NodeIds.SetPublishingModeResponse_Encoding_DefaultBinary:
+          return DecodeSetPublishingModeResponse(stream);
+        case NodeIds.SetTriggeringRequest_Encoding_DefaultBinary:
+          return DecodeSetTriggeringRequest(stream);
+        case NodeIds.SetTriggeringResponse_Encoding_DefaultBinary:
+          return DecodeSetTriggeringResponse(stream);
+        case NodeIds.SupportedProfile_Encoding_DefaultBinary:
+          return DecodeSupportedProfile(stream);
+        case NodeIds.SoftwareCertificate_Encoding_DefaultBinary:
+          return DecodeSoftwareCertificate(stream);
+        case NodeIds.StatusChangeNotification_Encoding_DefaultBinary:
+          return DecodeStatusChangeNotification(stream);
+        case NodeIds.SubscriptionDiagnosticsDataType_Encoding_DefaultBinary:
+          return DecodeSubscriptionDiagnosticsDataType(stream);
+        case NodeIds.TestStackExRequest_Encoding_DefaultBinary:
+          return DecodeTestStackExRequest(stream);
+        case NodeIds.TestStackExResponse_Encoding_DefaultBinary:
+          return DecodeTestStackExResponse(stream);
+        case NodeIds.TestStackRequest_Encoding_DefaultBinary:
+          return DecodeTestStackRequest(stream);
+        case NodeIds.TestStackResponse_Encoding_DefaultBinary:
+          return DecodeTestStackResponse(stream);
+        case NodeIds.TransferResult_Encoding_DefaultBinary:
+          return DecodeTransferResult(stream);
+        case NodeIds.TransferSubscriptionsRequest_Encoding_DefaultBinary:
+          return DecodeTransferSubscriptionsRequest(stream);
+        case NodeIds.TransferSubscriptionsResponse_Encoding_DefaultBinary:
+          return DecodeTransferSubscriptionsResponse(stream);
+        case NodeIds.TranslateBrowsePathsToNodeIdsRequest_Encoding_DefaultBinary:
+          return DecodeTranslateBrowsePathsToNodeIdsRequest(stream);
+        case NodeIds.TranslateBrowsePathsToNodeIdsResponse_Encoding_DefaultBinary:
+          return DecodeTranslateBrowsePathsToNodeIdsResponse(stream);
+        case NodeIds.UnregisterNodesRequest_Encoding_DefaultBinary:
+          return DecodeUnregisterNodesRequest(stream);
+        case NodeIds.UnregisterNodesResponse_Encoding_DefaultBinary:
+          return DecodeUnregisterNodesResponse(stream);
+        case NodeIds.UpdateDataDetails_Encoding_DefaultBinary:
+          return DecodeUpdateDataDetails(stream);
+        case NodeIds.UpdateEventDetails_Encoding_DefaultBinary:
+          return DecodeUpdateEventDetails(stream);
+        case NodeIds.UserIdentityToken_Encoding_DefaultBinary:
+          return DecodeUserIdentityToken(stream);
+        case NodeIds.AnonymousIdentityToken_Encoding_DefaultBinary:
+          return DecodeAnonymousIdentityToken(stream);
+        case NodeIds.UserNameIdentityToken_Encoding_DefaultBinary:
+          return DecodeUserNameIdentityToken(stream);
+        case NodeIds.VariableAttributes_Encoding_DefaultBinary:
+          return DecodeVariableAttributes(stream);
+        case NodeIds.VariableNode_Encoding_DefaultBinary:
+          return DecodeVariableNode(stream);
+        case NodeIds.VariableTypeAttributes_Encoding_DefaultBinary:
+          return DecodeVariableTypeAttributes(stream);
+        case NodeIds.VariableTypeNode_Encoding_DefaultBinary:
+          return DecodeVariableTypeNode(stream);
+        case NodeIds.ViewAttributes_Encoding_DefaultBinary:
+          return DecodeViewAttributes(stream);
+        case NodeIds.ViewNode_Encoding_DefaultBinary:
+          return DecodeViewNode(stream);
+        case NodeIds.WriteValue_Encoding_DefaultBinary:
+          return DecodeWriteValue(stream);
+        case NodeIds.WriteRequest_Encoding_DefaultBinary:
+          return DecodeWriteRequest(stream);
+        case NodeIds.WriteResponse_Encoding_DefaultBinary:
+          return DecodeWriteResponse(stream);
+        case NodeIds.IssuedIdentityToken_Encoding_DefaultBinary:
+          return DecodeIssuedIdentityToken(stream);
+        case NodeIds.X509IdentityToken_Encoding_DefaultBinary:
+          return DecodeX509IdentityToken(stream);
+
+        // From here on the cases key on the built-in type identifiers themselves rather than on an
+        // encoding identifier, so primitive and built-in values are dispatched by their type id
+        // directly.
+        case NodeIds.Boolean:
+          return DecodeBoolean(stream);
+        case NodeIds.SByte:
+          return DecodeSByte(stream);
+        case NodeIds.Byte:
+          return DecodeByte(stream);
+        case NodeIds.Int16:
+          return DecodeInt16(stream);
+        case NodeIds.UInt16:
+          return DecodeUInt16(stream);
+        case NodeIds.Int32:
+          return DecodeInt32(stream);
+        case NodeIds.UInt32:
+          return DecodeUInt32(stream);
+        case NodeIds.Int64:
+          return DecodeInt64(stream);
+        case NodeIds.UInt64:
+          return DecodeUInt64(stream);
+        // The protocol's Float maps to the 32-bit .NET Single, hence DecodeSingle rather than a
+        // method named after Float.
+        case NodeIds.Float:
+          return DecodeSingle(stream);
+        case NodeIds.Double:
+          return DecodeDouble(stream);
+        case NodeIds.String:
+          return DecodeString(stream);
+        case NodeIds.DateTime:
+          return DecodeDateTime(stream);
+        case NodeIds.Guid:
+          return DecodeGuid(stream);
+        case NodeIds.ByteString:
+          return DecodeByteString(stream);
+        case NodeIds.XmlElement:
+          return DecodeXmlElement(stream);
+        case NodeIds.NodeId:
+          return DecodeNodeId(stream);
+        case NodeIds.ExpandedNodeId:
+          return DecodeExpandedNodeId(stream);
+        case NodeIds.QualifiedName:
+          return DecodeQualifiedName(stream);
+        case NodeIds.LocalizedText:
+          return DecodeLocalizedText(stream);
+        case NodeIds.ExtensionObject:
+          return DecodeExtensionObject(stream);
+        case NodeIds.DataValue:
+          return DecodeDataValue(stream);
+        case NodeIds.Variant:
+          return DecodeVariant(stream);
+        case NodeIds.DiagnosticInfo:
+          return DecodeDiagnosticInfo(stream);
+        // These two structures are keyed by their encoding identifiers like the cases above,
+        // though they are listed after the built-in types.
+        case NodeIds.EventNotification_Encoding_DefaultBinary:
+          return DecodeEventNotification(stream);
+        case NodeIds.DataTypeDefinition_Encoding_DefaultBinary:
+          return DecodeDataTypeDefinition(stream);
+        // Any identifier not listed, including built-in types missing from this list and
+        // identifiers received from the wire that this codec does not know, ends decoding with a
+        // general Exception; nothing has been read from the stream at that point, so its position
+        // is unchanged.
+        default:
+          throw new Exception("Type not supported");
+      }
+    }
+    /// <summary>
+    /// Writes obj as type objtype into buffer at offset and advances offset by the encoded length,
+    /// so successive calls lay values out back to back. Precondition: 0 &lt;= offset &lt;=
+    /// buffer.Length, or the MemoryStream constructor throws; when offset equals buffer.Length the
+    /// view is empty and any non-empty encoding fails.
+    /// </summary>
+    public static void Encode(NodeIds objtype, Object obj, byte[] buffer, ref int offset)
+    {
+      // The stream is a writable view over the caller's buffer starting at offset, so encoded
+      // bytes land directly in buffer with no copy. Its capacity is fixed at buffer.Length -
+      // offset; a MemoryStream built over an existing array cannot grow, so an encoding longer
+      // than the remaining space makes the write throw NotSupportedException rather than
+      // reallocate.
+      MemoryStream stream = new MemoryStream(buffer, offset, buffer.Length - offset, true);
+      Encode(objtype, obj, stream);
+      // Position is relative to the start of this view, not to the start of buffer, so adding it
+      // moves offset past exactly the bytes just written. Example: offset 10, 6 bytes encoded,
+      // Position becomes 6 and offset becomes 16, ready for the next value to follow directly. If
+      // the inner Encode throws, this line is never reached and offset keeps its old value,
+      // although some bytes may already have been written into buffer.
+      offset += (int)stream.Position;
+    }
+  }
+}

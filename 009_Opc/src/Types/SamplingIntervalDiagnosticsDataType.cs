@@ -1,0 +1,38 @@
+using System;
+
+namespace Opc.Types
+{
+	/// <summary>
+	/// Diagnostics for one sampling interval: its length and monitored item counts.
+	/// </summary>
+	public class SamplingIntervalDiagnosticsDataType : IOpcObject
+	{		
+		/// <summary>
+		/// Returns Unspecified instead of a dedicated id, unlike the other types here.
+		/// </summary>
+		public NodeIds BinaryEncodingId { get { return NodeIds.Unspecified; } }
+		
+		#region Binary Encoded Properties
+		/// <summary>
+		/// The sampling interval.
+		/// </summary>
+		public virtual Double SamplingInterval { get; set; }
+		
+		/// <summary>
+		/// The monitored item count of the last execution of the sampling interval.
+		/// </summary>
+		public virtual UInt32 MonitoredItemCount { get; set; }
+		
+		/// <summary>
+		/// The max monitored item count of the last execution of the sampling interval.
+		/// </summary>
+		public virtual UInt32 MaxMonitoredItemCount { get; set; }
+		
+		/// <summary>
+		/// The disabled monitored item count of the last execution of the sampling interval.
+		/// </summary>
+		public virtual UInt32 DisabledMonitoredItemCount { get; set; }
+		
+		#endregion
+	}
+}
