@@ -214,14 +214,6 @@ public class OpcBaseProtocol
 
     const uint DEFAULT_MAX_MESSAGE = 4194240;
 
-    public enum MessageSecurityMode
-    {
-        Invalid = 0,
-        None = 1,
-        Sign = 2,
-        SignAndEncrypt = 3
-    }
-
     public enum MessageType
     {
         Message = 0,

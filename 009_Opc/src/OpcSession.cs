@@ -11,7 +11,7 @@ public class OpcSession
     public uint TransmitBufferSize;
     public uint ChannelId;
     public uint TokenId;
-    public OpcBaseProtocol.MessageSecurityMode SecurityMode;
+    public Opc.Types.MessageSecurityMode SecurityMode;
     public string SecurityPolicyUri;
     public uint SequenceNumber;
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Opc.Types;
-using Opc.Utils;
 
 namespace Opc.Serializing
 {

@@ -9,7 +9,7 @@ namespace  Opc.Serializing
     /// Holds a single static lookup from wire identifiers to CLR types. It has no state, so calls
     /// need no instance and no locking.
     /// </summary>
-    public class Serialize
+    public partial class Serialize
     {
 
 

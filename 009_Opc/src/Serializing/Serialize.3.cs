@@ -730,20 +730,6 @@ IsInverse = DecodeBoolean(stream),
 TargetId = DecodeExpandedNodeId(stream),
             };
 }
-// Every encoded array element takes at least one byte, so a count larger than
-// the bytes left in the stream cannot be satisfied.
-private static int CheckArrayLength(int length, Stream stream) {
-        // A count of zero or below is returned unchanged, so a negative count reaches the caller
-        // and its decode loop runs no times. The byte check applies only to seekable streams.
-        // Non-seekable streams pass any count through, and an oversized count then fails inside
-        // the element decoder instead. Example: with Length 100 and Position 90, a count of 11
-        // throws, while a count of 10 is accepted.
-        if (length > 0 && stream.CanSeek && length > stream.Length - stream.Position)
-                throw new EndOfStreamException();
-        // Callers read -1 (or any negative) as "array absent" and 0 as "empty array", so both must
-        // survive this method.
-        return length;
-}
         #endregion
     }
 }

@@ -11,22 +11,6 @@ namespace Opc.Serializing
     public partial class Serialize
     {
 		/// <summary>
-		/// Rejects a decoded array length that cannot fit in what is left of the stream. A zero or
-		/// negative length always passes, and so does any length on a stream that cannot seek,
-		/// because its Length and Position are not used.
-		/// </summary>
-		private static void CheckArrayLength(Int32 length, Stream stream)
-		{
-			// Every element takes at least one byte, so a length beyond the remaining data cannot be valid.
-			if (stream.CanSeek && length > stream.Length - stream.Position)
-			{
-				// Thrown before the array is allocated, so a corrupt count such as 2,000,000,000
-				// with 10 bytes left fails here instead of allocating an oversized array.
-				throw new EndOfStreamException();
-			}
-		}
-
-		/// <summary>
 		/// Fields are written in a fixed order with no tags or names. DecodeRequestHeader must read
 		/// them in exactly this order, and adding, removing or reordering a field here without the
 		/// same change there shifts every later field.
@@ -1219,6 +1203,67 @@ namespace Opc.Serializing
 			// Decode 'Description' (LocalizedText).
 			obj.Description = DecodeLocalizedText(stream);
 			
+		return obj;}
+
+		/// <summary>
+		/// Field is an array of Variants, followed by Name, BaseType and SymbolicName.
+		/// </summary>
+		public static void EncodeDataTypeDefinition(DataTypeDefinition obj, Stream stream)
+		{
+			if (obj == null) obj = new DataTypeDefinition();
+
+			// Encode 'Field' (Variant).
+			if (obj.Field == null)
+			{
+				EncodeInt32(-1, stream);
+			}
+			else
+			{
+			    EncodeInt32(obj.Field.Length, stream);
+
+			    for (int ii = 0; ii < obj.Field.Length; ii++)
+				{
+					EncodeVariant(obj.Field[ii], stream);
+				}
+			}
+
+			// Encode 'Name' (QualifiedName).
+			EncodeQualifiedName(obj.Name, stream);
+
+			// Encode 'BaseType' (QualifiedName).
+			EncodeQualifiedName(obj.BaseType, stream);
+
+			// Encode 'SymbolicName' (String).
+			EncodeString(obj.SymbolicName, stream);
+		}
+
+		public static DataTypeDefinition DecodeDataTypeDefinition(Stream stream)
+		{
+			DataTypeDefinition obj = new DataTypeDefinition();
+
+			// Decode 'Field' (Variant).
+			Int32 noOfField = DecodeInt32(stream);
+			CheckArrayLength(noOfField, stream);
+
+			if (noOfField >= 0)
+			{
+				obj.Field = new Variant[noOfField];
+			}
+
+			for (int ii = 0; ii < noOfField; ii++)
+			{
+				obj.Field[ii] = DecodeVariant(stream);
+			}
+
+			// Decode 'Name' (QualifiedName).
+			obj.Name = DecodeQualifiedName(stream);
+
+			// Decode 'BaseType' (QualifiedName).
+			obj.BaseType = DecodeQualifiedName(stream);
+
+			// Decode 'SymbolicName' (String).
+			obj.SymbolicName = DecodeString(stream);
+
 		return obj;}
 		
 		/// <summary>

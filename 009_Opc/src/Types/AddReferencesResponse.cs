@@ -1,7 +1,6 @@
 #pragma warning disable 1591
 
 
-using Opc.Ua;
 
 namespace Opc.Types
 {

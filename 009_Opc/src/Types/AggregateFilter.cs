@@ -2,7 +2,6 @@
 
 using System;
 
-using Opc.Ua;
 
 namespace Opc.Types
 {

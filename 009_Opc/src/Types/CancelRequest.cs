@@ -1,5 +1,4 @@
 #pragma warning disable 1591
-using Opc.Ua;
 
 namespace Opc.Types
 {

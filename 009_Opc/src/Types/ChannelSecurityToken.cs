@@ -1,6 +1,5 @@
 #pragma warning disable 1591
 using System;
-using Opc.Ua;
 
 namespace Opc.Types
 {

@@ -3,7 +3,6 @@
 using System;
 using System.Xml;
 
-using Opc.Ua;
 
 namespace Opc.Types
 {

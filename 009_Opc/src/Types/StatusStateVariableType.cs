@@ -9,19 +9,19 @@ namespace Opc.Types
     /// (StatusCode) and inherits from the StateVariableType.
     /// </para>
     /// </summary>
-    [Opc.Ua.VariableType("i=8929", "")]
+    [VariableTypeAttribute("i=8929", "")]
     public class StatusStateVariableType : Opc.Types.StateVariableType
     {
         /// <remarks />
-        public virtual new Opc.Ua.StatusCodes Id
+        public virtual new StatusCodes Id
         {
             get
             {
-                return (Opc.Ua.StatusCodes)base.Id;
+                return (StatusCodes)base.Id;
             }
             set
             {
-                base.Id = new Opc.Ua.Variant(value);
+                base.Id = new Variant(value);
             }
         }
     }
@@ -36,7 +36,7 @@ namespace Opc.Types
     /// (UInt16) and inherits from the StateVariableType.
     /// </para>
     /// </summary>
-    [Opc.Ua.VariableType("i=8934", "")]
+    [VariableTypeAttribute("i=8934", "")]
     public class SeverityStateVariableType : Opc.Types.StateVariableType
     {
         /// <remarks />
@@ -48,7 +48,7 @@ namespace Opc.Types
             }
             set
             {
-                base.Id = new Opc.Ua.Variant(value);
+                base.Id = new Variant(value);
             }
         }
     }
@@ -63,7 +63,7 @@ namespace Opc.Types
     /// the datatype (Boolean) and inherits from the StateVariableType.
     /// </para>
     /// </summary>
-    [Opc.Ua.VariableType("i=9099", "")]
+    [VariableTypeAttribute("i=9099", "")]
     public class AckPreviousStateVariableType : Opc.Types.StateVariableType
     {
         /// <remarks />
@@ -75,7 +75,7 @@ namespace Opc.Types
             }
             set
             {
-                base.Id = new Opc.Ua.Variant(value);
+                base.Id = new Variant(value);
             }
         }
     }
@@ -87,19 +87,19 @@ namespace Opc.Types
     /// <summary>
     /// A variable used to represent a state machine transition.
     /// </summary>
-    [Opc.Ua.VariableType("i=2767", "")]
+    [VariableTypeAttribute("i=2767", "")]
     public class FiniteTransitionVariableType : Opc.Types.TransitionVariableType
     {
         /// <remarks />
-        public virtual new Opc.Ua.NodeId Id
+        public virtual new NodeId Id
         {
             get
             {
-                return (Opc.Ua.NodeId)base.Id;
+                return (NodeId)base.Id;
             }
             set
             {
-                base.Id = new Opc.Ua.Variant(value);
+                base.Id = new Variant(value);
             }
         }
     }

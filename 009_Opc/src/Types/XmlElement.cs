@@ -2,7 +2,6 @@
 
 using System.Xml;
 
-using Opc.Ua;
 
 namespace Opc.Types
 {

@@ -490,7 +490,7 @@ namespace Opc
 
                             switch (message.Type)
                             {
-                                case OpcBaseProtocol.MessageType.AbortMessage:
+                                case OpcBaseProtocol.MessageType.Abort:
                                     {
                                         OpcTcpServer.Log.TraceEvent(TraceEventType.Verbose, 0, "AbortMessage");
                                         m_broken_messages.Clear();
@@ -505,7 +505,7 @@ namespace Opc
 
                                     }
 
-                                case OpcBaseProtocol.MessageType.CloseMessage:
+                                case OpcBaseProtocol.MessageType.Close:
                                     {
                                         OpcTcpServer.Log.TraceEvent(TraceEventType.Verbose, 0, "CloseMessage");
                                         int offset = message.Offset;
@@ -515,14 +515,14 @@ namespace Opc
                                         break;
                                     }
 
-                                case OpcBaseProtocol.MessageType.ErrorMessage:
+                                case OpcBaseProtocol.MessageType.Error:
                                     {
                                         OpcTcpServer.Log.TraceEvent(TraceEventType.Verbose, 0, "ErrorMessage");
                                         shutdown = false;
                                         break;
                                     }
 
-                                case OpcBaseProtocol.MessageType.OpenMessage:
+                                case OpcBaseProtocol.MessageType.Open:
                                     {
                                         OpcTcpServer.Log.TraceEvent(TraceEventType.Verbose, 0, "OpenMessage");
 
@@ -2395,7 +2395,7 @@ namespace Opc
 
                 OpcBaseProtocol.Message message = default(OpcBaseProtocol.Message);
 
-                message.Type = OpcBaseProtocol.MessageType.OpenMessage;
+                message.Type = OpcBaseProtocol.MessageType.Open;
                 message.SerializedData = ostrm.GetBuffer();
                 message.Offset = 0;
                 message.Length = (int)ostrm.Position;

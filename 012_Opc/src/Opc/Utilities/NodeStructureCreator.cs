@@ -42,12 +42,12 @@ namespace Opc.Utilities
             retValue.References = new List<ReferenceNode>(2)
             {
                 new ReferenceNode(ReferenceTypeIds.HasTypeDefinition, new NodeId(type), true),
-                new ReferenceNode(ReferenceTypeIds.Organises, parentNode, false)
+                new ReferenceNode(ReferenceTypeIds.Organizes, parentNode, false)
             };
 
             // create the node
             datastore.MasterDataStore.CreateNode(retValue);
-            datastore.MasterDataStore.AddReference(parentNode, retValue.NodeId, ReferenceTypeIds.Organises, true);
+            datastore.MasterDataStore.AddReference(parentNode, retValue.NodeId, ReferenceTypeIds.Organizes, true);
 
             return retValue.NodeId;
         }
