@@ -87,7 +87,7 @@ namespace Opc.Types
         /// <param name="type">The reference type.</param>
         /// <param name="targetId">The target identifier.</param>
         /// <param name="isForward">Whether the reference is forward.</param>
-        public ReferenceNode(ReferenceTypeIds type, NodeId targetId, bool isForward)
+        public ReferenceNode(ReferenceTypeIds type, NodeId targetId, bool isForward = true)
         {
             // The reference type arrives as a ReferenceTypeIds value, but the wire field is a
             // NodeId, so it is wrapped here. Any caller that already holds a NodeId for the type

@@ -683,9 +683,9 @@ namespace Opc
                 if (builtin != Types.BuiltInType.Null)
                 {
                     if (!t.IsArray)
-                        Serializing.Serialize.Encode((Types.BuiltInType)builtin, obj, stream);
+                        Serializing.Serialize.Encode((Types.NodeIds)builtin, obj, stream);
                     else
-                        Serializing.Serialize.EncodeArray((Types.BuiltInType)builtin, obj as Array, stream);
+                        Serializing.Serialize.EncodeArray((Types.NodeIds)builtin, obj as Array, stream);
                     return;
                 }
 

@@ -511,9 +511,9 @@ namespace Opc
                     {
                         foreach (ReferenceNode r in i.References)
                         {
-                            // The direction is flipped so that the matching reference stored on
-                            // the target node, which points back to this node, is the one removed.
-                            m_masterstore.RemoveReference((NodeId)r.TargetId, i.NodeId, (ReferenceTypeIds)r.ReferenceTypeId.Numeric, !(r.IsInverse), false);
+                            // The reference stored on the target node points back to this node in
+                            // the opposite direction: it is forward exactly when r is inverse.
+                            m_masterstore.RemoveReference((NodeId)r.TargetId, i.NodeId, (ReferenceTypeIds)r.ReferenceTypeId.Numeric, r.IsInverse, false);
                         }
                     }
                 }

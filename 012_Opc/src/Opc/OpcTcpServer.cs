@@ -1113,7 +1113,7 @@ namespace Opc
                 {
                     HistoryUpdateResult result = new HistoryUpdateResult();
 
-                    IOpcObject update = detail.GetObject();
+                    IOpcObject update = (IOpcObject)detail.GetObject();
 
                     result.StatusCode = StatusCodes.Good;
 
@@ -1155,7 +1155,7 @@ namespace Opc
                     {
                         if (historyReadRequest.HistoryReadDetails != null && historyReadRequest.HistoryReadDetails.GetObject() != null)
                         {
-                            IOpcObject detail = historyReadRequest.HistoryReadDetails.GetObject();
+                            IOpcObject detail = (IOpcObject)historyReadRequest.HistoryReadDetails.GetObject();
 
                             if (detail is ReadAtTimeDetails)
                                 throw new OpcException("Not implementet yet", StatusCodes.BadNotImplemented);

@@ -138,7 +138,10 @@ namespace System.Data.SQLite
         public static extern nint sqlite3_column_name16(nint stmt, int index);
 
         [DllImport("sqlite3", CallingConvention = CallingConvention.Cdecl, EntryPoint = "sqlite3_column_origin_name")]
-        public static extern string sqlite3_column_origin_name(nint stmt, int index);
+        private static extern nint sqlite3_column_origin_name_ptr(nint stmt, int index);
+
+        // SQLite owns the returned text: marshalling it as string would make Mono free it.
+        public static string sqlite3_column_origin_name(nint stmt, int index) { return Marshal.PtrToStringAnsi(sqlite3_column_origin_name_ptr(stmt, index)); }
 
         [DllImport("sqlite3", CallingConvention = CallingConvention.Cdecl, EntryPoint = "sqlite3_column_origin_name16")]
         public static extern nint sqlite3_column_origin_name16(nint stmt, int index);
@@ -189,7 +192,10 @@ namespace System.Data.SQLite
         public static extern nint sqlite3_db_handle(nint stmt);
 
         [DllImport("sqlite3", CallingConvention = CallingConvention.Cdecl, EntryPoint = "sqlite3_errmsg")]
-        public static extern string sqlite3_errmsg(nint db);
+        private static extern nint sqlite3_errmsg_ptr(nint db);
+
+        // SQLite owns the returned text: marshalling it as string would make Mono free it.
+        public static string sqlite3_errmsg(nint db) { return Marshal.PtrToStringAnsi(sqlite3_errmsg_ptr(db)); }
 
         /// <summary>
         /// strSql must end with a NUL byte.
