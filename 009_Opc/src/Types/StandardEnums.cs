@@ -331,6 +331,7 @@ namespace Opc.Types
     public enum ReferenceTypeIds : uint
     {
         References = 31,
+        NonHierarchicalReferences = 32,
         HierarchicalReferences = 33,
         HasChild = 34,
         Organizes = 35,
