@@ -9,9 +9,8 @@ namespace SaveNodeStructureToFile
     class Program
     {
         /// <summary>
-        /// Every AttributeIds value, in enum order. Main drops the first entry once before the
-        /// walk, so FillNodes reads exactly this array's length of attributes per node and indexes
-        /// results by its positions.
+        /// Every AttributeIds value, in enum order. FillNodes reads exactly this array's length of
+        /// attributes per node and indexes results by its positions.
         /// </summary>
         static Opc.Types.AttributeIds[] m_allAttributes = (Opc.Types.AttributeIds[])Enum.GetValues(typeof(Opc.Types.AttributeIds));
 
@@ -47,12 +46,6 @@ namespace SaveNodeStructureToFile
                     return;
                 }
                 Console.WriteLine("Connected!");
-
-                //Exclude Oldvalue:
-                Array.Copy(m_allAttributes, 1, m_allAttributes, 0, m_allAttributes.Length - 1);
-                // Shifting left by one and shrinking drops only the first enum entry. This runs
-                // once per process; running it again would drop a further attribute.
-                Array.Resize(ref m_allAttributes, m_allAttributes.Length - 1);
 
                 //Search node structure:
                 Console.WriteLine("Starting search ...");

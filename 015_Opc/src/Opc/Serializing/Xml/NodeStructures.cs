@@ -118,6 +118,13 @@ namespace Opc.Serializing.Xml
                 case Opc.Types.AttributeIds.UserExecutable:
                     this.UserExecutable = (bool)value;
                     break;
+                // Read but not kept in the file.
+                case Opc.Types.AttributeIds.DataTypeDefinition:
+                case Opc.Types.AttributeIds.RolePermissions:
+                case Opc.Types.AttributeIds.UserRolePermissions:
+                case Opc.Types.AttributeIds.AccessRestrictions:
+                case Opc.Types.AttributeIds.AccessLevelEx:
+                    break;
                 default:
                     throw new System.Exception("Attribute not supported");
             }
