@@ -45,8 +45,15 @@ namespace ProfinetFirmware
             public override void Write(char[] buffer, int index, int count)
             {
                 string text = new string(buffer, index, count);
-                // Writes come from worker threads; the text box is changed on its own thread.
-                m_dialog.BeginInvoke(new MethodInvoker(() => m_dialog.m_text.AppendText(text)));
+                // Writes come from worker threads; the text box is changed on its own thread, and
+                // what comes once the dialog is gone is dropped.
+                try
+                {
+                    m_dialog.BeginInvoke(new MethodInvoker(() => m_dialog.m_text.AppendText(text)));
+                }
+                catch (InvalidOperationException)
+                {
+                }
             }
         }
     }

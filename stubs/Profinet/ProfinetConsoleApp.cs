@@ -252,7 +252,8 @@ namespace Profinet
             m_cyclic_data = (byte[])data.Clone();
         }
         /// <summary>
-        /// Sends the cyclic data to the device every cycle_ms under frame_id until stopped.
+        /// Hands the cyclic data to the device every cycle_ms until stopped; frame_id would name
+        /// the frames on a real wire.
         /// </summary>
         public static void StartCyclicOutput(PhysicalAddress mac, ushort cycle_ms, ushort frame_id)
         {

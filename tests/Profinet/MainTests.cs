@@ -48,6 +48,7 @@ namespace Tests.Profinet
         {
             m_form = fixture.Form;
             m_device.Name = "standin-device";
+            m_device.Mac = System.Net.NetworkInformation.PhysicalAddress.Parse("02-00-00-00-10-55");
             m_device.Ip = new IpInfo(BlockInfo.IpSet, "127.0.0.2", "255.0.0.0", "0.0.0.0");
         }
         private T Get<T>(string field)
@@ -133,6 +134,54 @@ namespace Tests.Profinet
                 WaitFor(() => list.Items.Count == 1 && list.Items[0].SubItems[2].Text == "renamed");
                 Assert.Equal("renamed", m_device.Name);
             });
+        }
+
+        [Fact]
+        public void Reset_clears_name_and_ip()
+        {
+            OnUi(() =>
+            {
+                ListView list = Search();
+                Click("m_ResetButton_Click");
+                WaitFor(() => list.Items.Count == 1 && list.Items[0].SubItems[1].Text == "0.0.0.0");
+                Assert.Equal("", list.Items[0].SubItems[2].Text);
+            });
+        }
+
+        [Fact]
+        public void Flash_LEDs_signals_the_device()
+        {
+            int blinks = m_device.LedBlinks;
+            OnUi(() =>
+            {
+                Search();
+                Click("m_FlashLEDsButton_Click");
+            });
+            Assert.Equal(blinks + 1, m_device.LedBlinks);
+        }
+
+        [Fact]
+        public void Flash_by_uart_writes_firmware_macs_and_serial()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllBytes(path, new byte[] { 1, 2, 3 });
+            Guid serial = Guid.NewGuid();
+            OnUi(() =>
+            {
+                Get<ComboBox>("m_COMCombo").Text = "ttyS0";
+                Get<TextBox>("m_FirmwarePathAdvancedText").Text = path;
+                Get<TextBox>("m_Mac1Text").Text = "02-00-00-00-00-01";
+                Get<TextBox>("m_Mac2Text").Text = "02-00-00-00-00-02";
+                Get<TextBox>("m_Mac3Text").Text = "02-00-00-00-00-03";
+                Get<TextBox>("m_SerialText").Text = serial.ToString();
+                Click("m_FlashFirmwareAdvancedButton_Click");
+                WaitFor(() => m_device.Serial == serial);
+                Application.OpenForms.OfType<ConsoleDialog>().ToList().ForEach(f => f.Close());
+            });
+            Assert.Equal("020000000001", m_device.Mac.ToString());
+            Assert.Equal("020000000003", m_device.PortMacs[1].ToString());
+            Assert.Equal(new byte[] { 1, 2, 3, 0xFF }, m_device.Flash.Take(4));
+            File.Delete(path);
         }
 
         [Fact]
