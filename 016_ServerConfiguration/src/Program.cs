@@ -32,7 +32,19 @@ namespace ServerConfiguration
 
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.Run(new ServerConfigurationDialog());
+            ServerConfigurationDialog dialog;
+            try
+            {
+                dialog = new ServerConfigurationDialog();
+            }
+            catch (Exception ex)
+            {
+                // AppSettings.Default throws when there is no settings file yet.
+                MessageBox.Show("Couldn't load the server settings: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return 0;
+            }
+
+            Application.Run(dialog);
             return 0;
         }
 
