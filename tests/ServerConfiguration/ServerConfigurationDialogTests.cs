@@ -7,7 +7,6 @@ using Xunit;
 
 namespace ServerConfigurationTests
 {
-    [Collection("ServerConfiguration")]
     public class ServerConfigurationDialogTests
     {
         /// <summary>
