@@ -117,6 +117,10 @@ namespace bfin_flash
                 // connect proves it is ready for "target extended-remote localhost:2000", and the
                 // test connection is closed straight away.
                 var iar = c.BeginConnect("localhost", 2000, null, null);
+                // A refused connect (the proxy isn't listening yet) signals at once, so it is
+                // retried until the 10 seconds are used up.
+                for (var sw = Stopwatch.StartNew(); iar.AsyncWaitHandle.WaitOne(10000) && !c.Connected && sw.ElapsedMilliseconds < 10000; Thread.Sleep(100))
+                    iar = (c = new TcpClient()).BeginConnect("localhost", 2000, null, null);
                 if (!iar.AsyncWaitHandle.WaitOne(10000))
                     throw new Exception("gdbproxy hasn't been created");
                 // The wait handle is also signalled when a connect fails, so Connected has to be
@@ -308,7 +312,7 @@ namespace bfin_flash
                 w.WriteLine("sanity_check_hwerr");
 
                 // issue flash commands
-                for (uint erase_offset = flash_offset; erase_offset < flash_offset + flash_size; erase_offset+=0xFFFF)
+                for (uint erase_offset = flash_offset; erase_offset < flash_offset + flash_size; erase_offset+=0x10000)
                 {
                     // erase one 64kbyte block
                     w.WriteLine("flerase 0x" + erase_offset.ToString("X8"));
@@ -978,7 +982,7 @@ namespace bfin_flash
             }
             catch (Exception e)
             {
-                Console.WriteLine("Error during u-boot-setenv: " + e.Message);
+                Console.WriteLine("Error during u-boot-printenv: " + e.Message);
             }
             return -1;
         }
@@ -1727,10 +1731,18 @@ namespace bfin_flash
                 // Any bfin-gdbproxy or bfin-elf-gdb process on the machine is picked up and then
                 // killed by Cleanup, so that a leftover proxy from an earlier run does not keep
                 // port 2000 or the adapter.
+                // Mono reads a process's name only when asked, and one that has exited since the
+                // list was taken throws; such a process is no leftover.
+                try
+                {
                 if (p.ProcessName.StartsWith("bfin-gdbproxy"))
                     m_gdbproxy_process = p;
                 else if (p.ProcessName.StartsWith("bfin-elf-gdb"))
                     m_gdb_process = p;
+                }
+                catch (InvalidOperationException)
+                {
+                }
             }
             Cleanup();
         }
