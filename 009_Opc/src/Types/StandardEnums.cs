@@ -564,6 +564,7 @@ namespace Opc.Types
     /// </summary>
     public enum MonitoringMode : int
     {
+        Reporting = 2,
     }
 
     /// <summary>
