@@ -21,6 +21,8 @@ namespace Tests.Opc
         public ServerFixture()
         {
             Port = StackTests.FreePort();
+            // a fresh database: the start builds it from the namespace-0 seed
+            System.IO.File.Delete(AppSettings.CommonAppDataSqliteDbPath);
             AppSettings.Load(AppSettings.CurrentFolderFilePath).ServerPort = Port;
             Thread listenThread;
             Server = OpcServer.Program.Start(out listenThread);
@@ -173,8 +175,7 @@ namespace Tests.Opc
         {
             OpcTcpClient client = Connect();
             OpcException error = Assert.Throws<OpcException>(() => client.Read(new NodeId(999999, 0)));
-            // the SQLite store answers an id it doesn't hold with BadNodeIdInvalid
-            Assert.Equal(StatusCodes.BadNodeIdInvalid, error.Status);
+            Assert.Equal(StatusCodes.BadNodeIdUnknown, error.Status);
             client.Disconnect();
         }
 
