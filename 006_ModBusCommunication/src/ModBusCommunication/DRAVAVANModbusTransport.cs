@@ -352,7 +352,7 @@ namespace ModBusCommunication
                 DateTime ts;
                 // The storage name must exactly match a MassStorageStorage member, otherwise
                 // Enum.Parse throws ArgumentException.
-                ModBus.GetMassStorage(null,
+                ModBus.GetMassStorage(
                         (MassStorageStorage)Enum.Parse(typeof(MassStorageStorage), storage),
                         MassStorageCommand.ReleaseLast, part_no,
                         out ts);

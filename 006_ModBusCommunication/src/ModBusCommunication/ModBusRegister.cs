@@ -315,43 +315,43 @@ namespace ModBusCommunication
             switch (this.Type)
             {
                 case "tboolean":
-                    return Opc.Types.DataTypeIds.TYPE_BOOLEAN;
+                    return Opc.Types.DataTypeIds.Boolean;
 
                 case "twordarray":
-                    return Opc.Types.DataTypeIds.TYPE_USHORT;
+                    return Opc.Types.DataTypeIds.UInt16;
 
                 case "thex":
-                    return Opc.Types.DataTypeIds.TYPE_STRING;
+                    return Opc.Types.DataTypeIds.String;
 
                 case "tword":
-                    return Opc.Types.DataTypeIds.TYPE_USHORT;
+                    return Opc.Types.DataTypeIds.UInt16;
                 case "tsmallintarray":
-                    return Opc.Types.DataTypeIds.TYPE_SHORT;
+                    return Opc.Types.DataTypeIds.Int16;
                 case "tsmallint":
-                    return Opc.Types.DataTypeIds.TYPE_SHORT;
+                    return Opc.Types.DataTypeIds.Int16;
                 case "tfloat":
-                    return Opc.Types.DataTypeIds.TYPE_FLOAT;
+                    return Opc.Types.DataTypeIds.Float;
                 case "tfloatarray":
-                    return Opc.Types.DataTypeIds.TYPE_FLOAT;
+                    return Opc.Types.DataTypeIds.Float;
                 case "tchar":
-                    return Opc.Types.DataTypeIds.TYPE_STRING;
+                    return Opc.Types.DataTypeIds.String;
                 case "tinteger":
-                    return Opc.Types.DataTypeIds.TYPE_SHORT; //special case for PowerCtrl register. 
+                    return Opc.Types.DataTypeIds.Int16; //special case for PowerCtrl register. 
                 case "tint32":
-                    return Opc.Types.DataTypeIds.TYPE_INT;
+                    return Opc.Types.DataTypeIds.Int32;
                 case "tuint32":
-                    return Opc.Types.DataTypeIds.TYPE_UINT;
+                    return Opc.Types.DataTypeIds.UInt32;
                 case "tint32array":
-                    return Opc.Types.DataTypeIds.TYPE_INT;
+                    return Opc.Types.DataTypeIds.Int32;
                 case "tuint32array":
-                    return Opc.Types.DataTypeIds.TYPE_UINT;
+                    return Opc.Types.DataTypeIds.UInt32;
                 case "tbitpattern":
-                    if (NumberOfRegisters == 1) return Opc.Types.DataTypeIds.TYPE_USHORT;
-                    return Opc.Types.DataTypeIds.TYPE_USHORT;
+                    if (NumberOfRegisters == 1) return Opc.Types.DataTypeIds.UInt16;
+                    return Opc.Types.DataTypeIds.UInt16;
                 case "tpch1026c068x_spectrum_buffer":
-                    return Opc.Types.DataTypeIds.TYPE_BYTES;
+                    return Opc.Types.DataTypeIds.ByteString;
                 case "tpch1046c070x_orbit_buffer":
-                    return Opc.Types.DataTypeIds.TYPE_BYTES;
+                    return Opc.Types.DataTypeIds.ByteString;
             }
 
             throw new Exception("Don't know this type");

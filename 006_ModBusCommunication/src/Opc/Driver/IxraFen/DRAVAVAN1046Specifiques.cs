@@ -84,8 +84,8 @@ namespace Opc.Driver.IxraFen
         /// </summary>
         public bool GetTransducerIsWriteable(int page_no)
         {
-            DataValueEx transducerVal = new DataValueEx(m_monitor.MasterDataStore.TranslatePath(m_rootId, "HardwareIdentity/Page" + page_no + "/TransducerMounted"), AttributeIds.Value);
-            m_monitor.ReadNodeValues(new DataValueEx[] { transducerVal });
+            DataValueEx transducerVal = new DataValueEx(m_monitor.MasterDataStore.TranslatePath(m_rootId, "HardwareIdentity/Page" + page_no + "/TransducerMounted"), AttributeIds.Value, null, StatusCodes.Good, new DateTime(1, 1, 1));
+            m_monitor.ReadNodeValues(new DataValueEx[] { transducerVal }, 0);
             if (transducerVal.StatusCode != StatusCodes.Good) return false;
             if (transducerVal.Value.ToUInt16() < 4) return false;
             return true;

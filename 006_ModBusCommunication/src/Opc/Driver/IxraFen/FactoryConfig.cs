@@ -4,13 +4,11 @@ using System.Text;
 using Opc.Types;
 using Opc.Utilities;
 using DRAVAVAN.ServerSettings;
-using DRAVAVAN.Server.Interface;
 using System.Xml;
 using DRAVAVAN.Security;
 using System.IO;
 using ModBusCommunication;
 using Opc.Driver;
-using ModBusCommunication.Communication;
 
 namespace Opc.Driver.IxraFen
 {
@@ -33,7 +31,7 @@ namespace Opc.Driver.IxraFen
             get
             {
                 if (m_monitor.ModbusTransport == null)
-                    throw new OpcException("No connection", StatusCodes.BadDataSourceConnectFail);
+                    throw new OpcException("No connection", StatusCodes.BadNotConnected);
                 return m_monitor.ModbusTransport;
             }
         }
@@ -42,7 +40,7 @@ namespace Opc.Driver.IxraFen
             get
             {
                 if (m_monitor.ModbusCCW == null)
-                    throw new OpcException("No ccw", StatusCodes.BadDataSourceConnectFail);
+                    throw new OpcException("No ccw", StatusCodes.BadNotConnected);
                 return m_monitor.ModbusCCW;
             }
         }

@@ -2,14 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Opc.UaBinary;
 using Opc.Utilities;
-using OpcServerLib;
-using OpcServerLib.Utilities;
 using Opc.Types;
 using ModBusCommunication;
 using ModBusCommunication.BundleFile;
-using quariVik.DRAVAVAN.ServerSettings;
 using System.Threading;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -40,7 +36,7 @@ namespace Opc.Driver.IxraFen
         /// <summary>
         /// Decoded header of the bundle file
         /// </summary>
-        private BundleFile.BundleHeader m_bundleHeader;
+        private ModBusCommunication.BundleFile.BundleHeader m_bundleHeader;
 
         /// <summary>
         /// Volatile error message
@@ -194,7 +190,7 @@ namespace Opc.Driver.IxraFen
             base.Reset();
             
             m_expectedNextOffset = 0;
-            m_bundleHeader = new BundleFile.BundleHeader();
+            m_bundleHeader = new ModBusCommunication.BundleFile.BundleHeader();
             m_bundleHeader.date = new DateTime(1, 1, 1);
             m_bundleData = new LinkedList<byte[]>();
             m_ErrorMessage = "";
@@ -405,7 +401,7 @@ namespace Opc.Driver.IxraFen
         /// <param name="babyboard_type">Babyboard type</param>
         /// <param name="parts">All parts in this bundle</param>
         /// <returns></returns>
-        private bool HasBabyboard(UInt16 babyboard_type, BundleFile.UploadPart[] parts)
+        private bool HasBabyboard(UInt16 babyboard_type, ModBusCommunication.BundleFile.UploadPart[] parts)
         {
             if (parts == null || parts.Length == 0)
                 return false;
@@ -559,7 +555,7 @@ namespace Opc.Driver.IxraFen
 
                 if (id.UpdateVersion >= 2 && sendToController)
                 {
-                    m_bus.FlashFWBlock(false, 0, (ushort)2, 0x2468, (ushort)0xFFFF, (ushort)0xFFFF, null, m_flashRetries);
+                    m_bus.FlashFWBlock(false, 0, (byte)2, 0x2468, (ushort)0xFFFF, (ushort)0xFFFF, null, m_flashRetries);
                 }
                 /*
                  * Now read each part
@@ -633,7 +629,7 @@ namespace Opc.Driver.IxraFen
 
                 if (id.UpdateVersion >= 2 && sendToController)
                 {
-                    m_bus.FlashFWBlock(false, 0, (ushort)1, 0x3579, header.bundleType, header.bundleVersion, null, m_flashRetries);
+                    m_bus.FlashFWBlock(false, 0, (byte)1, 0x3579, header.bundleType, header.bundleVersion, null, m_flashRetries);
                 }
 
             }

@@ -7,7 +7,6 @@ using Opc;
 
 using Opc.Types;
 using Opc.Utilities;
-using Opc.ServerConfiguration;
 
 using DRAVAVAN;
 using DRAVAVAN.ServerSettings;
@@ -448,7 +447,7 @@ namespace Opc.Driver.IxraFen
                 {
                     new_transport = TransportFactory.CreateSharedTransport(m_ConfigurationReference);
 
-                    if (m_ConfigurationReference.getProtocol() == CommunicationProtocols.ModbusTCP)
+                    if (m_ConfigurationReference.getProtocol() == CommunicationProtocols.Modbus_TCP)
                     {
                         // The monitor address is cast to a byte, so only the low eight bits of the
                         // configured address are used.
@@ -936,11 +935,11 @@ namespace Opc.Driver.IxraFen
                             // level.
                             if (m_monitor_specifique_nodes is DRAVAVAN1026Specifiques)
                             {
-                                ((VariableNode)node).AccessLevel = ((DRAVAVAN1026Specifiques)m_monitor_specifique_nodes).GetTransducerIsWriteable(pageNumber) ? AccessLevels.CurrentReadOrWrite : AccessLevels.CurrentRead;
+                                ((VariableNode)node).AccessLevel = ((DRAVAVAN1026Specifiques)m_monitor_specifique_nodes).GetTransducerIsWriteable(pageNumber) ? (byte)AccessLevels.CurrentReadOrWrite : (byte)AccessLevels.CurrentRead;
                             }
                             else if (m_monitor_specifique_nodes is DRAVAVAN1046Specifiques)
                             {
-                                ((VariableNode)node).AccessLevel = ((DRAVAVAN1046Specifiques)m_monitor_specifique_nodes).GetTransducerIsWriteable(pageNumber) ? AccessLevels.CurrentReadOrWrite : AccessLevels.CurrentRead;
+                                ((VariableNode)node).AccessLevel = ((DRAVAVAN1046Specifiques)m_monitor_specifique_nodes).GetTransducerIsWriteable(pageNumber) ? (byte)AccessLevels.CurrentReadOrWrite : (byte)AccessLevels.CurrentRead;
                             }
 
 
@@ -970,11 +969,11 @@ namespace Opc.Driver.IxraFen
 
                             if (m_monitor_specifique_nodes is DRAVAVAN1026Specifiques)
                             {
-                                ((VariableNode)node).AccessLevel = ((DRAVAVAN1026Specifiques)m_monitor_specifique_nodes).GetTransducerIsWriteable(pageNumber) ? AccessLevels.CurrentReadOrWrite : AccessLevels.CurrentRead;
+                                ((VariableNode)node).AccessLevel = ((DRAVAVAN1026Specifiques)m_monitor_specifique_nodes).GetTransducerIsWriteable(pageNumber) ? (byte)AccessLevels.CurrentReadOrWrite : (byte)AccessLevels.CurrentRead;
                             }
                             else if (m_monitor_specifique_nodes is DRAVAVAN1046Specifiques)
                             {
-                                ((VariableNode)node).AccessLevel = ((DRAVAVAN1046Specifiques)m_monitor_specifique_nodes).GetTransducerIsWriteable(pageNumber) ? AccessLevels.CurrentReadOrWrite : AccessLevels.CurrentRead;
+                                ((VariableNode)node).AccessLevel = ((DRAVAVAN1046Specifiques)m_monitor_specifique_nodes).GetTransducerIsWriteable(pageNumber) ? (byte)AccessLevels.CurrentReadOrWrite : (byte)AccessLevels.CurrentRead;
                             }
 
                             ((VariableNode)node).UserAccessLevel = ((VariableNode)node).AccessLevel;

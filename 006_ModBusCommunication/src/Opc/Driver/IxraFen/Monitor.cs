@@ -383,7 +383,7 @@ namespace Opc.Driver.IxraFen
 
 		#region INodeStructureCreateable Members
 
-		public void CreateNodeStructure(Opc.Utilities.IDataStore datastore, NodeId parentNode)
+		public void CreateNodeStructure(Opc.IDataStore datastore, NodeId parentNode)
 		{
 			// Every created node ID is recorded, the parent object first, so deletion can find
 			// them later.
@@ -537,7 +537,7 @@ namespace Opc.Driver.IxraFen
 		}
 		#region INodeStructureCreateable Members
 
-		public void CreateNodeStructure(Opc.Utilities.IDataStore datastore, NodeId parentNode)
+		public void CreateNodeStructure(Opc.IDataStore datastore, NodeId parentNode)
 		{
 			NodeId fwnode = NodeStructureCreator.CreateObjectNode(datastore, parentNode, m_rootName, new ObjectNodeExecuteable(this), ObjectTypeIds.BaseObjectType);
 			m_createdNodes.Add(fwnode);

@@ -10,13 +10,13 @@ namespace Opc.Driver.IxraFen
             IOpcTransport transport = null;
             try
             {
-                // NotConfigured, LoadedCCW and any unknown type all throw NotImplementedException
+                // Unspecified and any unknown type all throw NotImplementedException
                 // with the configured type in the message.
                 switch (config.getCommunication())
                 {
-                    case (CommunicationTypes.NotConfigured):
+                    case (CommunicationTypes.Unspecified):
                         throw new NotImplementedException("Communication type: " + config.ComType + ", not yet supported");     
-                    case (CommunicationTypes.Usb):
+                    case (CommunicationTypes.USB):
                         // A USB serial number, when given, takes priority over the COM port
                         // number.
                         if (!string.IsNullOrEmpty(config.UsbMac))
@@ -28,7 +28,7 @@ namespace Opc.Driver.IxraFen
                             transport = new UsbFdtiCommunication(config.ComPort, config.ComBaudrate);
                         }
                         break;
-                    case (CommunicationTypes.Soap):
+                    case (CommunicationTypes.HTTP):
                         if(!string.IsNullOrEmpty(config.TcpUrl) && config.TcpUrl.StartsWith("sb://"))
                         {
                             transport = new AzurePort(config.TcpUrl, 4568, config.Retries, config.ResponseTimeoutInMilliseconds);
@@ -49,7 +49,7 @@ namespace Opc.Driver.IxraFen
                     case (CommunicationTypes.TCP):
                         transport = new TcpPort(config.TcpUrl);
                         break;
-                    case (CommunicationTypes.Offline):
+                    case (CommunicationTypes.Simulation):
                         // Offline images are read from a CCWs folder next to this assembly, so the
                         // folder must be deployed beside it.
                         var offlinePath = System.IO.Path.Combine(
@@ -82,7 +82,7 @@ namespace Opc.Driver.IxraFen
                         }
 
                         break;
-                    case (CommunicationTypes.ModBus):
+                    case (CommunicationTypes.RS232):
                         // Port numbers of 1000 and above select a local pipe named after the port,
                         // so 1234 becomes "COM1234". Lower numbers open the real serial port.
                         if (config.ComPort >= 1000)
@@ -97,7 +97,7 @@ namespace Opc.Driver.IxraFen
                         }
                         
                         break;
-                    case (CommunicationTypes.BACnet):
+                    case (CommunicationTypes.RS485):
                         if (config.ComPort >= 1000)
                         {
                             transport = new PipeCommunication("COM" + config.ComPort);
@@ -110,8 +110,6 @@ namespace Opc.Driver.IxraFen
                         }
                         
                         break;
-                    case (CommunicationTypes.LoadedCCW):
-                        throw new NotImplementedException("Communication type: " + config.ComType + ", not yet supported");
                     default:
                         throw new NotImplementedException("Communication type: " + config.ComType + ", not yet supported");
 
