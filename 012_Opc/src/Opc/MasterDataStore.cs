@@ -1249,7 +1249,7 @@ namespace Opc
             }
         }
 
-        public Variant[] Call(NodeId objectNodeIdentifier, NodeId methodNodeIdentifier, Variant[] arguments)
+        public Variant[] Call(NodeId objectNodeIdentifier, NodeId methodNodeIdentifier, params Variant[] arguments)
         {
             // The method's namespace selects the store, even when the object belongs to a
             // different namespace.
