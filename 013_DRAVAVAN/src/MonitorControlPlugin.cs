@@ -31,6 +31,9 @@ namespace DRAVAVAN
 
       //create config structure in memory datastore
       CreateNodeStructure( m_memStore, new NodeId( ObjectIds.Server ));
+
+      //load and start the monitors of the config file
+      ReloadAllMonitors();
     }
   
     /// <summary>

@@ -376,7 +376,7 @@ namespace ModBusCommunication
 
         private static object Decode(byte[] data, Type type, ref int pos, int end, ushort bitmask, bool true_big_endian, int count)
         {
-            if (type == typeof(bool) || (bitmask != 0 && (type == typeof(ushort) || type == typeof(short))))
+            if (type == typeof(bool) || (bitmask != 0 && (type == typeof(ushort) || type == typeof(short) || type == typeof(HexValue))))
             {
                 ushort w = Word(data, pos);
                 pos += 2;
@@ -387,6 +387,7 @@ namespace ModBusCommunication
                 }
                 if (type == typeof(bool)) return w != 0;
                 if (type == typeof(short)) return (short)w;
+                if (type == typeof(HexValue)) return (HexValue)w;
                 return w;
             }
             if (type == typeof(ushort)) { pos += 2; return Word(data, pos - 2); }

@@ -265,10 +265,10 @@ namespace Opc
 
             foreach (String currentNodeBrowsename in splittedPath)
             {
-                // Each segment follows Aggregates references or their subtypes, such as
-                // HasComponent and HasProperty. The walk stops with null at the first segment that
-                // cannot be resolved.
-                currentNode = GetRelatedNode(currentNode, currentNodeBrowsename, ReferenceTypeIds.Aggregates, BrowseDirection.Forward);
+                // Each segment follows hierarchical references or their subtypes, such as
+                // Organizes, HasComponent and HasProperty. The walk stops with null at the first
+                // segment that cannot be resolved.
+                currentNode = GetRelatedNode(currentNode, currentNodeBrowsename, ReferenceTypeIds.HierarchicalReferences, BrowseDirection.Forward);
                 if (currentNode == null)
                 {
                     return null;

@@ -153,10 +153,10 @@ namespace Opc.Driver.IxraFen
                 throw new Exception("Couldn't find ccw: " + ccw);
             }
 
-            // The monitor type is the four characters after the ten-character "RegDef_PEL" prefix
-            // of the matched file name, e.g. "RegDef_DRAVAVAN1026c123x.xml" gives "DRAVAVAN" +
-            // "R102"; only the first file returned is used when several match.
-            monitor_type = "DRAVAVAN" + Path.GetFileName(filenames[0]).Substring(10, 4);
+            // The monitor type is the four characters after the fifteen-character "RegDef_DRAVAVAN"
+            // prefix of the matched file name, e.g. "RegDef_DRAVAVAN1026c123x.xml" gives "DRAVAVAN" +
+            // "1026"; only the first file returned is used when several match.
+            monitor_type = "DRAVAVAN" + Path.GetFileName(filenames[0]).Substring(15, 4);
             selected_filename = filenames[0];
 
             try
