@@ -55,7 +55,8 @@ namespace Tests.Modbus
         }
 
         /// <summary>
-        /// Reads path until it answers (the monitor connects in the background), at most 10 s.
+        /// Reads path until it answers (the monitor connects in the background), at most 10 s; a
+        /// register answers once the monitor is connected.
         /// </summary>
         public object ReadWhenConnected(string path)
         {
@@ -99,16 +100,16 @@ namespace Tests.Modbus
         [Fact]
         public void MonitorAppearsWithInfoAndReadsRegisterFromDevice()
         {
-            Assert.Equal("1026", m_s.ReadWhenConnected("/Objects/Monitor/Info/XmlType"));
-            Assert.False(((string)m_s.Client.ReadByPath("/Objects/Monitor/Info/MonitorId")).StartsWith("Offline"));
             // the stand-in holds address + 0.5 in a float register (InternalTemperature at 5)
-            Assert.Equal(5.5f, m_s.Client.ReadByPath("/Objects/Monitor/MeasurementResults/InternalTemperature"));
+            Assert.Equal(5.5f, m_s.ReadWhenConnected("/Objects/Monitor/MeasurementResults/InternalTemperature"));
+            Assert.Equal("1026", m_s.Client.ReadByPath("/Objects/Monitor/Info/XmlType"));
+            Assert.False(((string)m_s.Client.ReadByPath("/Objects/Monitor/Info/MonitorId")).StartsWith("Offline"));
         }
 
         [Fact]
         public void WrittenRegisterReachesDeviceAndReadsBack()
         {
-            m_s.ReadWhenConnected("/Objects/Monitor/Info/XmlType");
+            m_s.ReadWhenConnected("/Objects/Monitor/MeasurementResults/InternalTemperature");
             NodeId selfTest = m_s.Client.TranslateBrowsePathsToNodeIds("/Objects/Monitor/GeneralSetupAndStatus/SelfTestControl");
             Assert.Equal(StatusCodes.Good, m_s.Client.Write(selfTest, (ushort)1));
             Assert.Equal(1, m_s.Device[0x100]);
@@ -125,7 +126,7 @@ namespace Tests.Modbus
         [Fact]
         public void AddMonitorThenRemoveMonitor()
         {
-            m_s.ReadWhenConnected("/Objects/Monitor/Info/XmlType");
+            m_s.ReadWhenConnected("/Objects/Monitor/MeasurementResults/InternalTemperature");
             NodeId control = m_s.Client.TranslateBrowsePathsToNodeIds("/Objects/Server/MonitorControl");
             NodeId add = m_s.Client.TranslateBrowsePathsToNodeIds("AddMonitor", control);
             Variant[] added = m_s.Client.Call(control, add, new Variant("TCP"), new Variant(0), new Variant(0), new Variant("Modbus_TCP"), new Variant(1), new Variant("127.0.0.1:" + m_s.Device.Port));

@@ -24,7 +24,8 @@ namespace ModbusMonitor
 
         /// <summary>
         /// Fills the image from the registers of regdef: a float holds its address + 0.5, a text
-        /// its register name, a word (or hex) the low byte of its address, bit patterns 0.
+        /// its register name, a word (or hex) the low byte of its address in both bytes, bit
+        /// patterns 0.
         /// </summary>
         public Monitor(string regdef, int port)
         {
@@ -49,7 +50,7 @@ namespace ModbusMonitor
                         break;
                     case "tword":
                     case "thex":
-                        m_image[reg.Address] = (ushort)(reg.Address & 0xFF);
+                        m_image[reg.Address] = (ushort)((reg.Address & 0xFF) * 0x0101);
                         break;
                 }
             }
