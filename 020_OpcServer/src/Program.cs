@@ -85,7 +85,7 @@ namespace OpcServer
 
         static IPlugin[] CreatePlugins()
         {
-            return new IPlugin[] { };
+            return new IPlugin[] { new MonitorSearchPlugin() };
         }
 
         /// <summary>

@@ -12,7 +12,7 @@ namespace Opc.Plugin
     /// <summary>
     /// Program that searches every serial port, at every baud rate a 10xx monitor can use, for
     /// Modbus RTU monitors on each address; what answers is listed as "COMn,baudrate,address,ccw"
-    /// in FinalResultData/FoundMonitors
+    /// in FoundMonitors
     /// </summary>
     public class SearchRS232MonitorProgramPlugin : OpcServerProgram
     {
@@ -97,8 +97,7 @@ namespace Opc.Plugin
             m_createdNodes.Add(program);
             base.CreateNodeStructure(datastore, program);
 
-            NodeId results = datastore.MasterDataStore.TranslatePath(program, "FinalResultData");
-            m_createdNodes.Add(NodeStructureCreator.CreateVariableNode(datastore, results, "FoundMonitors",
+            m_createdNodes.Add(NodeStructureCreator.CreateVariableNode(datastore, program, "FoundMonitors",
                                 DataTypeIds.String, new VariableNodeExecuteable(getFoundMonitors, null), null,
                                 true, VariableTypeIds.PropertyType, 0, null));
             m_createdNodes.Add(NodeStructureCreator.CreateVariableNode(datastore, program, "Progress",
