@@ -21,7 +21,7 @@ namespace MonitorSearch
         /// <summary>
         /// The holding register with the baud rate of a 10xx monitor, in units of 100 baud
         /// </summary>
-        public const int BAUDRATE_REGISTER = 40;
+        public const int BAUDRATE_REGISTER = 0x108;
 
         public static void FixBaudrate(string comType, int comPort, int baudrate, string comProtocol, int address, string tcpUrl, int timeout)
         {
