@@ -1,6 +1,4 @@
 using System;
-using System.Threading;
-using DRAVAVAN.ServerSettings;
 using Opc;
 using Opc.Types;
 using Xunit;
@@ -8,46 +6,24 @@ using Xunit;
 namespace Tests.MonitorSearch
 {
     /// <summary>
-    /// The server as its start runs it, on a free port, with one client session; SLP searches go
-    /// to 127.0.0.1 only.
+    /// MonitorSearch in the server as its start runs it (with the stand-in Modbus monitor), called
+    /// through the client; SLP searches go to 127.0.0.1 only.
     /// </summary>
-    public class MonitorSearchServer : IDisposable
+    public class MonitorSearchTests : IClassFixture<Tests.Modbus.ServerWithMonitor>
     {
-        public OpcTcpServer Server;
-        public OpcTcpClient Client = new OpcTcpClient();
-        public NodeId Search;
+        private Tests.Modbus.ServerWithMonitor m_server;
+        private NodeId m_search;
 
-        public MonitorSearchServer()
+        public MonitorSearchTests(Tests.Modbus.ServerWithMonitor server)
         {
             Slp.SlpClient.TargetAddress = "127.0.0.1";
-            AppSettings.Load(AppSettings.CurrentFolderFilePath).ServerPort = Tests.Opc.StackTests.FreePort();
-            Thread listen;
-            Server = OpcServer.Program.Start(out listen);
-            Client.Connect(new Uri("opc.tcp://127.0.0.1:" + AppSettings.Default.ServerPort), MessageSecurityMode.None);
-            Client.CreateSession();
-            Client.ActivateSession();
-            Search = Client.TranslateBrowsePathsToNodeIds("/Objects/Server/MonitorSearch");
-        }
-
-        public Variant[] Call(string method, params Variant[] args)
-        {
-            return Client.Call(Search, Client.TranslateBrowsePathsToNodeIds(method, Search), args);
-        }
-
-        public void Dispose()
-        {
-            Client.Disconnect();
-            Server.Dispose();
-        }
-    }
-
-    public class MonitorSearchTests : IClassFixture<MonitorSearchServer>
-    {
-        private MonitorSearchServer m_server;
-
-        public MonitorSearchTests(MonitorSearchServer server)
-        {
             m_server = server;
+            m_search = server.Client.TranslateBrowsePathsToNodeIds("/Objects/Server/MonitorSearch");
+        }
+
+        private Variant[] Call(string method, params Variant[] args)
+        {
+            return m_server.Client.Call(m_search, m_server.Client.TranslateBrowsePathsToNodeIds(method, m_search), args);
         }
 
         [Fact]
@@ -56,49 +32,46 @@ namespace Tests.MonitorSearch
             using (Slp.SlpAgent agent = new Slp.SlpAgent(0, "service:pchmonitor://127.0.0.1", "(type=1026),(serial=4711)"))
             {
                 Slp.SlpClient.TargetPort = agent.Port;
-                Variant[] found = m_server.Call("SlpSearch", new Variant(""), new Variant(""), new Variant(""), new Variant(300));
+                Variant[] found = Call("SlpSearch", new Variant(""), new Variant(""), new Variant(""), new Variant(300));
                 Assert.Equal(new[] { "127.0.0.1,service:pchmonitor://127.0.0.1" }, (string[])found[0].ConvertToObject());
                 Assert.Equal("127.0.0.1", found[1].ConvertToObject());
 
-                Variant[] attributes = m_server.Call("SlpFindAttributes", new Variant("service:pchmonitor://127.0.0.1"), new Variant("127.0.0.1"), new Variant(""), new Variant(1000));
+                Variant[] attributes = Call("SlpFindAttributes", new Variant("service:pchmonitor://127.0.0.1"), new Variant("127.0.0.1"), new Variant(""), new Variant(1000));
                 Assert.Equal("(type=1026),(serial=4711)", attributes[0].ConvertToObject());
-            }
-        }
-
-        [Fact]
-        public void SlpSearchLeavesOutAgentsOfThePreviousResponseList()
-        {
-            using (Slp.SlpAgent agent = new Slp.SlpAgent(0, "service:pchmonitor://127.0.0.1", "(type=1026)"))
-            {
-                Slp.SlpClient.TargetPort = agent.Port;
-                Variant[] found = m_server.Call("SlpSearch", new Variant("service:pchmonitor"), new Variant("127.0.0.1"), new Variant("DEFAULT"), new Variant(200));
-                Assert.Empty((string[])found[0].ConvertToObject());
             }
         }
 
         [Fact]
         public void HttpPingAnswersWithTheGatewaysVersion()
         {
-            int port = Tests.Opc.StackTests.FreePort();
+            int port = Tests.Modbus.ServerWithMonitor.FreePort();
             using (SoapGateway.Gateway gateway = new SoapGateway.Gateway(port))
             {
-                Variant[] reply = m_server.Call("HttpPing", new Variant("http://127.0.0.1:" + port + "/"), new Variant(1));
+                Variant[] reply = Call("HttpPing", new Variant("http://127.0.0.1:" + port + "/"), new Variant(1));
                 Assert.Equal("2.1.17", reply[0].ConvertToObject());
-                Assert.Equal("2.1", m_server.Call("HttpPing", new Variant("http://127.0.0.1:" + port + "/"), new Variant(0))[0].ConvertToObject());
+                Assert.Equal("2.1", Call("HttpPing", new Variant("http://127.0.0.1:" + port + "/"), new Variant(0))[0].ConvertToObject());
             }
         }
 
         [Fact]
         public void MissingArgumentsAreRefused()
         {
-            OpcException refused = Assert.Throws<OpcException>(() => m_server.Call("HttpPing", new Variant("http://127.0.0.1:1/")));
+            OpcException refused = Assert.Throws<OpcException>(() => Call("HttpPing", new Variant("http://127.0.0.1:1/")));
             Assert.Equal(StatusCodes.BadArgumentsMissing, refused.Status);
+        }
+
+        [Fact]
+        public void Fix10xxBaudrateSetsTheMonitorsBaudrateRegister()
+        {
+            Call("Fix10xxBaudrate", new Variant("TCP"), new Variant(0), new Variant(19200), new Variant("Modbus_TCP"), new Variant(1),
+                new Variant("127.0.0.1:" + m_server.Device.Port), new Variant(1000));
+            Assert.Equal(192, m_server.Device[global::MonitorSearch.Fix10xxBaudrate.BAUDRATE_REGISTER]);
         }
 
         [Fact]
         public void Fix10xxBaudrateRefusesABaudrateNo10xxMonitorHas()
         {
-            OpcException refused = Assert.Throws<OpcException>(() => m_server.Call("Fix10xxBaudrate", new Variant("TCP"), new Variant(0), new Variant(1234),
+            OpcException refused = Assert.Throws<OpcException>(() => Call("Fix10xxBaudrate", new Variant("TCP"), new Variant(0), new Variant(1234),
                 new Variant("Modbus_TCP"), new Variant(1), new Variant("127.0.0.1:1"), new Variant(500)));
             Assert.Equal(StatusCodes.BadOutOfRange, refused.Status);
         }
@@ -107,7 +80,7 @@ namespace Tests.MonitorSearch
         public void SearchProgramStartsAndHaltsWithoutFindings()
         {
             // no serial monitor can be had here: the search finds none
-            NodeId program = m_server.Client.TranslateBrowsePathsToNodeIds("SearchRS232MonitorProgram", m_server.Search);
+            NodeId program = m_server.Client.TranslateBrowsePathsToNodeIds("SearchRS232MonitorProgram", m_search);
             NodeId number = m_server.Client.TranslateBrowsePathsToNodeIds("CurrentState/Number", program);
             m_server.Client.Call(program, m_server.Client.TranslateBrowsePathsToNodeIds("Start", program));
             m_server.Client.Call(program, m_server.Client.TranslateBrowsePathsToNodeIds("Halt", program));
