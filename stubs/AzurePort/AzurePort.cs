@@ -1,11 +1,12 @@
 // Stand-in for the Azure Service Bus relay (sb:// urls): no relay can be reached here, so this
-// link refuses to connect and no ports are listed.
+// link refuses to connect. The listing of ports (GetPorts, AzurePort.Ports.cs) asks the relay
+// stand-in in stubs/AzureRelay.
 using System;
 using System.IO;
 
 namespace DRAVAVAN.ServerSettings
 {
-    public class AzurePort : StreamTransport
+    public partial class AzurePort : StreamTransport
     {
         private string m_url;
 
@@ -22,11 +23,6 @@ namespace DRAVAVAN.ServerSettings
         protected override Stream OpenStream()
         {
             throw new IOException("No service bus relay at " + m_url + " (stand-in)");
-        }
-
-        public static string[] GetPorts(string url, DateTime since)
-        {
-            throw new IOException("No service bus relay at " + url + " (stand-in)");
         }
     }
 }

@@ -54,6 +54,24 @@ namespace Tests.MonitorSearch
         }
 
         [Fact]
+        public void GetInternetPortsListsThePortsOnTheRelay()
+        {
+            int port = Tests.Modbus.ServerWithMonitor.FreePort();
+            using (AzureRelay.Relay relay = new AzureRelay.Relay(port))
+            {
+                relay.Announce("monitor-4711");
+                Variant[] ports = Call("GetInternetPorts", new Variant("sb://127.0.0.1:" + port + "/"));
+                Assert.Equal(new[] { "monitor-4711" }, (string[])ports[0].ConvertToObject());
+            }
+        }
+
+        [Fact]
+        public void GetComPortsListsTheSerialPortsThatExist()
+        {
+            Assert.Equal(DRAVAVAN.ServerSettings.SerialCommunication.AvailablePorts, (int[])Call("GetComPorts")[0].ConvertToObject() ?? new int[0]);
+        }
+
+        [Fact]
         public void MissingArgumentsAreRefused()
         {
             OpcException refused = Assert.Throws<OpcException>(() => Call("HttpPing", new Variant("http://127.0.0.1:1/")));
