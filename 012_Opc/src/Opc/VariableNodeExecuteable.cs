@@ -8,7 +8,7 @@ namespace Opc
 		public GetHandler GetMethod;
 		public SetHandler SetMethod;
 
-		public VariableNodeExecuteable(GetHandler get_method, SetHandler set_method)
+		public VariableNodeExecuteable(GetHandler get_method, SetHandler set_method = null)
 		{
 			GetMethod = get_method;
 			SetMethod = set_method;

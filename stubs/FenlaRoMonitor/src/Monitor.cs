@@ -15,7 +15,8 @@ namespace FenlaRoMonitor
     /// one is padded with 0xFF) -> 1 acknowledge (status 1 while the flash is locked);
     /// 5 read (sector_no) -> 6 (sector_no, the sector; never written sectors read as 0xFF);
     /// 7 status -> 8 (flags: bit 0 flash unlocked; seconds since start);
-    /// 16 firmware info -> 17 (major, minor as 16-bit values).
+    /// 9 setup (setup code, values: 32-bit each) -> 1 acknowledge; the last values of each code are kept;
+    /// 16 firmware info -> 17 (version: major in the high byte, minor in the low; the CCW's low 16 bits).
     /// Frames go to the monitor's address or to all (0xAA55); the reply has the request's header
     /// form (8 bytes, or 13 bytes after 0xA5). Unknown commands and bad checksums get no reply.
     /// Factory flash: sector 2046 holds the CCW at byte 4, sector 2047 (CCW below 0x2000), 2062
@@ -24,12 +25,13 @@ namespace FenlaRoMonitor
     public class Monitor
     {
         private const ushort ACKNOWLEDGE = 1, UNLOCK = 2, LOCK = 3, WRITE = 4, READ = 5, READ_RESPONSE = 6,
-            STATUS = 7, STATUS_RESPONSE = 8, WRITE_EX = 13, FIRMWARE = 16, FIRMWARE_RESPONSE = 17, SELECT = 0;
+            STATUS = 7, STATUS_RESPONSE = 8, SETUP = 9, WRITE_EX = 13, FIRMWARE = 16, FIRMWARE_RESPONSE = 17, SELECT = 0;
 
         private readonly int m_address;
         private readonly int m_sectorSize;
         private readonly ushort[] m_firmware;
         private readonly Dictionary<int, byte[]> m_flash = new Dictionary<int, byte[]>();
+        private readonly Dictionary<int, byte[]> m_setup = new Dictionary<int, byte[]>();
         private readonly DateTime m_started = DateTime.Now;
         private bool m_unlocked = false;
 
@@ -175,8 +177,15 @@ namespace FenlaRoMonitor
                     return true;
                 case FIRMWARE:
                     reply_command = FIRMWARE_RESPONSE;
-                    Protocol1x7x.EncodeValue(ref reply, 0, m_firmware[0]);
-                    Protocol1x7x.EncodeValue(ref reply, 2, m_firmware[1]);
+                    Protocol1x7x.EncodeValue(ref reply, 0, (ushort)(m_firmware[0] << 8 | m_firmware[1]));
+                    Array.Copy(Sector(2046), 6, reply, 2, 2);
+                    return true;
+                case SETUP:
+                    if (data.Length < 4)
+                        return false;
+                    int code;
+                    Protocol1x7x.DecodeValue(data, 0, out code);
+                    m_setup[code] = data;
                     return true;
                 default:
                     Console.WriteLine("unknown command " + command);

@@ -5,6 +5,7 @@ using System.Xml;
 using Opc.Types;
 using Opc.Utilities;
 using DRAVAVAN.Protocol;
+using Argument = Opc.Types.Argument;
 
 namespace Opc.Driver.FenlaRo
 {
@@ -426,7 +427,7 @@ namespace Opc.Driver.FenlaRo
                 {
                     throw new Exception("Couldn't read mse file");
                 }                
-                Protocol1x7xFunctions.ImportMSE(m_transport, m_xml, (short)m_monitor.MonitorConfiguration.MonitorAddress, (byte)m_monitor.MonitorConfiguration.ResponseTimeoutInMilliseconds, (byte)m_monitor.MonitorConfiguration.Retries, mseString, true, m_flashed_sections_status, null);               
+                Protocol1x7xFunctions.ImportMSE(m_transport, m_xml, (short)m_monitor.MonitorConfiguration.MonitorAddress, m_monitor.MonitorConfiguration.ResponseTimeoutInMilliseconds, (byte)m_monitor.MonitorConfiguration.Retries, mseString, true, m_flashed_sections_status, null);               
             }
             finally
             {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using Opc.Types;
-using Opc.Settings;
 using DRAVAVAN.ServerSettings;
 using Opc.Utilities;
 

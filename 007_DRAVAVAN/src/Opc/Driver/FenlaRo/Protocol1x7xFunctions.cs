@@ -8,11 +8,10 @@ using System.ComponentModel;
 using System.Globalization;
 
 using Opc.Types;
-using Opc.Server.Utils.Log;
-using Opc.Server.Utils;
 using System.Threading;
 using DRAVAVAN.ServerSettings;
 using DRAVAVAN.Protocol;
+using Argument = DRAVAVAN.Protocol.Argument;
 
 
 namespace Opc.Driver.FenlaRo
@@ -515,9 +514,9 @@ namespace Opc.Driver.FenlaRo
 
             w.WriteStartElement("data");
             w.WriteAttributeString("category", "devicesettings");
-            // The type attribute drops the first three characters of the device type, so the type
-            // string must be at least 3 characters long.
-            w.WriteAttributeString("type", dravavan_type.ToString().Substring(3));
+            // The type attribute drops the device type's prefix and keeps its number, which
+            // readers parse as hex: "DRAVAVAN0401" gives "0401", and "VC-0901" drops "VC-".
+            w.WriteAttributeString("type", dravavan_type.ToString().Substring(dravavan_type.StartsWith("DRAVAVAN") ? "DRAVAVAN".Length : 3));
             w.WriteAttributeString("ccw", ccw);
 
             w.WriteStartElement("Flash");
