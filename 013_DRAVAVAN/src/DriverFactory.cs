@@ -2,9 +2,7 @@ using System;
 using Opc;
 using DRAVAVAN.ServerSettings;
 using Opc.Driver.IxraFen;
-#if FENLARO
 using Opc.Driver.FenlaRo;
-#endif
 
 namespace DRAVAVAN
 {
@@ -21,10 +19,8 @@ namespace DRAVAVAN
           return new IxraFenMonitor( config, namespaceIndex);
         case CommunicationProtocols.Modbus_TCP:
           return new IxraFenMonitor( config, namespaceIndex);
-#if FENLARO
         case CommunicationProtocols.FenlaRo:
           return new FenlaRoMonitor( config, namespaceIndex, null );
-#endif
         case CommunicationProtocols.Unspecified:
           return null;
         default:
