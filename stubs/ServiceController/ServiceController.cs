@@ -3,7 +3,8 @@
 // "service" is the OPC server program OpcServer.exe, run under mono on this machine: the one named
 // by the OPCSERVER_EXE environment variable, else the one beside this program. Start runs it and
 // keeps its process id in OpcServer.pid beside it, Status reports whether that process still runs
-// that program, and Stop ends it. Only the members ServerConfiguration calls.
+// that program (Running once its OpcServer.log says it listens), and Stop ends it.
+// Only the members ServerConfiguration calls.
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -57,9 +58,32 @@ namespace System.ServiceProcess
             return 0;
         }
 
+        string LogFile
+        {
+            get { return Path.ChangeExtension(m_exe, ".log"); }
+        }
+
+        /// <summary>
+        /// Running once the server says in its log that it listens (as a service reports Running
+        /// when its start is done), StartPending before.
+        /// </summary>
         public ServiceControllerStatus Status
         {
-            get { return ServerPid() != 0 ? ServiceControllerStatus.Running : ServiceControllerStatus.Stopped; }
+            get
+            {
+                if (ServerPid() == 0)
+                    return ServiceControllerStatus.Stopped;
+                try
+                {
+                    if (File.ReadAllText(LogFile).Contains("listening"))
+                        return ServiceControllerStatus.Running;
+                }
+                catch
+                {
+                    // No log yet.
+                }
+                return ServiceControllerStatus.StartPending;
+            }
         }
 
         public void Start()
@@ -69,6 +93,7 @@ namespace System.ServiceProcess
             if (!File.Exists(m_exe))
                 throw new InvalidOperationException("Cannot start service " + m_name + ": " + m_exe + " not found");
 
+            File.Delete(LogFile);
             // Through sh so that the server's output goes to OpcServer.log and it holds none of
             // this program's pipes; exec keeps the pid.
             ProcessStartInfo info = new ProcessStartInfo("/bin/sh",

@@ -24,7 +24,8 @@ namespace ModbusMonitor
 
         /// <summary>
         /// Fills the image from the registers of regdef: a float holds its address + 0.5, a text
-        /// its register name, a word (or hex) the low byte of its address, bit patterns 0.
+        /// its address in decimal digits, a word (or hex) the low byte of its address in both bytes
+        /// (as a device holds a year, a month and a day), bit patterns 0.
         /// </summary>
         public Monitor(string regdef, int port)
         {
@@ -43,13 +44,13 @@ namespace ModbusMonitor
                         m_image[reg.Address + 1] = (ushort)(ccw.CCWInfo.TrueBigEndian ? bits : bits >> 16);
                         break;
                     case "tchar":
-                        byte[] text = Encoding.ASCII.GetBytes(reg.Name);
+                        byte[] text = Encoding.ASCII.GetBytes(reg.Address.ToString());
                         for (int i = 0; i < reg.NumberOfRegisters * 2 && i < text.Length; i++)
                             m_image[reg.Address + i / 2] |= (ushort)(text[i] << (i % 2 == 0 ? 8 : 0));
                         break;
                     case "tword":
                     case "thex":
-                        m_image[reg.Address] = (ushort)(reg.Address & 0xFF);
+                        m_image[reg.Address] = (ushort)((reg.Address & 0xFF) * 0x101);
                         break;
                 }
             }
