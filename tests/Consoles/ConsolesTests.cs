@@ -23,7 +23,7 @@ namespace Tests.Consoles
         public ConsolesTests(ServerWithMonitor s)
         {
             m_s = s;
-            m_s.ReadWhenConnected("/Objects/Monitor/Info/XmlType");
+            m_s.ReadWhenConnected("/Objects/Monitor/MeasurementResults/InternalTemperature");
         }
 
         static object Invoke(Type type, string name, params object[] args)

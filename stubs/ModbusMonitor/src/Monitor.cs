@@ -50,7 +50,7 @@ namespace ModbusMonitor
                         break;
                     case "tword":
                     case "thex":
-                        m_image[reg.Address] = (ushort)((reg.Address & 0xFF) * 0x101);
+                        m_image[reg.Address] = (ushort)((reg.Address & 0xFF) * 0x0101);
                         break;
                 }
             }
