@@ -50,14 +50,13 @@ static void set_event(void *handle)
     static fn0 root_domain = (fn0)dlsym(RTLD_DEFAULT, "mono_get_root_domain");
     static fn0 corlib = (fn0)dlsym(RTLD_DEFAULT, "mono_get_corlib");
     static auto attach = (void *(*)(void *))dlsym(RTLD_DEFAULT, "mono_thread_attach");
-    static auto detach = (void (*)(void *))dlsym(RTLD_DEFAULT, "mono_thread_detach");
     static auto class_from_name = (void *(*)(void *, const char *, const char *))dlsym(RTLD_DEFAULT, "mono_class_from_name");
     static auto method_from_name = (void *(*)(void *, const char *, int))dlsym(RTLD_DEFAULT, "mono_class_get_method_from_name");
     static auto invoke = (void *(*)(void *, void *, void **, void **))dlsym(RTLD_DEFAULT, "mono_runtime_invoke");
-    if (!root_domain || !corlib || !attach || !detach || !class_from_name || !method_from_name || !invoke)
+    if (!root_domain || !corlib || !attach || !class_from_name || !method_from_name || !invoke)
         return;
-    // Attached only for the call, so this thread never holds up Mono's shutdown.
-    void *thread = attach(root_domain());
+    // The reader thread stays attached until the adapter closes (see read_monitor).
+    attach(root_domain());
     void *klass = class_from_name(corlib(), "System.Threading", "NativeEventCalls");
     void *method = klass ? method_from_name(klass, "SetEvent_internal", 1) : nullptr;
     if (method)
@@ -66,7 +65,15 @@ static void set_event(void *handle)
         void *exc = nullptr;
         invoke(method, nullptr, args, &exc);
     }
-    detach(thread);
+}
+
+static void detach_thread()
+{
+    static auto current = (void *(*)())dlsym(RTLD_DEFAULT, "mono_thread_current");
+    static auto detach = (void (*)(void *))dlsym(RTLD_DEFAULT, "mono_thread_detach");
+    static auto attached = (void *(*)())dlsym(RTLD_DEFAULT, "mono_domain_get");
+    if (current && detach && attached && attached())
+        detach(current());
 }
 
 static void read_monitor(Adapter *a)
@@ -86,6 +93,7 @@ static void read_monitor(Adapter *a)
         if (event)
             set_event(event);
     }
+    detach_thread();
 }
 
 static int open_adapter(FT_HANDLE *handle)

@@ -90,6 +90,10 @@ namespace Tests.Trainer
                 Control<Button>(setup, "m_OkButton").PerformClick();
                 return null;
             });
+            // Init has run once the link of the mode is there or its error is shown.
+            string link = mode == ComModes.TCP ? "m_client" : mode == ComModes.USB ? "m_usb" : "m_i2c_spi";
+            System.Reflection.FieldInfo field = typeof(TrainerDialog).GetField(link, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            WaitFor(() => OnUi(m_trainer, () => field.GetValue(m_trainer) != null || Console().Contains("Error in connect") ? "" : null));
         }
 
         private string Console()
