@@ -53,7 +53,6 @@ namespace Opc.Types
     /// </summary>
     public interface INodeAttributes : IOpcObject
     {
-        NodeAttributesMask SpecifiedAttributes { get; set; }
         LocalizedText DisplayName { get; set; }
         LocalizedText Description { get; set; }
         uint WriteMask { get; set; }
