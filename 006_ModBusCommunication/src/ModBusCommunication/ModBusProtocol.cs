@@ -145,8 +145,9 @@ namespace ModBusCommunication
 
         /// <summary>
         /// Reads one RTU reply into buffer at offset and returns its length including the CRC, or 0
-        /// when the device stays silent. The length follows from the function: 0x10 echoes address
-        /// and count (4 bytes), the others carry a byte count. Throws on a bad CRC or an exception
+        /// when the device stays silent. The length follows from the function: 0x10, 0x20 and 0x23
+        /// echo 4 bytes, 0x21 carries target and byte count, 0x22 storage, part (2), response
+        /// info and a 2-byte count, the others a byte count. Throws on a bad CRC or an exception
         /// reply (function | 0x80).
         /// </summary>
         protected virtual int ReceiveModBusResponseMessage(ref byte[] buffer, int offset, out DateTime source)
@@ -158,21 +159,26 @@ namespace ModBusCommunication
             }
             int body;
             byte function = buffer[offset + 1];
+            int head = function == 0x22 ? 8 : (function == 0x21 ? 4 : 3);
+            if (head > 3 && !ReadExactly(ref buffer, offset + 3, head - 3, out source))
+                return 0;
             if ((function & 0x80) != 0)
                 body = 0;
             else if (function == 0x10 || function == 0x20 || function == 0x23)
                 body = 3;
+            else if (function == 0x22)
+                body = (buffer[offset + 6] << 8) | buffer[offset + 7];
             else
-                body = buffer[offset + 2];
+                body = buffer[offset + head - 1];
 
-            if (offset + 3 + body + 2 > buffer.Length)
+            if (offset + head + body + 2 > buffer.Length)
                 throw new IOException("Message length exceeds receive buffer");
-            if (!ReadExactly(ref buffer, offset + 3, body + 2, out source))
+            if (!ReadExactly(ref buffer, offset + head, body + 2, out source))
             {
                 Trace.TraceWarning("Couldn't fetch whole mb message");
                 return 0;
             }
-            int length = 3 + body + 2;
+            int length = head + body + 2;
             ushort crc = CRC16(buffer, offset, length - 2);
             if (buffer[offset + length - 2] != (byte)(crc & 0xFF) || buffer[offset + length - 1] != (byte)(crc >> 8))
                 throw new IOException("CRC error in modbus message");
@@ -312,9 +318,10 @@ namespace ModBusCommunication
         public virtual byte[] GetDeviceFWInfo(byte target)
         {
             DateTime source;
+            // reply: address, function, target, byte count, data
             byte[] response = Transact(0x21, new byte[] { target }, out source);
-            byte[] retval = new byte[Math.Max(response.Length - 3, 0)];
-            Array.Copy(response, 3, retval, 0, retval.Length);
+            byte[] retval = new byte[Math.Max(response.Length - 4, 0)];
+            Array.Copy(response, 4, retval, 0, retval.Length);
             return retval;
         }
 

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Xml;
 
 namespace ModBusCommunication
 {
@@ -229,33 +231,215 @@ namespace ModBusCommunication
 
         #endregion
 
-        #region MSE and setup authorization (next Modbus issue)
+        #region MSE and setup authorization
 
         public delegate void MseDifferenceHandler(ModBusRegister register, object monitor_value, object mse_value);
 
-        public void ImportMSE(DRAVAVANModbusCCW ccw, string msecontent, int retries, ProgressChangedEventHandler status_change, ICollection<KeyValuePair<string, string>> statuslist, out bool authorized)
-        {
-            throw new NotSupportedException("MSE import comes with the next Modbus issue");
-        }
+        /// <summary>
+        /// The registers of GeneralSetupAndStatus that AuthorizeSetup writes: the four numbers of
+        /// the authorization, then the time stamp (year as text, MMDD and HHMM as hex digits).
+        /// </summary>
+        private static readonly string[] AUTH_REGISTERS = { "AuthCHFNo", "AuthCHFVersion", "AuthCHTNo", "AuthCHTVersion", "AuthYYYY", "AuthMMDD", "AuthHHMM" };
 
-        public void CompareMSE(DRAVAVANModbusCCW ccw, string msecontent, int retries, ProgressChangedEventHandler status_change, MseDifferenceHandler handler)
-        {
-            throw new NotSupportedException("MSE compare comes with the next Modbus issue");
-        }
-
+        /// <summary>
+        /// An MSE file is the monitor's settings as XML: file/data with the type, ccw and version
+        /// of its register definition, and file/data/response (handle "MSE" type "c" ccw, e.g.
+        /// MSE1026c068x) holding one element per section, a PageN element per page (none for page
+        /// 0) and one element per register with its value as text (SerializeToXmlValue).
+        /// </summary>
         public void ExportMSE(DRAVAVANModbusCCW ccw, bool factory, out string msecontent)
         {
-            throw new NotSupportedException("MSE export comes with the next Modbus issue");
+            XmlDocument doc = new XmlDocument();
+            XmlElement data = (XmlElement)doc.AppendChild(doc.CreateElement("file")).AppendChild(doc.CreateElement("data"));
+            data.SetAttribute("type", ccw.CCWInfo.Type);
+            data.SetAttribute("ccw", ccw.CCWInfo.CCW);
+            data.SetAttribute("version", ccw.CCWInfo.Version);
+            XmlElement response = (XmlElement)data.AppendChild(doc.CreateElement("response"));
+            response.SetAttribute("handle", "MSE" + ccw.CCWInfo.Type + "c" + ccw.CCWInfo.CCW.Substring(0, 3) + "x");
+            foreach (ModbusSection section in ccw.Sections.Values)
+            {
+                if (section.IsFactory && !factory)
+                    continue;
+                foreach (ModBusRegister reg in section.SubRegisters)
+                {
+                    // only settings: registers that can be written and were read without error
+                    if (!IsSetting(reg) || reg.LastRead == null || reg.LastRead.Error != null || reg.LastRead.Value == null)
+                        continue;
+                    XmlNode parent = response.SelectSingleNode(section.Name) ?? response.AppendChild(doc.CreateElement(section.Name));
+                    if (reg.PageNumber != 0)
+                        parent = parent.SelectSingleNode("Page" + reg.PageNumber) ?? parent.AppendChild(doc.CreateElement("Page" + reg.PageNumber));
+                    parent.AppendChild(doc.CreateElement(reg.Name)).InnerText = SerializeToXmlValue(reg.LastRead.Value);
+                }
+            }
+            StringWriter text = new StringWriter();
+            using (XmlTextWriter writer = new XmlTextWriter(text) { Formatting = Formatting.Indented })
+                doc.Save(writer);
+            msecontent = text.ToString();
         }
 
+        private static bool IsSetting(ModBusRegister reg)
+        {
+            return reg.Parent == null && !reg.ReadOnly && string.IsNullOrEmpty(reg.Storage) && reg.DotNetType != null;
+        }
+
+        /// <summary>
+        /// The registers of msecontent with their values parsed to the register types; throws
+        /// when the MSE is not one or is for another type or CCW (the first three digits count,
+        /// as for the register files). A name the CCW does not know goes to unknown.
+        /// </summary>
+        private List<KeyValuePair<ModBusRegister, object>> ParseMSE(DRAVAVANModbusCCW ccw, string msecontent, ICollection<KeyValuePair<string, string>> unknown)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.XmlResolver = null;
+            doc.LoadXml(msecontent.Substring(Math.Max(msecontent.IndexOf('<'), 0)));
+            XmlElement data = (XmlElement)(doc.SelectSingleNode("file/data") ?? doc.SelectSingleNode("FILE/DATA"));
+            XmlNode response = data != null ? data.SelectSingleNode("response") : null;
+            if (response == null)
+                throw new InvalidDataException("This is not a Modbus MSE file");
+            string type = data.GetAttribute("type"), mse_ccw = data.GetAttribute("ccw");
+            if (type != ccw.CCWInfo.Type || mse_ccw.Length < 3 || mse_ccw.Substring(0, 3) != ccw.CCWInfo.CCW.Substring(0, 3))
+                throw new InvalidDataException("The MSE is for type " + type + " CCW " + mse_ccw + ", the monitor is type " + ccw.CCWInfo.Type + " CCW " + ccw.CCWInfo.CCW);
+
+            Dictionary<string, ModBusRegister> settings = new Dictionary<string, ModBusRegister>();
+            foreach (ModBusRegister reg in ccw.Registers)
+                if (IsSetting(reg))
+                    settings[reg.Section + "/Page" + reg.PageNumber + "/" + reg.Name] = reg;
+
+            List<KeyValuePair<ModBusRegister, object>> values = new List<KeyValuePair<ModBusRegister, object>>();
+            foreach (XmlNode section in response.ChildNodes)
+            {
+                foreach (XmlNode node in section.ChildNodes)
+                {
+                    bool page = node.Name.StartsWith("Page") && node.SelectSingleNode("*") != null;
+                    foreach (XmlNode value in page ? (System.Collections.IEnumerable)node.ChildNodes : new XmlNode[] { node })
+                    {
+                        if (value.NodeType != XmlNodeType.Element)
+                            continue;
+                        string key = section.Name + "/Page" + (page ? node.Name.Substring(4) : "0") + "/" + value.Name;
+                        ModBusRegister reg;
+                        if (!settings.TryGetValue(key, out reg))
+                            unknown.Add(new KeyValuePair<string, string>(key, "Unknown register"));
+                        else
+                            values.Add(new KeyValuePair<ModBusRegister, object>(reg, ParseXmlValue(value.InnerText, reg.DotNetType)));
+                    }
+                }
+            }
+            return values;
+        }
+
+        /// <summary>
+        /// Writes the registers of the MSE; statuslist receives the ones that could not be
+        /// written (name and error). authorized tells whether the MSE carried an authorization
+        /// (a CHF number) that was written.
+        /// </summary>
+        public void ImportMSE(DRAVAVANModbusCCW ccw, string msecontent, int retries, ProgressChangedEventHandler status_change, ICollection<KeyValuePair<string, string>> statuslist, out bool authorized)
+        {
+            List<KeyValuePair<ModBusRegister, object>> values = ParseMSE(ccw, msecontent, statuslist);
+            ModBusRegister[] registers = new ModBusRegister[values.Count];
+            for (int i = 0; i < values.Count; i++)
+            {
+                registers[i] = values[i].Key;
+                registers[i].WaitingWrite = values[i].Value;
+            }
+            WriteRegisters(registers, retries, status_change);
+            authorized = false;
+            foreach (ModBusRegister reg in registers)
+            {
+                if (reg.LastWrite.Error != null)
+                    statuslist.Add(new KeyValuePair<string, string>(reg.Section + "." + reg.Name, reg.LastWrite.Error.Message));
+                else if (reg.Name == AUTH_REGISTERS[0] && !string.IsNullOrEmpty(SerializeToXmlValue(reg.LastWrite.Value)))
+                    authorized = true;
+            }
+        }
+
+        /// <summary>
+        /// Reads the registers of the MSE from the monitor and calls handler for each whose value
+        /// differs (monitor value null when it could not be read).
+        /// </summary>
+        public void CompareMSE(DRAVAVANModbusCCW ccw, string msecontent, int retries, ProgressChangedEventHandler status_change, MseDifferenceHandler handler)
+        {
+            List<KeyValuePair<ModBusRegister, object>> values = ParseMSE(ccw, msecontent, new List<KeyValuePair<string, string>>());
+            ModBusRegister[] registers = values.ConvertAll(v => v.Key).ToArray();
+            ReadRegisters(registers, retries, status_change);
+            foreach (KeyValuePair<ModBusRegister, object> v in values)
+            {
+                object monitor_value = v.Key.LastRead.Error == null ? v.Key.LastRead.Value : null;
+                if (monitor_value == null || SerializeToXmlValue(monitor_value) != SerializeToXmlValue(v.Value))
+                    handler(v.Key, monitor_value, v.Value);
+            }
+        }
+
+        /// <summary>
+        /// A register value as MSE text: hex values as hex digits, floats to full precision,
+        /// arrays as their elements separated by spaces, anything else invariant.
+        /// </summary>
         public static string SerializeToXmlValue(object value)
         {
-            throw new NotSupportedException("MSE values come with the next Modbus issue");
+            if (value == null)
+                return "";
+            if (value is HexValue)
+                return ((HexValue)value).ToString(false);
+            if (value is float)
+                return ((float)value).ToString("R", CultureInfo.InvariantCulture);
+            if (value is bool)
+                return XmlConvert.ToString((bool)value);
+            if (value is Array && !(value is char[]))
+            {
+                List<string> items = new List<string>();
+                foreach (object item in (Array)value)
+                    items.Add(SerializeToXmlValue(item));
+                return string.Join(" ", items.ToArray());
+            }
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
+        /// <summary>
+        /// The reverse of SerializeToXmlValue for a register type.
+        /// </summary>
+        private static object ParseXmlValue(string text, Type type)
+        {
+            if (type == typeof(string))
+                return text;
+            if (type == typeof(HexValue))
+                return HexValue.Parse(text.Trim());
+            if (type == typeof(bool))
+                return XmlConvert.ToBoolean(text.Trim());
+            if (type.IsArray)
+            {
+                string[] items = text.Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                Array array = Array.CreateInstance(type.GetElementType(), items.Length);
+                for (int i = 0; i < items.Length; i++)
+                    array.SetValue(ParseXmlValue(items[i], type.GetElementType()), i);
+                return array;
+            }
+            return Convert.ChangeType(text.Trim(), type, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// Writes the authorization of the setup: the CHF and CHT numbers and versions and the
+        /// time stamp of now into their registers of GeneralSetupAndStatus. False when the CCW
+        /// has no such registers or a write failed.
+        /// </summary>
         public bool AuthorizeSetup(DRAVAVANModbusCCW ccw, string chf_no, string chf_version, string cht_no, string cht_version, int retries)
         {
-            throw new NotSupportedException("Setup authorization comes with the next Modbus issue");
+            DateTime now = DateTime.Now;
+            string[] values = { chf_no, chf_version, cht_no, cht_version, now.ToString("yyyy"), now.ToString("MMdd"), now.ToString("HHmm") };
+            ModBusRegister[] registers = new ModBusRegister[AUTH_REGISTERS.Length];
+            foreach (ModBusRegister reg in ccw.Registers)
+            {
+                int i = Array.IndexOf(AUTH_REGISTERS, reg.Name);
+                if (i >= 0 && reg.Parent == null && reg.Section == "GeneralSetupAndStatus")
+                    registers[i] = reg;
+            }
+            for (int i = 0; i < registers.Length; i++)
+            {
+                if (registers[i] == null)
+                    return false;
+                // the time stamp's month, day, hour and minute are hex digits: 12:31 is 0x1231
+                registers[i].WaitingWrite = i >= 5 ? Convert.ToUInt16(values[i], 16) : ParseXmlValue(values[i], registers[i].DotNetType);
+            }
+            WriteRegisters(registers, retries, null);
+            return Array.TrueForAll(registers, r => r.LastWrite.Error == null);
         }
 
         #endregion
