@@ -117,8 +117,9 @@ namespace Tests.Modbus
 
             // a masked sub-register changes only its bits of the word: AuthMonth is the high byte of 0x103
             NodeId month = m_s.Client.TranslateBrowsePathsToNodeIds("/Objects/Monitor/GeneralSetupAndStatus/AuthMMDD/AuthMonth");
+            int day = m_s.Device[0x103] & 0xFF;
             Assert.Equal(StatusCodes.Good, m_s.Client.Write(month, "0C"));
-            Assert.Equal(0x0C03, m_s.Device[0x103]);
+            Assert.Equal(0x0C00 | day, m_s.Device[0x103]);
             Assert.Equal("C", m_s.Client.Read(month));
             Assert.Equal(StatusCodes.Good, m_s.Client.Write(selfTest, (ushort)0));
         }
