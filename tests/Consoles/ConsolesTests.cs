@@ -78,7 +78,7 @@ namespace Tests.Consoles
         /// <summary>
         /// 019's spectrum steps through its own SpectrumResults.Decode and ConvertStruct.
         /// </summary>
-        [Fact(Skip = "The spectra (SpectrumRaw in the 1026 register definition, mass storage in the stand-in) come with issue 6")]
+        [Fact]
         public void UnitTest1026SpectrumStepsPassOnStandIn()
         {
             Type program = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UnitTest1026.exe")).GetType("UnitTest1026.Program");
