@@ -85,7 +85,7 @@ namespace OpcServer
 
         static IPlugin[] CreatePlugins()
         {
-            return new IPlugin[] { new DRAVAVAN.MonitorControlPlugin() };
+            return new IPlugin[] { new DRAVAVAN.MonitorControlPlugin(), new DataloggerUtilitiesPlugin() };
         }
 
         /// <summary>

@@ -997,6 +997,14 @@ namespace Opc.Driver.IxraFen
         /// </summary>
         public NodeId[] GetNodeIds(byte[] command)
         {
+            // A Modbus TCP request has the 6 bytes of transaction id, protocol id and length
+            // before the unit address: skip them to the request's RTU form.
+            if (m_ConfigurationReference.getProtocol() == CommunicationProtocols.Modbus_TCP && command != null && command.Length > 6)
+            {
+                byte[] rtu = new byte[command.Length - 6];
+                Array.Copy(command, 6, rtu, 0, rtu.Length);
+                command = rtu;
+            }
             if (command == null || command.Length < 6 || command[1] != 0x04)
             {
                 throw new OpcException("This is not a flash read command", StatusCodes.BadInvalidArgument);
