@@ -37,5 +37,16 @@ namespace Tests.Datalogger
             NodeId[] ids = (NodeId[])Call("GetNodeIds", new Variant(commands[0]))[0].ConvertToObject();
             Assert.Contains(temperature, ids);
         }
+
+        [Fact]
+        public void GetDecodeArgumentsGivesTheRegistersPlace()
+        {
+            NodeId temperature = m_s.Client.TranslateBrowsePathsToNodeIds("/Objects/Monitor/MeasurementResults/InternalTemperature");
+            Variant[] got = Call("GetDecodeArguments", new Variant(new NodeId[] { temperature }));
+            // a float of two registers at address 5
+            Assert.Equal(new int[] { 10 }, got[0].ConvertToObject());
+            Assert.Equal(new int[] { 4 }, got[1].ConvertToObject());
+            Assert.Equal(new string[] { "tfloat" }, got[4].ConvertToObject());
+        }
     }
 }
