@@ -65,12 +65,16 @@ namespace ModBusCommunication
 
         /// <summary>
         /// Takes a logged read (function 0x04, RTU or TCP framing) and its response into the
-        /// image; false when the response is an error, or is not the answer to such a read.
+        /// image; false when the response is not the answer to such a read. A logged error
+        /// (error_code nonzero) is taken as it is, leaving the image: its caller gives the nodes
+        /// the error's status (a timeout or a device failure) rather than the rejection's.
         /// </summary>
         public bool AssimilateResponse(DateTime time, byte[] command, byte[] response, int error_code)
         {
             int pdu, length;
-            if (error_code != 0 || response == null || !Unframe(command, out pdu, out length) || command[pdu] != 0x04 || length != 5)
+            if (error_code != 0)
+                return true;
+            if (response == null || !Unframe(command, out pdu, out length) || command[pdu] != 0x04 || length != 5)
                 return false;
             int address = (command[pdu + 1] << 8) | command[pdu + 2];
             int count = (command[pdu + 3] << 8) | command[pdu + 4];
