@@ -106,17 +106,7 @@ namespace DRAVAVAN
         /// </summary>
         public static string[] GetFdtiPortsWindows()
         {
-            List<string> list = new List<string>();
-            System.Management.ManagementObjectSearcher searcher = new System.Management.ManagementObjectSearcher("SELECT * FROM Win32_PnPEntity WHERE Service = 'FTDIBUS'");
-            foreach (System.Management.ManagementObject item in searcher.Get())
-            {
-                string text = item["DeviceID"].ToString();
-                if (!string.IsNullOrEmpty(text) && text.StartsWith("USB\\VID_0403&PID_6010&MI_00\\"))
-                {
-                    list.Add(text.Substring("USB\\VID_0403&PID_6010&MI_00\\".Length));
-                }
-            }
-            return list.ToArray();
+            return FTDI.FT2232H.GetFdtiPorts();
         }
     }
 }
