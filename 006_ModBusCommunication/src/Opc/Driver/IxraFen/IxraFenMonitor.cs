@@ -7,7 +7,6 @@ using Opc;
 
 using Opc.Types;
 using Opc.Utilities;
-using Opc.ServerConfiguration;
 
 using DRAVAVAN;
 using DRAVAVAN.ServerSettings;
@@ -154,10 +153,10 @@ namespace Opc.Driver.IxraFen
                 throw new Exception("Couldn't find ccw: " + ccw);
             }
 
-            // The monitor type is the four characters after the ten-character "RegDef_PEL" prefix
-            // of the matched file name, e.g. "RegDef_DRAVAVAN1026c123x.xml" gives "DRAVAVAN" +
-            // "R102"; only the first file returned is used when several match.
-            monitor_type = "DRAVAVAN" + Path.GetFileName(filenames[0]).Substring(10, 4);
+            // The monitor type is the four characters after the fifteen-character "RegDef_DRAVAVAN"
+            // prefix of the matched file name, e.g. "RegDef_DRAVAVAN1026c123x.xml" gives "DRAVAVAN" +
+            // "1026"; only the first file returned is used when several match.
+            monitor_type = "DRAVAVAN" + Path.GetFileName(filenames[0]).Substring(15, 4);
             selected_filename = filenames[0];
 
             try
@@ -448,7 +447,7 @@ namespace Opc.Driver.IxraFen
                 {
                     new_transport = TransportFactory.CreateSharedTransport(m_ConfigurationReference);
 
-                    if (m_ConfigurationReference.getProtocol() == CommunicationProtocols.ModbusTCP)
+                    if (m_ConfigurationReference.getProtocol() == CommunicationProtocols.Modbus_TCP)
                     {
                         // The monitor address is cast to a byte, so only the low eight bits of the
                         // configured address are used.
@@ -936,11 +935,11 @@ namespace Opc.Driver.IxraFen
                             // level.
                             if (m_monitor_specifique_nodes is DRAVAVAN1026Specifiques)
                             {
-                                ((VariableNode)node).AccessLevel = ((DRAVAVAN1026Specifiques)m_monitor_specifique_nodes).GetTransducerIsWriteable(pageNumber) ? AccessLevels.CurrentReadOrWrite : AccessLevels.CurrentRead;
+                                ((VariableNode)node).AccessLevel = ((DRAVAVAN1026Specifiques)m_monitor_specifique_nodes).GetTransducerIsWriteable(pageNumber) ? (byte)AccessLevels.CurrentReadOrWrite : (byte)AccessLevels.CurrentRead;
                             }
                             else if (m_monitor_specifique_nodes is DRAVAVAN1046Specifiques)
                             {
-                                ((VariableNode)node).AccessLevel = ((DRAVAVAN1046Specifiques)m_monitor_specifique_nodes).GetTransducerIsWriteable(pageNumber) ? AccessLevels.CurrentReadOrWrite : AccessLevels.CurrentRead;
+                                ((VariableNode)node).AccessLevel = ((DRAVAVAN1046Specifiques)m_monitor_specifique_nodes).GetTransducerIsWriteable(pageNumber) ? (byte)AccessLevels.CurrentReadOrWrite : (byte)AccessLevels.CurrentRead;
                             }
 
 
@@ -970,11 +969,11 @@ namespace Opc.Driver.IxraFen
 
                             if (m_monitor_specifique_nodes is DRAVAVAN1026Specifiques)
                             {
-                                ((VariableNode)node).AccessLevel = ((DRAVAVAN1026Specifiques)m_monitor_specifique_nodes).GetTransducerIsWriteable(pageNumber) ? AccessLevels.CurrentReadOrWrite : AccessLevels.CurrentRead;
+                                ((VariableNode)node).AccessLevel = ((DRAVAVAN1026Specifiques)m_monitor_specifique_nodes).GetTransducerIsWriteable(pageNumber) ? (byte)AccessLevels.CurrentReadOrWrite : (byte)AccessLevels.CurrentRead;
                             }
                             else if (m_monitor_specifique_nodes is DRAVAVAN1046Specifiques)
                             {
-                                ((VariableNode)node).AccessLevel = ((DRAVAVAN1046Specifiques)m_monitor_specifique_nodes).GetTransducerIsWriteable(pageNumber) ? AccessLevels.CurrentReadOrWrite : AccessLevels.CurrentRead;
+                                ((VariableNode)node).AccessLevel = ((DRAVAVAN1046Specifiques)m_monitor_specifique_nodes).GetTransducerIsWriteable(pageNumber) ? (byte)AccessLevels.CurrentReadOrWrite : (byte)AccessLevels.CurrentRead;
                             }
 
                             ((VariableNode)node).UserAccessLevel = ((VariableNode)node).AccessLevel;
