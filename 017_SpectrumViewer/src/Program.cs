@@ -270,7 +270,7 @@ namespace SpectrumViewer
             foreach (EndpointDescription ep in m_client.GetEndpoints())
             {
                 // When more than one endpoint matches, the last one in the list is kept.
-                if (ep.TransportProfileUri.EndsWith("uatcp") && ep.SecurityMode == MessageSecurityMode.None)
+                if (ep.TransportProfileUri.EndsWith("uatcp-uasc-uabinary") && ep.SecurityMode == MessageSecurityMode.None)
                 {
                     endpoint = ep;
                 }

@@ -514,6 +514,13 @@ namespace Opc.Types
     }
 
     /// <summary>
+    /// Standard AttributeWriteMask values (the WriteMask attribute, UInt32 bits).
+    /// </summary>
+    public enum AttributeWriteMask : uint
+    {
+    }
+
+    /// <summary>
     /// Standard AccessLevels values.
     /// </summary>
     public enum AccessLevels : byte
