@@ -127,8 +127,14 @@ public class OpcTcpClient
         }
     }
 
+    /// <summary>
+    /// Closes the session; like Disconnect, it does nothing on a client that never connected (a
+    /// form closing after its connect failed).
+    /// </summary>
     public void CloseSession()
     {
+        if (m_session == null)
+            return;
         Request(new CloseSessionRequest() { DeleteSubscriptions = true });
         m_authenticationToken = null;
         m_acknowledgements.Clear();

@@ -1,0 +1,251 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using DRAVAVAN.ServerSettings;
+using Opc;
+using Opc.Types;
+using Tests.Modbus;
+using Xunit;
+
+namespace Tests.Clients
+{
+    /// <summary>
+    /// The server's start with the stand-in monitor, on 4567: the port the WinForms clients
+    /// connect to (opc.tcp://localhost:4567, written in each of them). The settings file of the
+    /// common data folder is put back afterwards.
+    /// </summary>
+    public class ClientsServer : IDisposable
+    {
+        public ModbusMonitor.Monitor Device;
+        OpcTcpServer m_server;
+        OpcTcpClient m_client;
+        string m_savedSettings;
+
+        public ClientsServer()
+        {
+            string dir = Path.GetDirectoryName(typeof(ClientsServer).Assembly.Location);
+            Device = new ModbusMonitor.Monitor(Path.Combine(dir, "CCWs", "RegDef_DRAVAVAN1026c068x.xml"), 0);
+            if (File.Exists(AppSettings.CommonAppDataFilePath))
+                m_savedSettings = File.ReadAllText(AppSettings.CommonAppDataFilePath);
+            AppSettings settings = new AppSettings() { ServerPort = 4567, ServerName = "Test server" };
+            settings.AddMonitor(ServerWithMonitor.Config("127.0.0.1:" + Device.Port));
+            settings.Save(AppSettings.CommonAppDataFilePath);
+            AppSettings.Clear();
+            Thread listen;
+            m_server = OpcServer.Program.Start(out listen);
+
+            // the monitor connects in the background: wait until a register answers; the server
+            // keeps it connected while a session is open, so this one stays open
+            OpcTcpClient client = m_client = new OpcTcpClient();
+            client.Connect(new Uri("opc.tcp://127.0.0.1:4567"), MessageSecurityMode.None);
+            client.CreateSession();
+            client.ActivateSession();
+            for (int i = 0; ; i++)
+            {
+                try
+                {
+                    client.ReadByPath("/Objects/Monitor/MeasurementResults/InternalTemperature");
+                    break;
+                }
+                catch (OpcException)
+                {
+                    if (i >= 100)
+                        throw;
+                    Thread.Sleep(100);
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+            m_client.Disconnect();
+            m_server.Dispose();
+            Device.Dispose();
+            if (m_savedSettings != null)
+                File.WriteAllText(AppSettings.CommonAppDataFilePath, m_savedSettings);
+            else
+                File.Delete(AppSettings.CommonAppDataFilePath);
+            AppSettings.Clear();
+        }
+    }
+
+    /// <summary>
+    /// A form run by Application.Run on its own UI thread, as its program runs it (its Load
+    /// handler runs there); the tests call its handlers on that thread.
+    /// </summary>
+    public class FormThread<T> : IDisposable where T : Form, new()
+    {
+        public T Form;
+        Thread m_thread;
+
+        public FormThread()
+        {
+            ManualResetEvent shown = new ManualResetEvent(false);
+            m_thread = new Thread(() =>
+            {
+                Form = new T();
+                Form.Shown += (s, e) => shown.Set();
+                Application.Run(Form);
+            });
+            m_thread.SetApartmentState(ApartmentState.STA);
+            m_thread.Start();
+            Assert.True(shown.WaitOne(30000));
+        }
+
+        public object On(Func<object> action)
+        {
+            return Form.Invoke(action);
+        }
+
+        public TField Field<TField>(string name)
+        {
+            return (TField)On(() => typeof(T).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form));
+        }
+
+        public void Handler(string name, EventArgs e = null)
+        {
+            On(() => typeof(T).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, new object[] { Form, e ?? EventArgs.Empty }));
+        }
+
+        public void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 300 && !(bool)On(() => condition()); i++)
+                Thread.Sleep(50);
+            Assert.True((bool)On(() => condition()));
+        }
+
+        public void Dispose()
+        {
+            On(() => { Form.Close(); return null; });
+            Assert.True(m_thread.Join(20000));
+        }
+    }
+
+    public class ClientFormsTests : IClassFixture<ClientsServer>
+    {
+        ModbusMonitor.Monitor m_device;
+
+        public ClientFormsTests(ClientsServer server)
+        {
+            m_device = server.Device;
+        }
+
+        [Fact]
+        public void AlarmsSelfTestButtonWritesTheDeviceRegister()
+        {
+            using (FormThread<Alarms.AlarmsDialog> alarms = new FormThread<Alarms.AlarmsDialog>())
+            {
+                // the stand-in's SelfTestControl (0x100) starts at 0: not running
+                Button button = alarms.Field<Button>("m_SelfTestButton");
+                Assert.Equal("Start self test", alarms.On(() => button.Text));
+                alarms.Handler("m_SelfTestButton_Click");
+                Assert.Equal(1, m_device[0x100]);
+                Assert.Equal("Stop self test", alarms.On(() => button.Text));
+                alarms.Handler("m_SelfTestButton_Click");
+                Assert.Equal(0, m_device[0x100]);
+            }
+        }
+
+        static TreeNode Expand(TreeNode node, string child)
+        {
+            TreeNode found = node.Nodes.Cast<TreeNode>().First(n => n.Text == child);
+            found.Expand();
+            return found;
+        }
+
+        [Fact]
+        public void ExplorerBrowsesFromTheRootAndWritesAnEditedValue()
+        {
+            using (FormThread<Explorer.ExplorerDialog> explorer = new FormThread<Explorer.ExplorerDialog>())
+            {
+                explorer.Handler("m_connectButton_Click");
+                TreeView tree = explorer.Field<TreeView>("m_tree");
+                PropertyGrid grid = explorer.Field<PropertyGrid>("m_nodeAttributesList");
+                explorer.On(() =>
+                {
+                    // server, its endpoint, the Root folder's children
+                    TreeNode server = tree.Nodes[0];
+                    server.Expand();
+                    Assert.Equal("Test server", server.Text);
+                    TreeNode endpoint = server.Nodes[0];
+                    endpoint.Expand();
+                    Assert.Equal(new[] { "Objects", "Types", "Views" }, endpoint.Nodes.Cast<TreeNode>().Select(n => n.Text).OrderBy(t => t));
+
+                    TreeNode objects = Expand(endpoint, "Objects");
+                    tree.SelectedNode = objects;
+                    Assert.Equal("Objects", ((Explorer.ExplorerDialog.DisplayNodeAttributes)grid.SelectedObject).BrowseName);
+                    Assert.Contains(explorer.Field<ListView>("m_referenceList").Items.Cast<ListViewItem>(), i => i.SubItems[1].Text == "Monitor");
+
+                    // the grid's edit of AuthHHMM's Value: the converter parses the text, the handler writes it
+                    tree.SelectedNode = Expand(Expand(Expand(objects, "Monitor"), "GeneralSetupAndStatus"), "AuthHHMM");
+                    GridItem value = grid.SelectedGridItem;
+                    while (value.Parent != null)
+                        value = value.Parent;
+                    value = value.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()).First(g => g.Label == "Value");
+                    object old = value.Value;
+                    value.PropertyDescriptor.SetValue(grid.SelectedObject, value.PropertyDescriptor.Converter.ConvertFrom((ITypeDescriptorContext)value, null, "1234"));
+                    typeof(PropertyGrid).GetMethod("OnPropertyValueChanged", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { new PropertyValueChangedEventArgs(value, old) });
+                    return null;
+                });
+                Assert.Equal(1234, m_device[0x104]);
+            }
+        }
+
+        [Fact]
+        public void TrendPlotsTheChannelsAndSavesDataValues()
+        {
+            string csv;
+            using (FormThread<Trend.TrendDialog> trend = new FormThread<Trend.TrendDialog>())
+            {
+                csv = Path.Combine(Path.GetDirectoryName(typeof(Trend.TrendDialog).Assembly.Location), "DataValues.csv");
+                trend.On(() => trend.Field<CheckBox>("m_saveResultsCheck").Checked = true);
+                trend.Handler("m_startButton_Click");
+                CheckedListBox list = trend.Field<CheckedListBox>("m_graphList");
+                Assert.Equal(2, trend.On(() => list.Items.Count));
+                ZedGraph.ZedGraphControl graph = trend.Field<ZedGraph.ZedGraphControl>("m_graphpanel");
+                trend.WaitFor(() => graph.GraphPane.CurveList.All(c => c.Points.Count >= 2));
+                // MeasurementResultNo1 (16.5 in the stand-in) in % of Page1's FullScaleLevel (525.5)
+                Assert.Equal(16.5 / 525.5 * 100, (double)trend.On(() => graph.GraphPane.CurveList[0].Points[0].Y), 4);
+            }
+            // closing the form appends the values received to DataValues.csv
+            string[] rows = File.ReadAllLines(csv);
+            Assert.Contains(rows, r => r.StartsWith("0;") && r.EndsWith(";Good;16.5"));
+            Assert.Contains(rows, r => r.StartsWith("1;") && r.EndsWith(";Good;18.5"));
+        }
+
+        [Fact(Skip = "needs /Objects/Monitor/MeasurementResults/Spectrums/Results (issue 6, Modbus spectra)")]
+        public void SpectrumViewerStartPlotsASpectrumFromTheDevice()
+        {
+            using (FormThread<SpectrumViewer.SpectrumDialog> viewer = new FormThread<SpectrumViewer.SpectrumDialog>())
+            {
+                viewer.Handler("m_startButton_Click");
+                ZedGraph.BarItem curve = viewer.Field<ZedGraph.BarItem>("m_curve");
+                viewer.WaitFor(() => viewer.Field<SpectrumViewer.SpectrumDialog.SpectrumResults>("m_lastSpectrum") != null);
+                Assert.Equal(200, viewer.On(() => curve.Points.Count));
+                Assert.Contains(Enumerable.Range(0, 200), i => (double)viewer.On(() => curve.Points[i].Y) != 0);
+            }
+        }
+    }
+
+    public class ClientWithoutServerTests
+    {
+        /// <summary>
+        /// With nothing on 4567 the form's Load throws the connect failure (the program reports it)
+        /// and closing the form afterwards throws nothing.
+        /// </summary>
+        [Fact]
+        public void AlarmsWithoutServerReportsTheFailureAndCloses()
+        {
+            Alarms.AlarmsDialog form = new Alarms.AlarmsDialog();
+            Func<string, EventArgs, object> handler = (name, e) => typeof(Alarms.AlarmsDialog).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, e });
+            TargetInvocationException error = Assert.Throws<TargetInvocationException>(() => handler("AlarmsDialog_Load", EventArgs.Empty));
+            Assert.IsType<OpcException>(error.InnerException);
+            handler("AlarmsDialog_FormClosing", new FormClosingEventArgs(CloseReason.UserClosing, false));
+            form.Dispose();
+        }
+    }
+}
