@@ -115,7 +115,7 @@ namespace Tests.Opc
         {
             OpcTcpClient client = Connect();
             Assert.Equal(new NodeId(NodeIds.Server_ServerStatus_State), client.TranslateBrowsePathsToNodeIds("Objects/Server/ServerStatus/State"));
-            Assert.Null(client.TranslateBrowsePathsToNodeIds("/Objects/Monitor/Info/XmlType"));
+            Assert.Null(client.TranslateBrowsePathsToNodeIds("/Objects/NoSuchMonitor/Info/XmlType"));
             NodeId[] nodes = client.TranslateBrowsePathsToNodeIds(new NodeId(NodeIds.Server), "ServerStatus", "NoSuchChild");
             Assert.Equal(ServerStatus, nodes[0]);
             Assert.Null(nodes[1]);
