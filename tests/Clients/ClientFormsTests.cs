@@ -106,9 +106,25 @@ namespace Tests.Clients
             return (TField)On(() => typeof(T).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form));
         }
 
+        /// <summary>
+        /// Posts to the form's thread. Mono's WinForms context posts to the thread of the first
+        /// control of the process, which in a test run may be another test's finished thread; the
+        /// forms' BackgroundWorkers need their completions on the form's thread, as in the program.
+        /// </summary>
+        class FormContext : SynchronizationContext
+        {
+            Control m_form;
+            public FormContext(Control form) { m_form = form; }
+            public override void Post(SendOrPostCallback d, object state) { m_form.BeginInvoke(d, state); }
+        }
+
         public void Handler(string name, EventArgs e = null)
         {
-            On(() => typeof(T).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, new object[] { Form, e ?? EventArgs.Empty }));
+            On(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new FormContext(Form));
+                return typeof(T).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, new object[] { Form, e ?? EventArgs.Empty });
+            });
         }
 
         public void WaitFor(Func<bool> condition)
