@@ -18,58 +18,13 @@ namespace Tests.Clients
     /// connect to (opc.tcp://localhost:4567, written in each of them). The settings file of the
     /// common data folder is put back afterwards.
     /// </summary>
-    public class ClientsServer : IDisposable
+    public class ClientsServer : ServerWithMonitor
     {
-        public ModbusMonitor.Monitor Device;
-        OpcTcpServer m_server;
-        OpcTcpClient m_client;
-        string m_savedSettings;
-
-        public ClientsServer()
+        // the monitor connects in the background: wait until a register answers; the server
+        // keeps it connected while the fixture's session is open
+        public ClientsServer() : base(4567)
         {
-            string dir = Path.GetDirectoryName(typeof(ClientsServer).Assembly.Location);
-            Device = new ModbusMonitor.Monitor(Path.Combine(dir, "CCWs", "RegDef_DRAVAVAN1026c068x.xml"), 0);
-            if (File.Exists(AppSettings.CommonAppDataFilePath))
-                m_savedSettings = File.ReadAllText(AppSettings.CommonAppDataFilePath);
-            AppSettings settings = new AppSettings() { ServerPort = 4567, ServerName = "Test server" };
-            settings.AddMonitor(ServerWithMonitor.Config("127.0.0.1:" + Device.Port));
-            settings.Save(AppSettings.CommonAppDataFilePath);
-            AppSettings.Clear();
-            Thread listen;
-            m_server = OpcServer.Program.Start(out listen);
-
-            // the monitor connects in the background: wait until a register answers; the server
-            // keeps it connected while a session is open, so this one stays open
-            OpcTcpClient client = m_client = new OpcTcpClient();
-            client.Connect(new Uri("opc.tcp://127.0.0.1:4567"), MessageSecurityMode.None);
-            client.CreateSession();
-            client.ActivateSession();
-            for (int i = 0; ; i++)
-            {
-                try
-                {
-                    client.ReadByPath("/Objects/Monitor/MeasurementResults/InternalTemperature");
-                    break;
-                }
-                catch (OpcException)
-                {
-                    if (i >= 100)
-                        throw;
-                    Thread.Sleep(100);
-                }
-            }
-        }
-
-        public void Dispose()
-        {
-            m_client.Disconnect();
-            m_server.Dispose();
-            Device.Dispose();
-            if (m_savedSettings != null)
-                File.WriteAllText(AppSettings.CommonAppDataFilePath, m_savedSettings);
-            else
-                File.Delete(AppSettings.CommonAppDataFilePath);
-            AppSettings.Clear();
+            ReadWhenConnected("/Objects/Monitor/MeasurementResults/InternalTemperature");
         }
     }
 

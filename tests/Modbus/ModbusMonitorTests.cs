@@ -35,13 +35,17 @@ namespace Tests.Modbus
             return new MonitorConfiguration() { MonitorAddress = 1, ComProtocol = "Modbus_TCP", ComType = "TCP", TcpUrl = url, ResponseTimeoutInMilliseconds = 500, Retries = 1 };
         }
 
-        public ServerWithMonitor()
+        public ServerWithMonitor() : this(FreePort())
+        {
+        }
+
+        protected ServerWithMonitor(int port)
         {
             string dir = Path.GetDirectoryName(typeof(ServerWithMonitor).Assembly.Location);
             Device = new ModbusMonitor.Monitor(Path.Combine(dir, "CCWs", "RegDef_DRAVAVAN1026c068x.xml"), 0);
             if (File.Exists(AppSettings.CommonAppDataFilePath))
                 m_savedSettings = File.ReadAllText(AppSettings.CommonAppDataFilePath);
-            AppSettings settings = new AppSettings() { ServerPort = FreePort(), ServerName = "Test server" };
+            AppSettings settings = new AppSettings() { ServerPort = port, ServerName = "Test server" };
             settings.AddMonitor(Config("127.0.0.1:" + Device.Port));
             settings.Save(AppSettings.CommonAppDataFilePath);
             AppSettings.Clear();
