@@ -88,6 +88,40 @@ namespace Tests.ModbusMse
             Assert.Equal(860, ((byte[])(ByteString)m_s.Client.ReadByPath("/Objects/Monitor/MeasurementResults/SpectrumRaw")).Length);
         }
 
+        [Fact]
+        public void OrbitOfA1046IsStartedAndRead()
+        {
+            string regdef = Path.Combine(Path.GetDirectoryName(typeof(ServerWithMonitor).Assembly.Location), "CCWs", "RegDef_DRAVAVAN1046c070x.xml");
+            using (ModbusMonitor.Monitor device = new ModbusMonitor.Monitor(regdef, 0))
+            {
+                NodeId control = m_s.Client.TranslateBrowsePathsToNodeIds("/Objects/Server/MonitorControl");
+                Variant[] added = Call(control, "AddMonitor", new Variant("TCP"), new Variant(0), new Variant(0), new Variant("Modbus_TCP"), new Variant(1), new Variant("127.0.0.1:" + device.Port));
+                try
+                {
+                    NodeId root = (NodeId)added[1].ConvertToObject(), orbit = null;
+                    for (int i = 0; i < 100 && orbit == null; i++, Thread.Sleep(100))
+                    {
+                        try { orbit = m_s.Client.TranslateBrowsePathsToNodeIds("MeasurementResults/OrbitResults", root); }
+                        catch (OpcException) { }
+                    }
+                    Call(orbit, "StartOrbitMeasuring", new Variant((ushort)3), new Variant(true));
+                    Assert.Equal(3, device[0x400]);
+                    Assert.Equal(3, device[0x401]);   // StartRecording and StartRampTest
+
+                    float[] ch1 = (float[])m_s.Client.ReadByPath("Ch1Samples", orbit, AttributeIds.Value);
+                    float[] times = (float[])m_s.Client.ReadByPath("ChSampleTimes", orbit, AttributeIds.Value);
+                    Assert.Equal(180, ch1.Length);
+                    Assert.Equal(180, times.Length);
+                    Assert.Equal(1 / 5000f, times[1] - times[0], 5);
+                    Assert.Equal(1200f, (float)m_s.Client.ReadByPath("SpeedRPM", orbit, AttributeIds.Value), 0);
+                }
+                finally
+                {
+                    Call(control, "RemoveMonitor", added[0]);
+                }
+            }
+        }
+
         const int ServerWithMonitor_SpectrumLines = ModbusMonitor.Monitor.SpectrumLines;
 
         /// <summary>

@@ -525,7 +525,7 @@ namespace ModBusCommunication
             scaled_orbit.SampleAfterTrigTime = CalculateTicTime(0, orbit.s1tic_2us);
             // The before-trigger sample is taken one sampling period before the first
             // after-trigger sample. Example: 400 us and 5000 Hz give 400 us - 200 us = 200 us.
-            scaled_orbit.SampleBeforeTrigTime = scaled_orbit.SampleAfterTrigTime - (1 / orbit.SamplingFrequency);
+            scaled_orbit.SampleBeforeTrigTime = scaled_orbit.SampleAfterTrigTime - (1.0f / orbit.SamplingFrequency);
             scaled_orbit.TriggersX = new float[4];
             scaled_orbit.TriggersY = new float[4];
 

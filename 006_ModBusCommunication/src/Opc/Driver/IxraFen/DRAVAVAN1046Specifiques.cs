@@ -191,8 +191,8 @@ namespace Opc.Driver.IxraFen
                     // example, with fs = 1000 Hz, offset 0.5 and SampleAfterTrigTime 0.002, the
                     // offset becomes 0.5 + 0.001 - 0.002 = 0.499. The first sample then sits at
                     // 0.499 + 0.002 = 0.501, one period after 0.5.
-                    if (m_timeOffset != 0) m_timeOffset += (1 / m_lastOrbit.SamplingFrequency) - m_lastOrbitScaled.SampleAfterTrigTime;
-                    float s = (1 / m_lastOrbit.SamplingFrequency);
+                    if (m_timeOffset != 0) m_timeOffset += (1.0f / m_lastOrbit.SamplingFrequency) - m_lastOrbitScaled.SampleAfterTrigTime;
+                    float s = (1.0f / m_lastOrbit.SamplingFrequency);
                     for (int i = 0; i < m_sampleX.Length; i++)
                     {
                         // Sample i lies at offset + SampleAfterTrigTime + i/fs. Trigger times are
