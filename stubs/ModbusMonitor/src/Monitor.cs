@@ -1,9 +1,9 @@
-// Stand-in for a DRAVAVAN 1026 monitor speaking Modbus TCP (the device can't be had here): a
-// register image made from the server's register-definition file, read with function 0x04,
-// written with 0x10, the device id with 0x11; firmware flashing with 0x23 (update mode, blocks
-// stored per section), firmware info with 0x21, mass storage with 0x22 (storage 2 a spectrum,
-// storage 20 an orbit, both computed from a simulated vibration signal); anything else answers
-// 0x80|function.
+// Stand-in for a DRAVAVAN 1026 (or, given its register definition, 1046) monitor speaking Modbus
+// TCP (the device can't be had here): a register image made from the server's register-definition
+// file, read with function 0x04, written with 0x10, the device id with 0x11; firmware flashing with
+// 0x23 (update mode, blocks stored per section), firmware info with 0x21, mass storage with 0x22
+// (storage 2 a spectrum, storage 20 an orbit, both computed from a simulated vibration signal);
+// anything else answers 0x80|function.
 using System;
 using System.Collections.Generic;
 using System.IO;

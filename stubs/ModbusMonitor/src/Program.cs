@@ -1,4 +1,4 @@
-// Stand-in for a DRAVAVAN 1026 monitor speaking Modbus TCP (the device can't be had here).
+// Stand-in for a DRAVAVAN 1026 (or, given its register definition, 1046) monitor speaking Modbus TCP (the device can't be had here).
 using System;
 using System.IO;
 using System.Threading;
