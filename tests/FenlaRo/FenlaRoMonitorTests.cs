@@ -18,35 +18,25 @@ namespace Tests.FenlaRo
     /// The 1x7x stand-in started as its program is, the server's start with a FenlaRo TCP monitor
     /// in its settings, and a client. The settings file is put back afterwards.
     /// </summary>
-    public class ServerWithFenlaRo : IDisposable
+    public class ServerWithFenlaRo : ServerWithMonitor
     {
-        public OpcTcpServer Server;
-        public OpcTcpClient Client;
-        string m_savedSettings;
-
-        public ServerWithFenlaRo()
+        public ServerWithFenlaRo() : base(StartDevice())
         {
-            int port = ServerWithMonitor.FreePort();
-            Thread device = new Thread(() => FenlaRoMonitor.Program.Main(new string[] { port.ToString() })) { IsBackground = true };
-            device.Start();
-            if (File.Exists(AppSettings.CommonAppDataFilePath))
-                m_savedSettings = File.ReadAllText(AppSettings.CommonAppDataFilePath);
-            AppSettings settings = new AppSettings() { ServerPort = ServerWithMonitor.FreePort(), ServerName = "Test server" };
-            settings.AddMonitor(new MonitorConfiguration() { MonitorAddress = 1, ComProtocol = "FenlaRo", ComType = "TCP", TcpUrl = "127.0.0.1:" + port, ResponseTimeoutInMilliseconds = 500, Retries = 1 });
-            settings.Save(AppSettings.CommonAppDataFilePath);
-            AppSettings.Clear();
-
-            Thread listen;
-            Server = OpcServer.Program.Start(out listen);
-            Client = new OpcTcpClient();
-            Client.Connect(new Uri("opc.tcp://127.0.0.1:" + settings.ServerPort), MessageSecurityMode.None);
-            Client.CreateSession();
-            Client.ActivateSession();
             for (int i = 0; !(bool)Client.ReadByPath("/Objects/Monitor/Info/IsResponding"); i++)
             {
                 Assert.True(i < 50, "the monitor did not connect");
                 Thread.Sleep(100);
             }
+        }
+
+        static MonitorConfiguration StartDevice()
+        {
+            int port = FreePort();
+            Thread device = new Thread(() => FenlaRoMonitor.Program.Main(new string[] { port.ToString() })) { IsBackground = true };
+            device.Start();
+            MonitorConfiguration monitor = Config("127.0.0.1:" + port);
+            monitor.ComProtocol = "FenlaRo";
+            return monitor;
         }
 
         public NodeId Node(string path)
@@ -77,17 +67,6 @@ namespace Tests.FenlaRo
                 Thread.Sleep(100);
             }
             return (string)Client.ReadByPath("/Objects/Monitor/FirmwareFlashProgram/FinalResultData/ErrorMessage");
-        }
-
-        public void Dispose()
-        {
-            Client.Disconnect();
-            Server.Dispose();
-            if (m_savedSettings != null)
-                File.WriteAllText(AppSettings.CommonAppDataFilePath, m_savedSettings);
-            else
-                File.Delete(AppSettings.CommonAppDataFilePath);
-            AppSettings.Clear();
         }
     }
 

@@ -43,10 +43,23 @@ namespace Tests.Modbus
         {
             string dir = Path.GetDirectoryName(typeof(ServerWithMonitor).Assembly.Location);
             Device = new ModbusMonitor.Monitor(Path.Combine(dir, "CCWs", "RegDef_DRAVAVAN1026c068x.xml"), 0);
+            Start(port, Config("127.0.0.1:" + Device.Port));
+        }
+
+        /// <summary>
+        /// The server with the given monitor in its settings (its device already started).
+        /// </summary>
+        protected ServerWithMonitor(MonitorConfiguration monitor)
+        {
+            Start(FreePort(), monitor);
+        }
+
+        void Start(int port, MonitorConfiguration monitor)
+        {
             if (File.Exists(AppSettings.CommonAppDataFilePath))
                 m_savedSettings = File.ReadAllText(AppSettings.CommonAppDataFilePath);
             AppSettings settings = new AppSettings() { ServerPort = port, ServerName = "Test server" };
-            settings.AddMonitor(Config("127.0.0.1:" + Device.Port));
+            settings.AddMonitor(monitor);
             settings.Save(AppSettings.CommonAppDataFilePath);
             AppSettings.Clear();
 
@@ -83,7 +96,8 @@ namespace Tests.Modbus
         {
             Client.Disconnect();
             Server.Dispose();
-            Device.Dispose();
+            if (Device != null)
+                Device.Dispose();
             if (m_savedSettings != null)
                 File.WriteAllText(AppSettings.CommonAppDataFilePath, m_savedSettings);
             else
