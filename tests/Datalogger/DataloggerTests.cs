@@ -22,12 +22,12 @@ namespace Tests.Datalogger
             NodeId control = Client.TranslateBrowsePathsToNodeIds("/Objects/Server/MonitorControl");
             Simulation = (NodeId)Client.Call(control, Client.TranslateBrowsePathsToNodeIds("AddMonitor", control), new Variant("Simulation"), new Variant(0), new Variant(0),
                 new Variant("Modbus_RTU"), new Variant(2), new Variant(""), new Variant(500), new Variant(1), new Variant("0680"))[1].ConvertToObject();
-            // its driver connects in the background: its register nodes come with the connection
+            // its driver connects in the background (the forced CCW gives its nodes before that)
             for (int i = 0; i < 100; i++, System.Threading.Thread.Sleep(100))
             {
                 try
                 {
-                    if (Client.ReadByPath("Info/XmlType", Simulation, AttributeIds.Value) as string == "1026")
+                    if ((bool)Client.ReadByPath("Info/IsResponding", Simulation, AttributeIds.Value))
                         break;
                 }
                 catch (OpcException) { }

@@ -26,6 +26,12 @@ namespace Tests.Trainer
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
             new Thread(() => FenlaRoMonitor.Program.Main(new[] { port.ToString() })) { IsBackground = true }.Start();
+            // the trainer's first connect must find the device listening
+            for (int i = 0; i < 100; i++, Thread.Sleep(50))
+            {
+                try { new TcpClient("127.0.0.1", port).Close(); break; }
+                catch (SocketException) { }
+            }
             return port;
         }
 
@@ -42,7 +48,10 @@ namespace Tests.Trainer
         {
             for (int waited = 0; waited < timeout; waited += 20)
             {
-                T t = get();
+                T t;
+                // Application.OpenForms is read off the UI thread, which may change it meanwhile
+                try { t = get(); }
+                catch (InvalidOperationException) { t = null; }
                 if (t != null)
                     return t;
                 Thread.Sleep(20);
@@ -76,8 +85,9 @@ namespace Tests.Trainer
             m_ui.SetApartmentState(ApartmentState.STA);
             m_ui.Start();
             SetupDialog setup = OpenForm<SetupDialog>();
-            // Load fills the dialog from the settings; it has run once a mode is selected.
-            WaitFor(() => OnUi(setup, () => Control<ComboBox>(setup, "m_ComModeCombo").SelectedIndex >= 0 ? "" : null));
+            // Load fills the dialog from the settings; it has run once a mode is selected, and the
+            // dialog is up once its text boxes have their windows.
+            WaitFor(() => OnUi(setup, () => Control<ComboBox>(setup, "m_ComModeCombo").SelectedIndex >= 0 && Control<TextBox>(setup, "m_TcpHostText").IsHandleCreated ? "" : null));
             OnUi(setup, () =>
             {
                 Control<ComboBox>(setup, "m_ComModeCombo").SelectedIndex = (int)mode;
