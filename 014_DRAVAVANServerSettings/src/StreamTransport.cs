@@ -6,9 +6,10 @@ using System.Threading;
 namespace DRAVAVAN.ServerSettings
 {
     /// <summary>
-    /// A transport over one stream (TCP socket, named pipe, serial port). A pending BeginRead on
-    /// the stream keeps filling a receive queue; Read waits for the queue, and the wait handle of
-    /// BeginRead is signalled while queued data is waiting or the link has closed.
+    /// A transport over one stream (TCP socket, named pipe, serial port). A reader thread of its
+    /// own keeps filling a receive queue from the stream (so that no free thread pool thread is
+    /// needed for bytes to arrive); Read waits for the queue, and the wait handle of BeginRead is
+    /// signalled while queued data is waiting or the link has closed.
     /// </summary>
     public abstract class StreamTransport : IOpcTransport
     {
@@ -17,7 +18,6 @@ namespace DRAVAVAN.ServerSettings
         private Queue<byte> m_rx_data = new Queue<byte>();
         private DateTime m_rx_time = DateTime.Now;
         private ManualResetEvent m_rx_event = new ManualResetEvent(false);
-        private byte[] m_chunk = new byte[4096];
         private Stream m_stream = null;
         private string m_lastError = null;
 
@@ -75,7 +75,9 @@ namespace DRAVAVAN.ServerSettings
                     m_stream = stream;
                 }
                 m_lastError = null;
-                stream.BeginRead(m_chunk, 0, m_chunk.Length, OnStreamRead, stream);
+                Thread reader = new Thread(ReadStream);
+                reader.IsBackground = true;
+                reader.Start(stream);
             }
             catch (Exception ex)
             {
@@ -85,26 +87,29 @@ namespace DRAVAVAN.ServerSettings
             }
         }
 
-        private void OnStreamRead(IAsyncResult result)
+        private void ReadStream(object state)
         {
-            Stream stream = (Stream)result.AsyncState;
+            Stream stream = (Stream)state;
+            byte[] chunk = new byte[4096];
             try
             {
-                int length = stream.EndRead(result);
-                if (length <= 0)
+                while (true)
                 {
-                    m_lastError = "Closed by the other end";
-                    CloseStream(stream);
-                    return;
+                    int length = stream.Read(chunk, 0, chunk.Length);
+                    if (length <= 0)
+                    {
+                        m_lastError = "Closed by the other end";
+                        CloseStream(stream);
+                        return;
+                    }
+                    using (TimedLock _lock = TimedLock.Lock(m_lockObject))
+                    {
+                        for (int i = 0; i < length; i++)
+                            m_rx_data.Enqueue(chunk[i]);
+                        m_rx_time = DateTime.Now;
+                        m_rx_event.Set();
+                    }
                 }
-                using (TimedLock _lock = TimedLock.Lock(m_lockObject))
-                {
-                    for (int i = 0; i < length; i++)
-                        m_rx_data.Enqueue(m_chunk[i]);
-                    m_rx_time = DateTime.Now;
-                    m_rx_event.Set();
-                }
-                stream.BeginRead(m_chunk, 0, m_chunk.Length, OnStreamRead, stream);
             }
             catch (Exception ex)
             {

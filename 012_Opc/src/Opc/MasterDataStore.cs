@@ -1437,7 +1437,8 @@ namespace Opc
         {
             // The session is recorded before the stores are told. Each store's failure is logged,
             // so one store cannot keep the others from seeing the session.
-            m_activeSessions.Add(sessionId);
+            lock (m_activeSessions)
+                m_activeSessions.Add(sessionId);
             foreach (IDataStore ds in m_datastores.Values)
             {
                 try
@@ -1454,7 +1455,8 @@ namespace Opc
         public void CloseClientSession(NodeId sessionId)
         {
             // The session is removed from the set even if a store fails to close it.
-            m_activeSessions.Remove(sessionId);
+            lock (m_activeSessions)
+                m_activeSessions.Remove(sessionId);
             foreach (IDataStore ds in m_datastores.Values)
             {
                 try

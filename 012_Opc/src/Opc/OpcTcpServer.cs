@@ -2183,7 +2183,10 @@ namespace Opc
                 OpcTcpServer.Log.TraceEvent(TraceEventType.Start, 0, "ActivateSession");
 
 
-                if (!m_parent.DataStore.ActiveSessions.Contains(m_sessionId))
+                bool active;
+                lock (m_parent.DataStore.ActiveSessions)
+                    active = m_parent.DataStore.ActiveSessions.Contains(m_sessionId);
+                if (!active)
                 {
                     OpcTcpServer.Log.TraceEvent(TraceEventType.Warning, 0, "Activating non-existing session");
                     ServiceFault active_error_response = new ServiceFault();

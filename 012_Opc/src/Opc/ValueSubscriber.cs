@@ -67,17 +67,22 @@ namespace Opc
                     return old;
                 });
 
-            if (m_workerIsStarted == false)
+            // The worker is started and stopped under one lock, so concurrent calls never join
+            // or replace a thread that another call is starting.
+            lock (m_items)
             {
-                // Joins any worker still finishing after the last item was removed, so two workers
-                // never poll at once.
-                WaitForWorkerExit();
+                if (m_workerIsStarted == false)
+                {
+                    // Joins any worker still finishing after the last item was removed, so two workers
+                    // never poll at once.
+                    WaitForWorkerExit();
 
-                m_workerIsStarted = true;
-                m_workerThread = new Thread(this.m_worker_DoWork);
-                m_workerThread.Name = "ValueSubscriber";
-                m_workerThread.IsBackground = true;
-                m_workerThread.Start();
+                    m_workerIsStarted = true;
+                    m_workerThread = new Thread(this.m_worker_DoWork);
+                    m_workerThread.Name = "ValueSubscriber";
+                    m_workerThread.IsBackground = true;
+                    m_workerThread.Start();
+                }
             }
         }
 
@@ -108,11 +113,14 @@ namespace Opc
 
             // Removing the last item stops the worker and blocks until it exits or is aborted
             // after ten seconds.
-            if (m_items.Count <= 0)
-                m_workerIsStarted = false;
+            lock (m_items)
+            {
+                if (m_items.Count <= 0)
+                    m_workerIsStarted = false;
 
-            if (m_workerIsStarted == false)
-                WaitForWorkerExit();
+                if (m_workerIsStarted == false)
+                    WaitForWorkerExit();
+            }
 
             return true;
         }

@@ -1077,6 +1077,13 @@ namespace Opc.Driver.IxraFen
                 }
             }
 
+            // A read during a connect attempt (its Info nodes too) waits at most one response
+            // timeout for it to finish instead of failing at once.
+            if (this.m_connect_procedure_is_running)
+            {
+                WaitForConnection(m_ConfigurationReference.ResponseTimeoutInMilliseconds);
+            }
+
             if (ram_values.Count > 0)
             {
                 base.ReadNodeValues(ram_values, maxageInMilliseconds);
@@ -1089,13 +1096,6 @@ namespace Opc.Driver.IxraFen
 
             if (registers.Count > 0)
             {
-                // A read during a connect attempt waits at most one response timeout for it to
-                // finish instead of failing at once.
-                if (this.m_connect_procedure_is_running)
-                {
-                    WaitForConnection(m_ConfigurationReference.ResponseTimeoutInMilliseconds);
-                }
-
                 if (m_isConnected)
                 {
                     try
