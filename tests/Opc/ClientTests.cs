@@ -175,7 +175,8 @@ namespace Tests.Opc
         {
             OpcTcpClient client = Connect();
             OpcException error = Assert.Throws<OpcException>(() => client.Read(new NodeId(999999, 0)));
-            Assert.Equal(StatusCodes.BadNodeIdUnknown, error.Status);
+            // the SQLite store answers an id it doesn't hold with BadNodeIdInvalid
+            Assert.Equal(StatusCodes.BadNodeIdInvalid, error.Status);
             client.Disconnect();
         }
 

@@ -553,7 +553,7 @@ namespace Opc
 
         /// <summary>
         /// Looks up all requested nodes in one pass and fills each DataValueEx in place. Ids not
-        /// found get BadNodeIdUnknown. Nodes that are neither a variable nor a variable type get
+        /// found get BadNodeIdInvalid. Nodes that are neither a variable nor a variable type get
         /// BadNotSupported.
         /// </summary>
         public override void ReadNodeValues(ICollection<DataValueEx> values, int maxageInMilliseconds)
@@ -597,7 +597,7 @@ namespace Opc
 
                 if (!dict.ContainsKey(datavalue.NodeId))
                 {
-                    datavalue.StatusCode = StatusCodes.BadNodeIdUnknown;
+                    datavalue.StatusCode = StatusCodes.BadNodeIdInvalid;
                     continue;
                 }
 
@@ -663,7 +663,7 @@ namespace Opc
 
                 if (!dict.ContainsKey(datavalue.NodeId))
                 {
-                    datavalue.StatusCode = StatusCodes.BadNodeIdUnknown;
+                    datavalue.StatusCode = StatusCodes.BadNodeIdInvalid;
                     continue;
                 }
 
