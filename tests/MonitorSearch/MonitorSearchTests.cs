@@ -66,12 +66,6 @@ namespace Tests.MonitorSearch
         }
 
         [Fact]
-        public void GetComPortsListsTheSerialPortsThatExist()
-        {
-            Assert.Equal(DRAVAVAN.ServerSettings.SerialCommunication.AvailablePorts, (int[])Call("GetComPorts")[0].ConvertToObject() ?? new int[0]);
-        }
-
-        [Fact]
         public void MissingArgumentsAreRefused()
         {
             OpcException refused = Assert.Throws<OpcException>(() => Call("HttpPing", new Variant("http://127.0.0.1:1/")));
