@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -13,14 +13,15 @@ using Xunit;
 namespace Tests.Consoles
 {
     /// <summary>
-    /// The console clients' jobs against the server with the 1026 stand-in (their Main connects to
-    /// the fixed port 4567, so the steps run here through their own methods on the fixture's port).
+    /// The console clients' jobs against the server with the 1026 stand-in, on 4567: the port
+    /// their Main connects to (one at a time with SimulationTests, whose server takes it too).
     /// </summary>
-    public class ConsolesTests : IClassFixture<ServerWithMonitor>
+    [Collection("Server on 4567")]
+    public class ConsolesTests : IClassFixture<Tests.Clients.ClientsServer>
     {
         ServerWithMonitor m_s;
 
-        public ConsolesTests(ServerWithMonitor s)
+        public ConsolesTests(Tests.Clients.ClientsServer s)
         {
             m_s = s;
             m_s.ReadWhenConnected("/Objects/Monitor/MeasurementResults/InternalTemperature");
@@ -31,21 +32,35 @@ namespace Tests.Consoles
             return type.GetMethod(name, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, args);
         }
 
+        /// <summary>
+        /// 015 run as a user runs it, against the server on 4567: the NodeStructure.xml it writes
+        /// beside itself holds the monitor's nodes with the values the server reads.
+        /// </summary>
         [Fact]
-        public void SaveNodeStructureWalksMonitorAndLoadsBack()
+        public void SaveNodeStructureWritesMonitorsNodesAndValues()
         {
-            Type program = typeof(NodeStructures).Assembly.GetType("SaveNodeStructureToFile.Program");
-            object[] args = { m_s.Client, new NodeId[] { m_s.Client.TranslateBrowsePathsToNodeIds("/Objects/Monitor") }, new Dictionary<NodeId, Node>() };
-            Invoke(program, "FillNodes", args);
-            Dictionary<NodeId, Node> nodes = (Dictionary<NodeId, Node>)args[2];
-            string path = Path.Combine(Path.GetTempPath(), "NodeStructure" + Guid.NewGuid() + ".xml");
+            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NodeStructure.xml");
+            File.Delete(path);
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SaveNodeStructureToFile.exe") + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            };
             try
             {
-                new NodeStructures() { Nodes = nodes.Values.ToArray() }.Save(path);
-                NodeStructures loaded = (NodeStructures)Invoke(program, "LoadNodeStructures", path);
-                Assert.Equal(nodes.Count, loaded.Nodes.Length);
-                Node month = loaded.Nodes.Single(n => n.BrowseName.Name == "AuthMonth");
-                Assert.Contains(month.References, r => !r.Forward && nodes[r.NodeId].BrowseName.Name == "AuthMMDD");
+                using (Process save = Process.Start(start))
+                {
+                    save.StandardInput.WriteLine();
+                    string output = save.StandardOutput.ReadToEnd();
+                    Assert.True(save.WaitForExit(60000));
+                    Assert.DoesNotContain("Error", output);
+                }
+                Node[] nodes = NodeStructures.Load(path).Nodes;
+                Assert.Contains(nodes, n => n.NodeId == m_s.Client.TranslateBrowsePathsToNodeIds("/Objects/Monitor"));
+                Assert.Equal(5.5f, nodes.Single(n => n.BrowseName.Name == "InternalTemperature").Value.ConvertToObject());
+                NodeId month = m_s.Client.TranslateBrowsePathsToNodeIds("/Objects/Monitor/GeneralSetupAndStatus/AuthMMDD/AuthMonth");
+                Assert.Equal(m_s.Client.Read(month), nodes.Single(n => n.NodeId == month).Value.ConvertToObject());
             }
             finally
             {

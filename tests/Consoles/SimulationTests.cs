@@ -9,6 +9,7 @@ using Xunit;
 
 namespace Tests.Consoles
 {
+    [Collection("Server on 4567")]
     public class SimulationTests
     {
         /// <summary>
