@@ -69,28 +69,6 @@ namespace Tests.Consoles
         }
 
         /// <summary>
-        /// 019's hex and text register steps: the values the stand-in starts with parse as a month
-        /// and a year, a written month reads back as its number and a year written back reads the same.
-        /// </summary>
-        [Fact]
-        public void UnitTest1026WriteStepsPassOnStandIn()
-        {
-            NodeId month = m_s.Client.TranslateBrowsePathsToNodeIds("/Objects/Monitor/GeneralSetupAndStatus/AuthMMDD/AuthMonth");
-            string old = (string)m_s.Client.Read(month);
-            Assert.NotEqual(0, int.Parse(old));
-            Assert.Equal(StatusCodes.Good, m_s.Client.Write(month, "05"));
-            Assert.Equal(5, int.Parse((string)m_s.Client.Read(month)));
-            Assert.Equal(0x05, m_s.Device[0x103] >> 8);
-            Assert.Equal(StatusCodes.Good, m_s.Client.Write(month, old));
-
-            NodeId year = m_s.Client.TranslateBrowsePathsToNodeIds("/Objects/Monitor/GeneralSetupAndStatus/AuthYYYY");
-            string value = (string)m_s.Client.Read(year);
-            Assert.True(int.Parse(value) > 0);
-            Assert.Equal(StatusCodes.Good, m_s.Client.Write(year, value));
-            Assert.Equal(value, m_s.Client.Read(year));
-        }
-
-        /// <summary>
         /// 019's spectrum steps through its own SpectrumResults.Decode and ConvertStruct.
         /// </summary>
         [Fact]

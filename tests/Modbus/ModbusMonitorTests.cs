@@ -19,6 +19,7 @@ namespace Tests.Modbus
         public ModbusMonitor.Monitor Device;
         public OpcTcpServer Server;
         public OpcTcpClient Client;
+        public int Port;
         string m_savedSettings;
 
         public static int FreePort()
@@ -62,6 +63,7 @@ namespace Tests.Modbus
             settings.AddMonitor(monitor);
             settings.Save(AppSettings.CommonAppDataFilePath);
             AppSettings.Clear();
+            Port = port;
 
             Thread listen;
             Server = OpcServer.Program.Start(out listen);
@@ -182,6 +184,52 @@ namespace Tests.Modbus
             {
                 silent.Stop();
             }
+        }
+
+        /// <summary>
+        /// Many clients reading a register at once (as 019's load step does) all get the device's
+        /// value: requests that wait for the device must not keep its answer from arriving.
+        /// </summary>
+        [Fact]
+        public void ManyClientsReadingARegisterAtOnceAllGetItsValue()
+        {
+            m_s.ReadWhenConnected("/Objects/Monitor/MeasurementResults/InternalTemperature");
+            object[] values = new object[100];
+            CountdownEvent ready = new CountdownEvent(values.Length);
+            ManualResetEvent go = new ManualResetEvent(false);
+            Thread[] clients = new Thread[values.Length];
+            for (int i = 0; i < clients.Length; i++)
+            {
+                int n = i;
+                clients[i] = new Thread(() =>
+                {
+                    OpcTcpClient client = new OpcTcpClient();
+                    try
+                    {
+                        client.Connect(new Uri("opc.tcp://127.0.0.1:" + m_s.Port), MessageSecurityMode.None);
+                        client.CreateSession();
+                        client.ActivateSession();
+                        ready.Signal();
+                        go.WaitOne();
+                        values[n] = client.ReadByPath("/Objects/Monitor/MeasurementResults/InternalTemperature");
+                        client.CloseSession();
+                    }
+                    catch (Exception e)
+                    {
+                        values[n] = e.Message;
+                    }
+                    finally
+                    {
+                        client.Disconnect();
+                    }
+                });
+                clients[i].Start();
+            }
+            ready.Wait(60000);
+            go.Set();
+            foreach (Thread client in clients)
+                client.Join();
+            Assert.All(values, value => Assert.Equal(5.5f, value));
         }
 
         [Fact]

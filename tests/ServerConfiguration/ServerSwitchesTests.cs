@@ -17,7 +17,7 @@ namespace ServerConfigurationTests
         /// Runs ServerConfiguration.exe as 019 does; the server it acts on is the OpcServer.exe
         /// beside it.
         /// </summary>
-        static int Run(string arguments)
+        internal static int Run(string arguments)
         {
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServerConfiguration.exe");
             ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments);
