@@ -42,6 +42,17 @@ namespace Tests.MonitorSearch
         }
 
         [Fact]
+        public void SlpSearchInAScopeTheAgentDoesNotServeFindsNothing()
+        {
+            using (Slp.SlpAgent agent = new Slp.SlpAgent(0, "service:pchmonitor://127.0.0.1", "(type=1026),(serial=4711)"))
+            {
+                Slp.SlpClient.TargetPort = agent.Port;
+                Variant[] found = Call("SlpSearch", new Variant("service:pchmonitor"), new Variant(""), new Variant("OTHER"), new Variant(300));
+                Assert.Empty((string[])found[0].ConvertToObject());
+            }
+        }
+
+        [Fact]
         public void HttpPingAnswersWithTheGatewaysVersion()
         {
             int port = Tests.Modbus.ServerWithMonitor.FreePort();

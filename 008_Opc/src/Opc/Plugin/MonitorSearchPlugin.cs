@@ -415,7 +415,7 @@ namespace Opc.Plugin
                     foreach (KeyValuePair<string, Slp.SlpServiceReply> reply in listOfReponses)
                     {
                         previousResponseList = previousResponseList + "," + reply.Key;
-                        foreach (Slp.SlpUrlEntry entry in reply.Value.UrlEntries)
+                        foreach (Slp.SlpUrlEntry entry in reply.Value.UrlEntries ?? new Slp.SlpUrlEntry[0])
                         {
                             services.Add(reply.Key + "," + entry.Url);
                         }
