@@ -166,6 +166,26 @@ namespace Tests.ModbusMse
         }
 
         [Fact]
+        public void FlashOfATruncatedBundleEndsHalted()
+        {
+            // the flash ends at once, racing the start's own state change: repeated, each start
+            // after a pause, to catch it
+            NodeId program = m_s.Client.TranslateBrowsePathsToNodeIds("/Objects/Monitor/FirmwareFlashProgram");
+            for (int run = 0; run < 20; run++)
+            {
+                Thread.Sleep(100);
+                Call(program, "Reset");
+                Call(program, "LoadBundleData", new Variant(0), new Variant(Bundle(new byte[300]).Take(111).ToArray()));
+                Call(program, "Start");
+                for (int i = 0; i < 50 && (uint)m_s.Client.ReadByPath("CurrentState/Number", program, AttributeIds.Value) == 2; i++)
+                    Thread.Sleep(20);
+
+                Assert.Equal(4u, m_s.Client.ReadByPath("CurrentState/Number", program, AttributeIds.Value));
+            }
+            Assert.StartsWith("Couldn't read bundle file", (string)m_s.Client.ReadByPath("FinalResultData/ErrorMessage", program, AttributeIds.Value));
+        }
+
+        [Fact]
         public void AddOfflineMonitorStopsAtTheFactoryLoginAndLeavesASimulation()
         {
             string mse = (string)Call("ExportMSE")[0].ConvertToObject();

@@ -110,8 +110,8 @@ namespace Opc.Utilities
             if (this.m_workerThread == null)
                 this.Reset();
 
-            this.m_workerThread.Start();
             ChangeStatus(ProgramStates.Running);
+            this.m_workerThread.Start();
         }
 
         public override void Suspend()
