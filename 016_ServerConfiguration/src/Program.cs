@@ -44,7 +44,7 @@ namespace ServerConfiguration
                 return 0;
             }
 
-            Application.Run(dialog);
+            dialog.ShowDialog();
             return 0;
         }
 
