@@ -39,7 +39,7 @@ namespace Trainer1x7x.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("172.19.1.124")]
+        [global::System.Configuration.DefaultSettingValueAttribute("127.0.0.1")]
         public string TcpHost {
             get {
                 return ((string)(this["TcpHost"]));
