@@ -44,6 +44,10 @@ namespace ProfinetFirmware
         public Main()
         {
             InitializeComponent();
+            // Under Mono a bound box does not show a change of its setting, so each firmware path
+            // box hands its text to the other.
+            m_FirmwarePathBasicText.TextChanged += delegate { m_FirmwarePathAdvancedText.Text = m_FirmwarePathBasicText.Text; };
+            m_FirmwarePathAdvancedText.TextChanged += delegate { m_FirmwarePathBasicText.Text = m_FirmwarePathAdvancedText.Text; };
         }
         private void Main_Load(object sender, EventArgs e)
         {
@@ -123,8 +127,8 @@ namespace ProfinetFirmware
             catch { }
         }
         /// <summary>
-        /// Both firmware path boxes are bound to the FirmwarePath setting, so a choice here shows
-        /// in both; the advanced button reuses this handler.
+        /// Both firmware path boxes are bound to the FirmwarePath setting and show each other's
+        /// text, so a choice here shows in both; the advanced button reuses this handler.
         /// </summary>
         private void m_FirmwarePathBasicButton_Click(object sender, EventArgs e)
         {
@@ -136,7 +140,7 @@ namespace ProfinetFirmware
             }
             if (ofd.ShowDialog(this) == System.Windows.Forms.DialogResult.OK)
             {
-                ProfinetFirmware.Properties.Settings.Default.FirmwarePath = ofd.FileName;
+                m_FirmwarePathBasicText.Text = ofd.FileName;
             }
         }
         private void m_FirmwarePathAdvancedButton_Click(object sender, EventArgs e)
@@ -955,7 +959,7 @@ namespace ProfinetFirmware
             }
             if (ofd.ShowDialog(this) == System.Windows.Forms.DialogResult.OK)
             {
-                ProfinetFirmware.Properties.Settings.Default.GSDMLPath = ofd.FileName;
+                m_GSDMLPathText.Text = ofd.FileName;
             }
         }
         /// <summary>
