@@ -121,6 +121,8 @@ namespace ProfinetFirmware
             }
             try
             {
+                // Mono's settings provider saves a setting still at its default as empty.
+                ProfinetFirmware.Properties.Settings.Default.LocalIP = m_InterfaceIPCombo.Text;
                 ProfinetFirmware.Properties.Settings.Default.FormSize = this.Size;
                 ProfinetFirmware.Properties.Settings.Default.Save();
             }
