@@ -53,8 +53,16 @@ namespace DRAVAVAN.ServerSettings
 
         protected override Stream OpenStream()
         {
-            SerialPort port = new SerialPort(Name, (int)m_baud, System.IO.Ports.Parity.None, 8, System.IO.Ports.StopBits.One);
-            port.Open();
+            SerialPort port;
+            // The port is opened in a finally block, which a thread abort (a program's Halt) does
+            // not interrupt: an abort inside it can leave Mono's port stream with descriptor 0,
+            // which its finalizer then closes (the process's standard input).
+            try { }
+            finally
+            {
+                port = new SerialPort(Name, (int)m_baud, System.IO.Ports.Parity.None, 8, System.IO.Ports.StopBits.One);
+                port.Open();
+            }
             return port.BaseStream;
         }
     }

@@ -110,5 +110,24 @@ namespace Tests.MonitorSearch
             Assert.Equal(4u, m_server.Client.Read(number));
             Assert.Empty((string[])m_server.Client.Read(m_server.Client.TranslateBrowsePathsToNodeIds("FoundMonitors", program)));
         }
+
+        [Fact]
+        public void HaltingTheSearchWhileItOpensAPortLeavesStandardInputOpen()
+        {
+            // Halt aborts the search's thread, often while it opens a serial port
+            bool stdinOpen = System.IO.File.Exists("/proc/self/fd/0");
+            NodeId program = m_server.Client.TranslateBrowsePathsToNodeIds("SearchRS232MonitorProgram", m_search);
+            NodeId start = m_server.Client.TranslateBrowsePathsToNodeIds("Start", program);
+            NodeId halt = m_server.Client.TranslateBrowsePathsToNodeIds("Halt", program);
+            for (int i = 0; i < 500; i++)
+            {
+                m_server.Client.Call(program, start);
+                System.Threading.Thread.Sleep(i % 4);
+                m_server.Client.Call(program, halt);
+            }
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.Equal(stdinOpen, System.IO.File.Exists("/proc/self/fd/0"));
+        }
     }
 }
