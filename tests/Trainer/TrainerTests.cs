@@ -40,7 +40,7 @@ namespace Tests.Trainer
             // The trainer's forms, the generators shown without an owner too; the trainer last.
             foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Assembly == typeof(TrainerDialog).Assembly).Reverse().ToArray())
                 if (!form.IsDisposed)
-                    form.Invoke((MethodInvoker)(() => form.Close()));
+                    OnUi(form, () => { form.Close(); return null; });
             m_ui.Join(5000);
         }
 
@@ -71,6 +71,9 @@ namespace Tests.Trainer
 
         private static string OnUi(Form form, Func<string> action)
         {
+            // A form is listed and visible before its window is made, and until then Mono's Invoke runs
+            // the action on the calling thread: wait until the UI thread has made it.
+            WaitFor(() => form.InvokeRequired ? form : null);
             return (string)form.Invoke(action);
         }
 
@@ -103,7 +106,7 @@ namespace Tests.Trainer
             // Init has run once the link of the mode is there or its error is shown.
             string link = mode == ComModes.TCP ? "m_client" : mode == ComModes.USB ? "m_usb" : "m_i2c_spi";
             System.Reflection.FieldInfo field = typeof(TrainerDialog).GetField(link, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-            WaitFor(() => OnUi(m_trainer, () => field.GetValue(m_trainer) != null || Console().Contains("Error in connect") ? "" : null));
+            WaitFor(() => OnUi(m_trainer, () => field.GetValue(m_trainer) != null || Control<TextBox>(m_trainer, "m_consoleText").Text.Contains("Error in connect") ? "" : null));
         }
 
         private string Console()
@@ -163,7 +166,7 @@ namespace Tests.Trainer
             Click(dialog, "m_ExecuteButton");
             Form box = WaitFor(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && (f.Text == "Done" || f.Text == "Continue")));
             string text = (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(box);
-            box.Invoke((MethodInvoker)(() => { box.DialogResult = box.Text == "Done" ? DialogResult.OK : DialogResult.No; }));
+            OnUi(box, () => { box.DialogResult = box.Text == "Done" ? DialogResult.OK : DialogResult.No; return null; });
             OnUi(dialog, () => { dialog.Close(); return null; });
             return text;
         }
