@@ -76,27 +76,23 @@ static void detach_thread()
         detach(current());
 }
 
-// recv, in Mono's GC-safe state once the thread is attached: an attached thread that blocks in
-// native code otherwise holds up every stop-the-world collection until data arrives.
-static ssize_t receive(int sock, unsigned char *buf, size_t size)
+static void read_monitor(Adapter *a)
 {
+    // Once attached (see set_event), the thread receives in Mono's GC-safe state: an attached thread
+    // that blocks in native code otherwise holds up every stop-the-world collection until data arrives.
     static auto attached = (void *(*)())dlsym(RTLD_DEFAULT, "mono_domain_get");
     static auto enter = (void *(*)(void **))dlsym(RTLD_DEFAULT, "mono_threads_enter_gc_safe_region_unbalanced");
     static auto leave = (void (*)(void *, void **))dlsym(RTLD_DEFAULT, "mono_threads_exit_gc_safe_region_unbalanced");
-    void *stackdata;
-    void *cookie = attached && enter && leave && attached() ? enter(&stackdata) : nullptr;
-    ssize_t n = recv(sock, buf, size, 0);
-    if (cookie)
-        leave(cookie, &stackdata);
-    return n;
-}
-
-static void read_monitor(Adapter *a)
-{
     unsigned char buf[4096];
-    ssize_t n;
-    while ((n = receive(a->sock, buf, sizeof(buf))) > 0)
+    for (;;)
     {
+        void *stackdata;
+        void *cookie = attached && enter && leave && attached() ? enter(&stackdata) : nullptr;
+        ssize_t n = recv(a->sock, buf, sizeof(buf), 0);
+        if (cookie)
+            leave(cookie, &stackdata);
+        if (n <= 0)
+            break;
         void *event = nullptr;
         {
             std::lock_guard<std::mutex> g(a->lock);
