@@ -199,15 +199,15 @@ namespace Alarms
         /// </summary>
         void m_eventFetcher_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // Result is read first. Once the form is disposed or the run was cancelled, the method
+            // Once the form is disposed, the run was cancelled or Publish failed, the method
             // returns before the requeue at the end, so the Publish loop stops and no checkbox of
             // a closed form is touched.
-            DataChangeNotification[] notificaions = (DataChangeNotification[])e.Result;
-
-            if (IsDisposed || e.Cancelled)
+            if (IsDisposed || e.Cancelled || e.Error != null)
             {
                 return;
             }
+
+            DataChangeNotification[] notificaions = (DataChangeNotification[])e.Result;
 
             if (notificaions != null && notificaions.Length > 0)
             {
