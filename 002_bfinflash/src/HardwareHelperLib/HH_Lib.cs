@@ -178,6 +178,7 @@ namespace HardwareHelperLib
                     bool do_the_job = false;
                     if (!String.IsNullOrEmpty(driver_name))
                     {
+                        sb.Length = 0;
                         Native.SetupDiGetDeviceRegistryProperty(hDevInfo, ref devInfoData,
                                                          Native.SPDRP_DEVICEDESC, IntPtr.Zero,
                                                          sb, Convert.ToUInt32(sb.Capacity), IntPtr.Zero);
@@ -230,8 +231,7 @@ namespace HardwareHelperLib
             {
                 if (hDevInfo != Native.INVALID_HANDLE_VALUE)
                 {
-                    if(Marshal.GetLastWin32Error() == 0) //List is cleard when errors occured
-                        Native.SetupDiDestroyDeviceInfoList(hDevInfo);
+                    Native.SetupDiDestroyDeviceInfoList(hDevInfo);
                 }
             }
 
@@ -260,11 +260,11 @@ namespace HardwareHelperLib
 
                 if (UseWindowHandle)
                 {
-                    Native.RegisterDeviceNotification(callback, ref devBroadcastDeviceInterface, Native.DEVICE_NOTIFY_ALL_INTERFACE_CLASSES|Native.DEVICE_NOTIFY_WINDOW_HANDLE);
+                    m_Notifications[callback] = Native.RegisterDeviceNotification(callback, ref devBroadcastDeviceInterface, Native.DEVICE_NOTIFY_ALL_INTERFACE_CLASSES|Native.DEVICE_NOTIFY_WINDOW_HANDLE);
                 }
                 else
                 {
-                    Native.RegisterDeviceNotification(callback, ref devBroadcastDeviceInterface, Native.DEVICE_NOTIFY_ALL_INTERFACE_CLASSES|Native.DEVICE_NOTIFY_SERVICE_HANDLE);
+                    m_Notifications[callback] = Native.RegisterDeviceNotification(callback, ref devBroadcastDeviceInterface, Native.DEVICE_NOTIFY_ALL_INTERFACE_CLASSES|Native.DEVICE_NOTIFY_SERVICE_HANDLE);
                 }
 
                 return true;
@@ -280,7 +280,12 @@ namespace HardwareHelperLib
         {
             try
             {
-                Native.UnregisterDeviceNotification(callback);
+                IntPtr handle;
+                if (m_Notifications.TryGetValue(callback, out handle))
+                {
+                    m_Notifications.Remove(callback);
+                    Native.UnregisterDeviceNotification(handle);
+                }
             }
             catch
             {
@@ -449,5 +454,7 @@ namespace HardwareHelperLib
         }
 
         private Version m_Version = new Version(1, 0, 0);
+
+        private Dictionary<IntPtr, IntPtr> m_Notifications = new Dictionary<IntPtr, IntPtr>();
     }
 }
