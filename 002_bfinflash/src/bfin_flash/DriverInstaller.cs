@@ -79,6 +79,7 @@ namespace bfin_flash
             string driver_path = Path.Combine(
                 Path.GetDirectoryName(typeof(Program).Assembly.Location),
                 "2011R1\\gnICE-drivers\\gnICE.inf");
+            base.Install(stateSaver);
             install_driver(driver_path);
         }
 
