@@ -101,7 +101,9 @@ namespace bfin_flash
             {
                 EndPoint remote = new IPEndPoint(IPAddress.Any, 0);
                 byte[] recbuffer = (byte[])ar.AsyncState;
-                int size = m_conn.EndReceiveFrom(ar, ref remote);
+                Socket conn = m_conn;
+                if (conn == null) return;
+                int size = conn.EndReceiveFrom(ar, ref remote);
                 // Datagrams shorter than 4 bytes are dropped silently. Only the low opcode byte,
                 // recbuffer[1], is examined.
                 if (size < 4) return;
@@ -196,11 +198,27 @@ namespace bfin_flash
                         break;
                 }
             }
+            catch (SocketException)
+            {
+                // A reset from a peer that has gone away ends only this receive.
+            }
+            catch (ObjectDisposedException)
+            {
+                // The socket was closed by Dispose while a receive was pending.
+            }
             finally
             {
-                // The receive is re-armed even after an early return or an exception. Exceptions
-                // still propagate.
-                AcceptIncommingUdpData();
+                // The receive is re-armed even after an early return or a socket error.
+                try
+                {
+                    AcceptIncommingUdpData();
+                }
+                catch (SocketException)
+                {
+                }
+                catch (ObjectDisposedException)
+                {
+                }
             }
         }
 
