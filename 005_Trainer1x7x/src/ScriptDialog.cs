@@ -153,6 +153,7 @@ namespace Trainer1x7x
         /// </summary>
         private void m_ExecuteButton_Click(object sender, EventArgs e)
         {
+            string[] scriptLines = m_scriptText.Lines;
             // Clear Read Data
             ThreadPool.QueueUserWorkItem(o =>
             {
@@ -171,7 +172,7 @@ namespace Trainer1x7x
 
                 bool gotData = false;
 
-                foreach (string line in m_scriptText.Lines)
+                foreach (string line in scriptLines)
                 {
 
                     // Comment lines are skipped without changing gotData.
