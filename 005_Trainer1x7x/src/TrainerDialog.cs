@@ -230,7 +230,10 @@ namespace Trainer1x7x
                 m_server.Stop();
             if (m_i2c_spi != null)
                 m_i2c_spi.Close();
+            if (m_pipe != null)
+                m_pipe.Close();
 
+            m_pipe = null;
             m_client = null;
             m_thread = null;
             m_port = null;
@@ -279,7 +282,7 @@ namespace Trainer1x7x
                     PipeDirection.InOut, PipeOptions.Asynchronous);
                     m_pipe.Connect(3000);
                     m_pipe.BeginRead(m_rx_buffer, 0, m_rx_buffer.Length, 
-                    new AsyncCallback(OnPipeDataRecieved), null);
+                    new AsyncCallback(OnPipeDataRecieved), m_pipe);
                 }
                 else if (Trainer1x7x.Properties.Settings.Default.ComMode == 5)
                 {
@@ -308,7 +311,16 @@ namespace Trainer1x7x
 
         private void OnPipeDataRecieved(IAsyncResult result)
         {
-            int length = m_pipe.EndRead(result);
+            NamedPipeClientStream pipe = (NamedPipeClientStream)result.AsyncState;
+            int length;
+            try
+            {
+                length = pipe.EndRead(result);
+            }
+            catch (Exception)
+            {
+                return;
+            }
             if (length == 0)
             {
                 m_consoleText.Invoke((MethodInvoker)(() =>
@@ -326,8 +338,8 @@ namespace Trainer1x7x
             {
                 m_consoleText.AppendText(consoletext + "\r\n");
             }));
-            m_pipe.BeginRead(m_rx_buffer, 0, m_rx_buffer.Length, 
-            new AsyncCallback(OnPipeDataRecieved), null);
+            pipe.BeginRead(m_rx_buffer, 0, m_rx_buffer.Length, 
+            new AsyncCallback(OnPipeDataRecieved), pipe);
         }
 
         private void TcpReadThread(object arg)
@@ -515,12 +527,12 @@ namespace Trainer1x7x
         public void EnterData(string text)
         {
             byte[] buffer = null;
-            buffer = ConvertBytesFromString(text, !m_CharFormatCheck.Checked);
-            string consoletext = "> " + ConvertStringFromBytes(buffer, 0, buffer.Length, !m_CharFormatCheck.Checked);
-            m_consoleText.AppendText(consoletext + "\r\n");
-            m_inputText.Text = m_inputText.Text.Trim();
             try
             {
+                buffer = ConvertBytesFromString(text, !m_CharFormatCheck.Checked);
+                string consoletext = "> " + ConvertStringFromBytes(buffer, 0, buffer.Length, !m_CharFormatCheck.Checked);
+                m_consoleText.AppendText(consoletext + "\r\n");
+                m_inputText.Text = m_inputText.Text.Trim();
                 m_lastTransmissionTime = Environment.TickCount;
                 if (Trainer1x7x.Properties.Settings.Default.ComMode == 2)
                 {
