@@ -100,9 +100,10 @@ namespace Trainer1x7x
 
 		private void EventThread(object args)
 		{
+			AutoResetEvent ev = m_event;
 			while (true)
 			{
-				m_event.WaitOne();
+				ev.WaitOne();
 				// Close clears this field before setting the event, which is how the loop learns
 				// to stop.
 				if (m_eventThread == null)
