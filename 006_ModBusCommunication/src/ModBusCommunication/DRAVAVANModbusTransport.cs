@@ -301,10 +301,13 @@ namespace ModBusCommunication
             {
                 try
                 {
-                    // Nothing locks this read, unlike the other bus operations. With retries <= 0
+                    // The shared lock is taken again for each attempt. With retries <= 0
                     // the first failure is rethrown, so the total number of attempts is retries +
                     // 1.
-                    fw_type = ModBus.GetDeviceFWInfo((byte)target);
+                    using (System.TimedLock.Lock(m_LockObject))
+                    {
+                        fw_type = ModBus.GetDeviceFWInfo((byte)target);
+                    }
                 }
                 catch (IOException)
                 {
