@@ -372,6 +372,8 @@ namespace ModBusCommunication
                     return NumberOfRegisters;
                 case "tint32array":
                     return NumberOfRegisters/2;
+                case "tuint32array":
+                    return NumberOfRegisters / 2;
                 case "tfloatarray":
                     return NumberOfRegisters / 2;
                 case "tbitpattern":
