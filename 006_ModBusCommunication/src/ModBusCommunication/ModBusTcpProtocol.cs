@@ -83,15 +83,14 @@ namespace ModBusCommunication
             byte[] response = null;
             if (oldVersion)
             {
-                // Bytes 2-4 stay zero from allocation. That gives protocol id 0 and a length high
-                // byte of 0.
+                // Bytes 2-3 stay zero from allocation. That gives protocol id 0.
                 byte[] msg = new byte[13 + data.Length];
                     msg[0] = (byte)((msgId & 0xFF00) >> 8);
                     msg[1] = (byte)(msgId & 0xFF);
                     // This is 7 bytes (unit, function, descr, subIndex, segment(2), length) plus
-                    // the data. For 255 bytes that is 262, which cannot be held in this single
-                    // byte.
-                    msg[5] = (byte)(7 + data.Length);
+                    // the data. For 255 bytes that is 262, so it is split over bytes 4 and 5.
+                    msg[4] = (byte)(((7 + data.Length) >> 8) & 0xFF);
+                    msg[5] = (byte)((7 + data.Length) & 0xFF);
                     msg[6] = m_monitoraddress;
                     msg[7] = 0x20;
                     msg[8] = descr;
@@ -114,7 +113,8 @@ namespace ModBusCommunication
                 msg[1] = (byte)(msgId & 0xFF);
                 // This is 11 bytes (unit, function, descr, subIndex, segment(2), chtNo(2),
                 // chtVersion(2), length) plus the data.
-                msg[5] = (byte)(11 + data.Length);
+                msg[4] = (byte)(((11 + data.Length) >> 8) & 0xFF);
+                msg[5] = (byte)((11 + data.Length) & 0xFF);
                 msg[6] = m_monitoraddress;
                 msg[7] = 0x23;
                 msg[8] = descr;
@@ -421,7 +421,7 @@ namespace ModBusCommunication
 
             // Unlike the other reads, this keeps everything from the unit address on, including
             // the function byte. A 9-byte reply therefore yields 3 bytes.
-            byte[] retval = new byte[response.Length-6];
+            byte[] retval = new byte[(ushort)((response[4] << 8) | response[5])];
 
             Array.Copy(response, 6, retval, 0, retval.Length);
             return retval;
