@@ -201,7 +201,7 @@ namespace Opc.Driver.IxraFen
             {
                 m_createdNodes.Add(NodeStructureCreator.CreateVariableNode(m_monitor,
                     m_monitor.MasterDataStore.TranslatePath(m_rootId, "ExternalTransducerInfo/Page1"),
-                    "SensorText", DataTypeIds.Boolean,
+                    "SensorText", DataTypeIds.String,
                     new VariableNodeExecuteable(new GetHandler(get_Page1SensorText), null),
                     null, false, VariableTypeIds.PropertyType,
                     ValueRanks.Scalar, null)
@@ -209,7 +209,7 @@ namespace Opc.Driver.IxraFen
 
                 m_createdNodes.Add(NodeStructureCreator.CreateVariableNode(m_monitor,
                     m_monitor.MasterDataStore.TranslatePath(m_rootId, "ExternalTransducerInfo/Page2"),
-                    "SensorText", DataTypeIds.Boolean,
+                    "SensorText", DataTypeIds.String,
                     new VariableNodeExecuteable(new GetHandler(get_Page2SensorText), null),
                     null, false, VariableTypeIds.PropertyType,
                     ValueRanks.Scalar, null)
@@ -217,7 +217,7 @@ namespace Opc.Driver.IxraFen
 
                 m_createdNodes.Add(NodeStructureCreator.CreateVariableNode(m_monitor,
                     m_monitor.MasterDataStore.TranslatePath(m_rootId, "ExternalTransducerInfo/Page3"),
-                    "SensorText", DataTypeIds.Boolean,
+                    "SensorText", DataTypeIds.String,
                     new VariableNodeExecuteable(new GetHandler(get_Page3SensorText), null),
                     null, false, VariableTypeIds.PropertyType,
                     ValueRanks.Scalar, null)
@@ -225,7 +225,7 @@ namespace Opc.Driver.IxraFen
 
                 m_createdNodes.Add(NodeStructureCreator.CreateVariableNode(m_monitor,
                     m_monitor.MasterDataStore.TranslatePath(m_rootId, "ExternalTransducerInfo/Page4"),
-                    "SensorText", DataTypeIds.Boolean,
+                    "SensorText", DataTypeIds.String,
                     new VariableNodeExecuteable(new GetHandler(get_Page4SensorText), null),
                     null, false, VariableTypeIds.PropertyType,
                     ValueRanks.Scalar, null)
@@ -391,9 +391,10 @@ namespace Opc.Driver.IxraFen
                 conn.Open();
                 OleDbCommand cmd = conn.CreateCommand();
                 cmd.CommandText = "SELECT * FROM [" + tableName + "] WHERE Index = " + index + ";";
+                OleDbDataReader reader = null;
                 try
                 {
-                    OleDbDataReader reader = cmd.ExecuteReader();
+                    reader = cmd.ExecuteReader();
                     if (reader.Read())
                     {
                         // The column names must match the database exactly, including the embedded
@@ -410,7 +411,11 @@ namespace Opc.Driver.IxraFen
                     reader.Close();
                 }
                 catch (Exception e) { throw new Exception("Couldn't fetch from database", e); }
-                conn.Close();
+                finally
+                {
+                    if (reader != null) reader.Close();
+                    conn.Close();
+                }
                 return XValues;
             }
 
