@@ -589,7 +589,19 @@ namespace Opc.Driver.IxraFen
                     else if (parts[i].ulshDescr == 7)
                     {
                         FlashBundle(buffer, (int)parts[i].DataOffset, (int)parts[i].ulSize);
-                        
+
+                        //Nested bundle may have left update mode, enter it again for the remaining parts
+                        if (sendToController)
+                        {
+                            id = m_bus.GetDeviceIdDecoded(m_flashRetries);
+                            if (!id.IsInUpdate)
+                            {
+                                if (!EnterUpdateMode(ref id))
+                                    throw new Exception("Couldn't put into update mode");
+                                if (id.UpdateVersion >= 2)
+                                    m_bus.FlashFWBlock(false, 0, (byte)2, 0x2468, (ushort)0xFFFF, (ushort)0xFFFF, null, m_flashRetries);
+                            }
+                        }
                     }
                     /*
                     * Code / Daten / Konfiguration
