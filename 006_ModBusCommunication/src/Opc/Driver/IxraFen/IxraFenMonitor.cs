@@ -478,6 +478,7 @@ namespace Opc.Driver.IxraFen
                 {
                     if (m_isDisposed)
                     {
+                        new_transport.Dispose();
                         return;
                     }
 
@@ -500,6 +501,7 @@ namespace Opc.Driver.IxraFen
                         new_modbus_transport.Disconnect();
                         if (m_connect_wait.WaitOne(2000))
                         {
+                            new_transport.Dispose();
                             return;
                         }
 
@@ -517,6 +519,7 @@ namespace Opc.Driver.IxraFen
                             new_modbus_transport.Disconnect();
                             if (m_connect_wait.WaitOne(2000))
                             {
+                                new_transport.Dispose();
                                 return;
                             }
                         }
@@ -527,6 +530,7 @@ namespace Opc.Driver.IxraFen
 
                 if (m_isDisposed)
                 {
+                    new_transport.Dispose();
                     return;
                 }
 
@@ -547,6 +551,7 @@ namespace Opc.Driver.IxraFen
                     {
                         Trace.TraceWarning("Couldn't load monitor ccw: " + e.Message);
                         new_modbus_transport.Disconnect();
+                        new_transport.Dispose();
                         return;
                     }
                 }
@@ -558,10 +563,12 @@ namespace Opc.Driver.IxraFen
                 // see a connected state without a register definition.
                 using (TimedLock lck = TimedLock.Lock(m_lockObject))
                 {
-                    // Checked again under the lock because Dispose may have run while the
-                    // definition was loading.
-                    if (m_isDisposed)
+                    // Checked again under the lock because Dispose or a disconnect may have run
+                    // while the definition was loading.
+                    if (m_isDisposed || m_modbus_ccw == null || m_connect_wait.WaitOne(0))
                     {
+                        new_modbus_transport.Disconnect();
+                        new_transport.Dispose();
                         return;
                     }
 
