@@ -350,13 +350,13 @@ namespace DRAVAVAN.Protocol
 						byte[] b = Encoding.UTF8.GetBytes(v);
 						// At most ArrayLength - 1 bytes are copied so the last byte of the field
 						// can stay zero as a terminator; a longer string is truncated.
-						Array.Copy(b, 0, data_buffer, off, Math.Min(b.Length, ArrayLength - 1));
-						// Zero-fills the rest of the field after the text. When the string is at
-						// least ArrayLength bytes long nothing is cleared here, so the last byte
-						// keeps whatever the buffer held.
-						if ((ArrayLength - b.Length) > 0)
+						int copied = Math.Min(b.Length, ArrayLength - 1);
+						Array.Copy(b, 0, data_buffer, off, copied);
+						// Zero-fills the rest of the field after the copied text, so the last
+						// byte always ends up zero.
+						if ((ArrayLength - copied) > 0)
 						{
-							Array.Clear(data_buffer, off + b.Length, ArrayLength - b.Length);
+							Array.Clear(data_buffer, off + copied, ArrayLength - copied);
 						}
 						break;
 					}
