@@ -392,7 +392,7 @@ namespace DRAVAVAN.Protocol
             data = null;
 
 
-            if (buffer == null || buffer.Length - offset < GetHeaderSize(buffer[offset]))
+            if (buffer == null || buffer.Length - offset < MINIMAL_HEADER_SIZE || buffer.Length - offset < GetHeaderSize(buffer[offset]))
             {
                 return -1;
             }
@@ -449,6 +449,7 @@ namespace DRAVAVAN.Protocol
             if (datalen > 0)
             {
                 data = GetBytes(queue, datalen);
+                if (data == null) return -1;
             }
 
             // The checksum is built in two parts, header bytes after the checksum field and then
