@@ -371,6 +371,7 @@ namespace DRAVAVAN.Protocol
 				// base2.
 				sectors[i].Sector_no = sector.Sector_no + i * sector.Sector_span;
 				sectors[i].Sector_span = sector.Sector_span;
+				sectors[i].TypeId = sector.TypeId;
 				sectors[i].Index = i;
 
 				// Each element gets its own copy of every argument, re-parented to that element,
@@ -401,7 +402,14 @@ namespace DRAVAVAN.Protocol
 					    tmp.Name = data_arg.Name;
 					    tmp.Offset = data_arg.Offset;
 					    tmp.Visible = data_arg.Visible;
+					    tmp.Range = data_arg.Range;
+					    tmp.Value = data_arg.Value;
+					    tmp.EnumType = data_arg.EnumType;
 					    tmp.Parent = arg;
+					    foreach (var child in data_arg)
+					    {
+						    tmp.Arguments.Add(child.Name, child.Copy(tmp));
+					    }
 					    arg.Arguments.Add(tmp.Name, tmp);
                     }
 
