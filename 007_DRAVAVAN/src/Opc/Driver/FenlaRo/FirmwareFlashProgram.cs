@@ -213,10 +213,10 @@ namespace Opc.Driver.FenlaRo
             }
             m_CurrentUploadedBytes = m_MaxUploadBytes;
         }
-        static private int CompareBundleFileBySector(BundleFile x, BundleFile y)
+        static private int CompareBundleFileBySector(BundleFile x, BundleFile y, int sectorSize)
         {
-            ulong x_addr = (ulong)x.SectorNo + (ulong)x.ByteOffsetDevice;
-            ulong y_addr = (ulong)y.SectorNo + (ulong)y.ByteOffsetDevice;
+            long x_addr = (long)x.SectorNo * sectorSize + x.ByteOffsetDevice;
+            long y_addr = (long)y.SectorNo * sectorSize + y.ByteOffsetDevice;
             return x_addr.CompareTo(y_addr);
         }
         private void FlashFiles(ICollection<BundleFile> files)
@@ -243,7 +243,7 @@ namespace Opc.Driver.FenlaRo
             List<BundleFile> sorted_files = new List<BundleFile>();
             foreach (BundleFile file in files)
                 sorted_files.Add(file);
-            sorted_files.Sort(new Comparison<BundleFile>(CompareBundleFileBySector));
+            sorted_files.Sort((x, y) => CompareBundleFileBySector(x, y, m_xml.FlashSectorSize));
             int totalLength = 0;
             foreach (BundleFile file in files)
             {
@@ -287,15 +287,16 @@ namespace Opc.Driver.FenlaRo
                                 break;
                             if (readed < 0)
                                 throw new Exception("Couldn't read file " + Path.GetFileName(cur.FilePath));
+                            int dataEnd = cur.ByteOffsetDevice + readed;
                             if (cur.ByteOffsetDevice > 0)
                             {
                                 for (int k = 0; k < cur.ByteOffsetDevice; k++)
                                     buffer[k] = 0xff;
                                 cur.ByteOffsetDevice = 0;
                             }
-                            if (readed < buffer.Length)
+                            if (dataEnd < buffer.Length)
                             {
-                                for (int i1 = readed; i1 < buffer.Length; i1++)
+                                for (int i1 = dataEnd; i1 < buffer.Length; i1++)
                                     buffer[i1] = 0xff;
                             }
                             //now, if there's a next file and it is in the same sector(s), we need to read it in our buffer too
@@ -407,6 +408,11 @@ namespace Opc.Driver.FenlaRo
                         file.Fallback = node.Attributes["type"] != null ? node.Attributes["type"].Value == "fallback" : false;
                         file.Checksum = node.Attributes["checksum"] != null ? Convert.ToUInt16(node.Attributes["checksum"].Value, 16) : (ushort)0;
                         file.ByteSize = new FileInfo(file.FilePath).Length;                        
+                        if (node.Attributes["checksum"] != null && GetFileChecksum(file.FilePath) != file.Checksum)
+                        {
+                            m_flashed_sections_status.AddLast(new KeyValuePair<string, string>(file.Name + (file.Fallback ? ".fallback" : ""), "Error: wrong checksum"));
+                            continue;
+                        }
                         if (Path.GetExtension(file.FilePath).ToLower() == ".mse")
                             mse_file = file;
                         else
