@@ -679,7 +679,13 @@ namespace Opc.Driver.FenlaRo
                         throw new OpcException("Couldn't read flash", StatusCodes.BadCommunicationError);
                     }
 
-                    InsertSectorMseXml(mse_w, sector, flash_values);
+                    XmlWriterSettings sector_settings = new XmlWriterSettings();
+                    sector_settings.ConformanceLevel = ConformanceLevel.Fragment;
+                    StringBuilder sector_xml = new StringBuilder();
+                    using (XmlWriter sector_w = XmlWriter.Create(sector_xml, sector_settings))
+                        InsertSectorMseXml(sector_w, sector, flash_values);
+                    using (XmlReader sector_r = XmlReader.Create(new StringReader(sector_xml.ToString())))
+                        mse_w.WriteNode(sector_r, true);
                 }
                 catch (Exception ex)
                 {
