@@ -151,7 +151,7 @@ public class OpcBaseProtocol
             length += nextRead;
         }
 
-        int readLength = 4;
+        int readLength = offset + 4;
         int protocolLength = Serialize.DecodeInt32(buffer,ref readLength);
 
         // in case of fragments we need to pull them all off
