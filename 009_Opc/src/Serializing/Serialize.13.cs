@@ -434,8 +434,11 @@ namespace Opc.Serializing
         {
             // The size is written as bits divided by 8, which is 2 bytes here. The other stream
             // decoders size their buffers the same way.
-            byte[] bytes = new byte[16/8];
-            stream.Read(bytes, 0, bytes.Length);
+            byte[] bytes = ReadBytes(stream, 16/8);
+            if (bytes.Length != 16/8)
+            {
+                throw new OpcException("Couldn't decode uint16", StatusCodes.BadDecodingError);
+            }
 			return BitConverter.ToUInt16(bytes, 0);
         }
 
@@ -448,8 +451,11 @@ namespace Opc.Serializing
         
         public static Int32 DecodeInt32(System.IO.Stream stream)
         {
-            byte[] bytes = new byte[32/8];
-            stream.Read(bytes, 0, bytes.Length);
+            byte[] bytes = ReadBytes(stream, 32/8);
+            if (bytes.Length != 32/8)
+            {
+                throw new OpcException("Couldn't decode int32", StatusCodes.BadDecodingError);
+            }
 			return BitConverter.ToInt32(bytes, 0);
         }
 
@@ -462,8 +468,11 @@ namespace Opc.Serializing
         
         public static Int16 DecodeInt16(System.IO.Stream stream)
         {
-            byte[] bytes = new byte[16/8];
-            stream.Read(bytes, 0, bytes.Length);
+            byte[] bytes = ReadBytes(stream, 16/8);
+            if (bytes.Length != 16/8)
+            {
+                throw new OpcException("Couldn't decode int16", StatusCodes.BadDecodingError);
+            }
 			return BitConverter.ToInt16(bytes, 0);
         }
 
@@ -476,8 +485,11 @@ namespace Opc.Serializing
         
         public static Int64 DecodeInt64(System.IO.Stream stream)
         {
-            byte[] bytes = new byte[64/8];
-            stream.Read(bytes, 0, bytes.Length);
+            byte[] bytes = ReadBytes(stream, 64/8);
+            if (bytes.Length != 64/8)
+            {
+                throw new OpcException("Couldn't decode int64", StatusCodes.BadDecodingError);
+            }
 			return BitConverter.ToInt64(bytes, 0);
         }
 
@@ -490,8 +502,11 @@ namespace Opc.Serializing
         
         public static UInt64 DecodeUInt64(System.IO.Stream stream)
         {
-            byte[] bytes = new byte[64/8];
-            stream.Read(bytes, 0, bytes.Length);
+            byte[] bytes = ReadBytes(stream, 64/8);
+            if (bytes.Length != 64/8)
+            {
+                throw new OpcException("Couldn't decode uint64", StatusCodes.BadDecodingError);
+            }
 			return BitConverter.ToUInt64(bytes, 0);
         }
         
@@ -514,8 +529,11 @@ namespace Opc.Serializing
         
         public static UInt32 DecodeUInt32(System.IO.Stream stream)
         {
-            byte[] bytes = new byte[32/8];
-            stream.Read(bytes, 0, bytes.Length);
+            byte[] bytes = ReadBytes(stream, 32/8);
+            if (bytes.Length != 32/8)
+            {
+                throw new OpcException("Couldn't decode uint32", StatusCodes.BadDecodingError);
+            }
 			return BitConverter.ToUInt32(bytes, 0);
         }
         
@@ -529,8 +547,11 @@ namespace Opc.Serializing
         
         public static Guid DecodeGuid(System.IO.Stream stream)
         {
-            byte[] bytes = new byte[128/8];
-            stream.Read(bytes, 0, bytes.Length);
+            byte[] bytes = ReadBytes(stream, 128/8);
+            if (bytes.Length != 128/8)
+            {
+                throw new OpcException("Couldn't decode guid", StatusCodes.BadDecodingError);
+            }
 			return new Guid(bytes);
         }
 
@@ -567,8 +588,11 @@ namespace Opc.Serializing
         
         public static double DecodeDouble(System.IO.Stream stream)
         {
-            byte[] bytes = new byte[64/8];
-            stream.Read(bytes, 0, bytes.Length);
+            byte[] bytes = ReadBytes(stream, 64/8);
+            if (bytes.Length != 64/8)
+            {
+                throw new OpcException("Couldn't decode double", StatusCodes.BadDecodingError);
+            }
 			return BitConverter.ToDouble(bytes, 0);
         }
 
@@ -581,8 +605,11 @@ namespace Opc.Serializing
         
         public static float DecodeSingle(System.IO.Stream stream)
         {
-            byte[] bytes = new byte[32/8];
-            stream.Read(bytes, 0, bytes.Length);
+            byte[] bytes = ReadBytes(stream, 32/8);
+            if (bytes.Length != 32/8)
+            {
+                throw new OpcException("Couldn't decode single", StatusCodes.BadDecodingError);
+            }
 			return BitConverter.ToSingle(bytes, 0);
         }
 
