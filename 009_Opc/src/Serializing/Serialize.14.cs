@@ -3,6 +3,7 @@ using System.IO;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
 using Opc.Types;
 using Opc;
 using Opc.Serializing;
@@ -21,6 +22,7 @@ namespace Opc.Serializing
         /// <returns></returns>
         public static Variant DecodeVariant(Stream stream)
         {
+            RuntimeHelpers.EnsureSufficientExecutionStack();
             var encodingMask = (ulong)DecodeByte(stream);
             var builtInType = (BuiltInType)(byte)(int)(encodingMask & 0x3F);
             var hasArrayDimensions = (encodingMask & 0x80) != 0;
