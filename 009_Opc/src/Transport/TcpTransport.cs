@@ -60,7 +60,15 @@ class TcpTransport
         {
             Socket socket = new Socket(AddressFamily.InterNetwork,SocketType.Stream, ProtocolType.IP);
             
-            socket.Connect(url,port);
+            try
+            {
+                socket.Connect(url,port);
+            }
+            catch
+            {
+                socket.Close();
+                throw;
+            }
             
             return new TcpConnection(socket);
         }
