@@ -56,6 +56,8 @@ namespace Opc.Serializing
           return DecodeArgument(stream);
         case NodeIds.EnumValueInfo_Encoding_DefaultBinary:
           return DecodeEnumValueInfo(stream);
+        case NodeIds.TimeZoneDataType_Encoding_DefaultBinary:
+          return DecodeTimeZoneDataType(stream);
         case NodeIds.ArrayTestType_Encoding_DefaultBinary:
           return DecodeArrayTestType(stream);
         case NodeIds.RelativePathElement_Encoding_DefaultBinary:

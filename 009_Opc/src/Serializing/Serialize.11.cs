@@ -41,6 +41,7 @@ namespace Opc.Serializing
                 case NodeIds.ApplicationDescription_Encoding_DefaultBinary: EncodeApplicationDescription((ApplicationDescription)obj, stream); break;
                 case NodeIds.Argument_Encoding_DefaultBinary: EncodeArgument((Argument)obj, stream); break;
                 case NodeIds.EnumValueInfo_Encoding_DefaultBinary: EncodeEnumValueInfo((EnumValueInfo)obj, stream); break;
+                case NodeIds.TimeZoneDataType_Encoding_DefaultBinary: EncodeTimeZoneDataType((TimeZoneDataType)obj, stream); break;
                 case NodeIds.ArrayTestType_Encoding_DefaultBinary: EncodeArrayTestType((ArrayTestType)obj, stream); break;
                 case NodeIds.RelativePathElement_Encoding_DefaultBinary: EncodeRelativePathElement((RelativePathElement)obj, stream); break;
                 case NodeIds.RelativePath_Encoding_DefaultBinary: EncodeRelativePath((RelativePath)obj, stream); break;

@@ -253,6 +253,7 @@ namespace Opc.Types
         ProgramStateMachine_Suspended = 2404,
         ProgramStateMachine_Halted = 2406,
         EnumValueInfo_Encoding_DefaultBinary = 8251,
+        TimeZoneDataType_Encoding_DefaultBinary = 8917,
     }
 
     /// <summary>

@@ -13,7 +13,7 @@ namespace Opc.Types
     {
         public NodeIds BinaryEncodingId
         {
-            get { return NodeIds.Unspecified; }
+            get { return NodeIds.TimeZoneDataType_Encoding_DefaultBinary; }
         }
 
         #region Public Properties
