@@ -454,7 +454,7 @@ namespace Opc.Types
                         ((Array)m_value).SetValue(new ExtensionObject(((IOpcObject[])value)[i]), i);
                     }
                 }
-                else if(value is Enum[])
+                else if(value is Enum[] || type.GetElementType().IsEnum)
                 {
                     // Enum arrays are reported as Int32, but the enum array itself is stored
                     // unchanged.
@@ -804,8 +804,12 @@ namespace Opc.Types
                 reader.ReadStartElement();
                 XmlSerializer serializer = new XmlSerializer(type);
                 m_value = serializer.Deserialize(reader);
+                reader.ReadEndElement();
             }
-            reader.ReadEndElement();
+            else
+            {
+                reader.Skip();
+            }
             reader.ReadEndElement();
 
         }
@@ -817,6 +821,17 @@ namespace Opc.Types
         private static Type ResolveValueType(string name)
         {
             Type type = string.IsNullOrEmpty(name) ? null : Type.GetType(name);
+            if (type == null && !string.IsNullOrEmpty(name))
+            {
+                foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+                {
+                    type = assembly.GetType(name);
+                    if (type != null)
+                    {
+                        break;
+                    }
+                }
+            }
             if (type == typeof(void))
             {
                 return type;
@@ -1005,8 +1020,12 @@ namespace Opc.Types
                 reader.ReadStartElement();
                 XmlSerializer serializer = new XmlSerializer(type);
                 m_object = serializer.Deserialize(reader);
+                reader.ReadEndElement();
             }
-            reader.ReadEndElement();
+            else
+            {
+                reader.Skip();
+            }
         }
 
         /// <summary>
