@@ -63,7 +63,7 @@ namespace Explorer
 						output += (elem == null) ? "Null, " : $"{elem}, ";
 					}
 
-					output = output.Substring(0, output.Length - 2);
+					if (arr.Length > 0) output = output.Substring(0, output.Length - 2);
 					output += "}";
 
 					return output;
@@ -750,7 +750,7 @@ namespace Explorer
 					case AttributeIds.UserWriteMask: value = (AttributeWriteMask)e.ChangedItem.Value; break;
 					case AttributeIds.IsAbstract: value = (bool)e.ChangedItem.Value; break;
 					case AttributeIds.Symmetric: value = (bool)e.ChangedItem.Value; break;
-					case AttributeIds.InverseName: value = new QualifiedName((string)e.ChangedItem.Value); break;
+					case AttributeIds.InverseName: value = new LocalizedText((string)e.ChangedItem.Value); break;
 					case AttributeIds.ContainsNoLoops: value = (bool)e.ChangedItem.Value; break;
 					case AttributeIds.EventNotifier: value = (EventNotifiers)e.ChangedItem.Value; break;
 					// DisplayVariant already holds a typed value produced by
