@@ -48,7 +48,9 @@ namespace DRAVAVAN
 
         public void set_ID(Variant value, Dictionary<string, object> user_args)
         {
-            Config.ID = Convert.ToInt32(value);
+            int newId = Convert.ToInt32(value);
+            Config.ID = newId;
+            this.m_id = newId;
             AppSettings.Default.Save();
         }
         #endregion
