@@ -244,9 +244,8 @@ namespace Opc
                 variable.NodeClass = Types.NodeClass.Variable;
                 Types.NodeId variableId = new Types.NodeId(GetNewNummericId(), m_namespace);
                 variable.NodeId = variableId;
-                // ValueRank is set to the number of parameters, so a method with 3 parameters gets
-                // 3 here. The output argument node below always uses 1.
-                variable.ValueRank = parameterInfo.Length;
+                // ValueRank is 1, a one-dimensional array, as for the output argument node below.
+                variable.ValueRank = 1;
                 var arguments = new Opc.Types.Argument[parameterInfo.Length];
                 for (int i = 0; i < arguments.Length; i++)
                 {
