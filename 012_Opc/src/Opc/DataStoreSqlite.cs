@@ -205,6 +205,7 @@ namespace Opc
                 SQLite3Api.sqlite3_bind_blob(preparedsql, 13, ms.GetBuffer(), (int)ms.Position, (IntPtr)(-1));
                 SQLite3Api.sqlite3_bind_text(preparedsql, 14, (type.DataType == null ? "" : type.DataType.ToString()), (type.DataType == null || type.DataType.ToString() == "" ? 0 : type.DataType.ToString().Length), (IntPtr)(-1));
                 SQLite3Api.sqlite3_bind_int(preparedsql, 15, type.ValueRank);
+                SQLite3Api.sqlite3_bind_int(preparedsql, 8, (type.IsAbstract ? 1 : 0));
 
                 string buffer = "";
 
@@ -256,7 +257,10 @@ namespace Opc
 
                     if (SQLite3Api.sqlite3_step(m_insertSql) != SqliteErrors.DONE)
                     {
-                        throw new Exception("Could not execute SQL statement: " + SQLite3Api.sqlite3_errmsg(m_db));
+                        var error = SQLite3Api.sqlite3_errmsg(m_db);
+                        SQLite3Api.sqlite3_clear_bindings(m_insertSql);
+                        SQLite3Api.sqlite3_reset(m_insertSql);
+                        throw new Exception("Could not execute SQL statement: " + error);
                     }
 
                     if (SQLite3Api.sqlite3_clear_bindings(m_insertSql) != SqliteErrors.OK)
