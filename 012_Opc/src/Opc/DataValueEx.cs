@@ -13,6 +13,7 @@ namespace Opc
             NodeId = id;
             Attribute = attribute;
             Value = value;
+            StatusCode = error;
             SourceTimestamp = sourceTime;
         }
 
