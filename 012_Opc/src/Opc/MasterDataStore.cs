@@ -609,6 +609,7 @@ namespace Opc
                 if (value.Attribute != AttributeIds.Value)
                 {
                     purenodeids.Add(value.NodeId);
+                    value.StatusCode = StatusCodes.BadNodeIdExists;
                     purevalues.AddLast(value);
                 }
                 //nontrivial case which must be written in respective datastore
@@ -933,6 +934,7 @@ namespace Opc
                 if (value.Attribute != AttributeIds.Value)
                 {
                     purenodeids.Add(value.NodeId);
+                    value.StatusCode = StatusCodes.BadNodeIdExists;
                     purevalues.AddLast(value);
                 }
                 //nontrivial case which must be read in respective datastore
