@@ -1305,11 +1305,18 @@ namespace Opc
 
             void CallAsyncThread(object arg)
             {
-                CallRequest callRequest = (CallRequest)arg;
-                IOpcResponse response = Call(callRequest);
-                using (MemoryStream ms = new MemoryStream())
+                try
                 {
-                    OpcBaseProtocol.TransmitMessage(m_tcpSession, response, callRequest.RequestId, ms);
+                    CallRequest callRequest = (CallRequest)arg;
+                    IOpcResponse response = Call(callRequest);
+                    using (MemoryStream ms = new MemoryStream())
+                    {
+                        OpcBaseProtocol.TransmitMessage(m_tcpSession, response, callRequest.RequestId, ms);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    OpcTcpServer.LogException("Exception in CallAsyncThread", ex, EventLogEntryType.Error);
                 }
             }
 
