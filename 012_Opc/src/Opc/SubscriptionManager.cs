@@ -298,10 +298,11 @@ namespace Opc
             }
 
             bool alreadyExists;
-            // When the data store rejects the node, the result keeps its default status code and
+            // When the data store rejects the node, the result reports an unknown node and
             // carries no item id.
             if (!m_datastore.CreateSubscribedItem(request.ItemToMonitor.NodeId, (AttributeIds)request.ItemToMonitor.AttributeId, out alreadyExists))
             {
+                result.StatusCode = StatusCodes.BadNodeIdUnknown;
                 return result;
             }
 
@@ -351,10 +352,13 @@ namespace Opc
             result.RevisedSamplingInterval = item.SamplingInterval;
 
             ValueSubscriber subscriber;
-            // The sampler is retuned only when the interval actually changed, and it takes this
-            // item's interval even if other clients asked for a faster one.
+            // The sampler is retuned only when the interval actually changed, and it takes the
+            // fastest interval any client asked for on this node.
             if (oldSamplingInterval != item.SamplingInterval && m_valueSubscribers.TryGetValue(item.NodeId.Namespace, out subscriber)) {
-                subscriber.SetFrequence (item.NodeId, item.SamplingInterval);
+                double fastest = GetFastestSamplingInterval(item.NodeId, item.Attribute);
+                if (fastest < Double.MaxValue) {
+                    subscriber.SetFrequence (item.NodeId, fastest);
+                }
             }
 
             return result;
@@ -375,6 +379,22 @@ namespace Opc
                 }
             }
             return false;
+        }
+
+        private double GetFastestSamplingInterval(NodeId nodeId, AttributeIds attribute) {
+            double fastest = Double.MaxValue;
+            foreach (ConcurrentDictionary<uint, Subscription> clientData in m_Subscriptions.Values) {
+                if (clientData == null) {
+                    continue;
+                }
+                foreach (var subscription in clientData.Values) {
+                    MonitoredItem found = subscription.GetItem(nodeId, attribute);
+                    if (found != null) {
+                        fastest = Math.Min(fastest, found.SamplingInterval);
+                    }
+                }
+            }
+            return fastest;
         }
 
         public bool RemoveMonitoredItem(NodeId clientId, uint subscriptionId, uint itemId)
@@ -1014,10 +1034,10 @@ namespace Opc
                             }
                         }
                     }
-                }
 
-                // update flag
-                _recalculateHasNotifications();
+                    // update flag
+                    _recalculateHasNotifications();
+                }
 
                 return pending;
             }
@@ -1034,20 +1054,24 @@ namespace Opc
                 LinkedList<KeyValuePair<MonitoredItem, IEnumerable<BaseEventType>>> pending =
                     new LinkedList<KeyValuePair<MonitoredItem, IEnumerable<BaseEventType>>>();
 
-                // This runs without the notification lock, unlike the value dequeue.
-                foreach (var clientData in m_MonitoredItems.Values)
+                // Taken together with AddEvent, so events are not enqueued into a queue that is
+                // being swapped out.
+                lock (m_notification_lock)
                 {
-                    foreach (var itemData in clientData.Values)
+                    foreach (var clientData in m_MonitoredItems.Values)
                     {
-                        IEnumerable<BaseEventType> events = itemData.DequeueWaitingEvents();
-                        if (events != null)
+                        foreach (var itemData in clientData.Values)
                         {
-                            pending.AddLast(new KeyValuePair<MonitoredItem, IEnumerable<BaseEventType>>(itemData, events));
+                            IEnumerable<BaseEventType> events = itemData.DequeueWaitingEvents();
+                            if (events != null)
+                            {
+                                pending.AddLast(new KeyValuePair<MonitoredItem, IEnumerable<BaseEventType>>(itemData, events));
+                            }
                         }
                     }
-                }
 
-                _recalculateHasNotifications();
+                    _recalculateHasNotifications();
+                }
 
                 return pending;
             }
@@ -1115,6 +1139,7 @@ namespace Opc
 
                 // check that the node itself is an event source / notifier,
                 // has the attribute EventNotifier and that at least one subscription exists.
+                lock (m_notification_lock) {
                 var item = GetItem (ev.SourceNode, AttributeIds.EventNotifier);
                 if (item != null && item.AddEvent (ev)) {
                     result = true;
@@ -1128,6 +1153,7 @@ namespace Opc
                         result = true;
                         m_hasNotifications = true;
                     }
+                }
                 }
 
                 return result;
