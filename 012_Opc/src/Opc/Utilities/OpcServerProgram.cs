@@ -95,7 +95,7 @@ namespace Opc.Utilities
                 this.Suspend();
 
             // A Thread can be started only once, so Reset prepares a new one each time; Resume
-            // will not recreate it after a start.
+            // calls Reset again once a started thread has ended.
             this.m_workerThread = new Thread(this.DoWorkInternal);
             m_workerThread.Name = "OpcServerProgramInternalWork";
             m_workerThread.IsBackground = true;
@@ -105,9 +105,10 @@ namespace Opc.Utilities
 
         public override void Resume()
         {
-            // Resume creates a thread only when none exists; calling it twice without Reset tries
-            // to start the same thread again, which throws.
-            if (this.m_workerThread == null)
+            // Resume creates a thread when none exists or the previous one has already ended.
+            if (this.m_workerThread == null
+                || (!this.m_workerThread.IsAlive
+                    && (this.m_workerThread.ThreadState & System.Threading.ThreadState.Unstarted) == 0))
                 this.Reset();
 
             ChangeStatus(ProgramStates.Running);
