@@ -288,7 +288,9 @@ namespace DRAVAVAN.ServerSettings
 		/// </summary>
 		public static MonitorConfiguration ReloadMonitor(int id)
 		{
+			AppSettings cached = m_file;
 			AppSettings sett = AppSettings.Load();
+			m_file = cached;
 			MonitorConfiguration ambmo = null;
 			MonitorConfiguration file_mo = null;
 
