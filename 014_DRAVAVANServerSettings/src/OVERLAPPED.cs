@@ -9,8 +9,8 @@ namespace DRAVAVAN.ServerSettings
 	[StructLayout(LayoutKind.Sequential)]
 	public struct OVERLAPPED
 	{
-		public Int32 Internal;
-		public Int32 InternalHigh;
+		public IntPtr Internal;
+		public IntPtr InternalHigh;
 		public Int32 Offset;
 		public Int32 OffsetHigh;
 		public IntPtr hEvent;        
