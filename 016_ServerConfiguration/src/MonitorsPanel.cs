@@ -93,6 +93,8 @@ namespace ServerConfiguration
                 foreach (int port in comPorts)
                     m_comPortCombo.Items.Add(port.ToString());
 
+                m_comPortCombo.Text = config.ComPort.ToString();
+
                 m_RemoveButton.Enabled = true;
             }
 
