@@ -312,8 +312,8 @@ namespace SpectrumViewer
 
         /// <summary>
         /// Runs on a worker thread. The lock keeps Publish from overlapping the timer's reads and
-        /// the session close. Every exception becomes a null result, so e.Error stays null and the
-        /// completion handler can read e.Result.
+        /// the session close. An exception is passed on in e.Error so the completion handler can
+        /// report it.
         /// </summary>
         private void m_eventFetcher_DoWork(object sender, DoWorkEventArgs e)
         {
@@ -329,6 +329,7 @@ namespace SpectrumViewer
             catch (Exception)
             {
                 e.Result = null;
+                throw;
             }
         }
 
@@ -340,13 +341,20 @@ namespace SpectrumViewer
         {
             try
             {
-                DataChangeNotification[] responses = (DataChangeNotification[])e.Result;
-
-                if (IsDisposed || e.Cancelled)
+                if (IsDisposed || e.Cancelled || sender != m_eventFetcher)
                 {
                     // Returning here skips the re-arm, which ends the fetch loop.
                     return;
                 }
+
+                if (e.Error != null)
+                {
+                    // A failed Publish ends the fetch loop instead of retrying at once.
+                    MessageBox.Show(this, e.Error.Message, this.Text);
+                    return;
+                }
+
+                DataChangeNotification[] responses = (DataChangeNotification[])e.Result;
 
                 if (responses != null && responses.Length > 0)
                 {
@@ -365,7 +373,7 @@ namespace SpectrumViewer
 
                                 if (spectrum.Spectrum1YValues != null)
                                 {
-                                    for (int y = 0; y < spectrum.Spectrum1YValues.Length; y++)
+                                    for (int y = 0; y < spectrum.Spectrum1YValues.Length && y < list.Count; y++)
                                     {
                                         list[y].Y = spectrum.Spectrum1YValues[y];
                                         m_maxY = Math.Max(m_maxY, list[y].Y);
