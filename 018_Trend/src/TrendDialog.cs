@@ -255,13 +255,13 @@ namespace Trend
         /// </summary>
         void m_eventFetcher_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            Opc.Types.DataChangeNotification[] results = (Opc.Types.DataChangeNotification[])e.Result;
-            
             // check if form disposed.
-            if (this.IsDisposed || e.Cancelled)
+            if (this.IsDisposed || e.Cancelled || e.Error != null || sender != m_eventFetcher)
             {
                 return;
             }
+            
+            Opc.Types.DataChangeNotification[] results = (Opc.Types.DataChangeNotification[])e.Result;
             
             if (results != null && results.Length > 0)
             {
