@@ -467,7 +467,7 @@ namespace Opc.Driver.FenlaRo
 
                 using (TimedLock lck = TimedLock.Lock(m_lockObject))
                 {
-                    if (m_isDisposed)
+                    if (m_isDisposed || m_connect_wait.WaitOne(0))
                     {
                         new_transport.Dispose();
                         return;
