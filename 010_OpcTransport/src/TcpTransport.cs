@@ -69,7 +69,15 @@ namespace Opc.Transport
 			try
 			{
 				var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.IP);
-				socket.Connect(url, port);
+				try
+				{
+					socket.Connect(url, port);
+				}
+				catch
+				{
+					socket.Close();
+					throw;
+				}
 
 				return new TcpConnection(socket);
 			}
