@@ -191,6 +191,8 @@ namespace Tests.Clients
                     return null;
                 });
                 Assert.Equal(1234, m_device[0x104]);
+                // an empty array value is shown as {}
+                Assert.Equal("{}", new Explorer.ExplorerDialog.DisplayVariant(new int[0]).ToString());
             }
         }
 
@@ -246,6 +248,8 @@ namespace Tests.Clients
                 TargetInvocationException error = Assert.Throws<TargetInvocationException>(() => handler("AlarmsDialog_Load", EventArgs.Empty));
                 Assert.IsType<OpcException>(error.InnerException);
                 handler("AlarmsDialog_FormClosing", new FormClosingEventArgs(CloseReason.UserClosing, false));
+                // a Publish that failed (the session closed) ends the fetch loop
+                handler("m_eventFetcher_RunWorkerCompleted", new RunWorkerCompletedEventArgs(null, new OpcException("closed", StatusCodes.BadSessionIdInvalid), false));
                 form.Dispose();
                 return null;
             });

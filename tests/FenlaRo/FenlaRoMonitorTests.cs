@@ -156,6 +156,13 @@ namespace Tests.FenlaRo
         }
 
         [Fact]
+        public void BundleFileWithAWrongChecksumIsNotFlashed()
+        {
+            Assert.NotEqual("", m_s.Flash(Tar("meta.xml", "<Bundle cht=\"1077\"><File name=\"app.bin\" sector_no=\"10\" checksum=\"0000\"/></Bundle>", "app.bin", "application"), true));
+            Assert.Equal(new string[] { "Error: wrong checksum" }, m_s.Client.ReadByPath("/Objects/Monitor/FirmwareFlashProgram/FinalResultData/FlashedSectionsStatus"));
+        }
+
+        [Fact]
         public void BundleWithoutMetaFileFails()
         {
             Assert.Equal("Error during flash upload: No meta file in bundle", m_s.Flash(Tar("app.bin", "application"), true));

@@ -106,6 +106,9 @@ namespace Tests.MonitorSearch
             NodeId program = m_server.Client.TranslateBrowsePathsToNodeIds("SearchRS232MonitorProgram", m_search);
             NodeId number = m_server.Client.TranslateBrowsePathsToNodeIds("CurrentState/Number", program);
             m_server.Client.Call(program, m_server.Client.TranslateBrowsePathsToNodeIds("Start", program));
+            // a suspended search resumes on a new thread
+            m_server.Client.Call(program, m_server.Client.TranslateBrowsePathsToNodeIds("Suspend", program));
+            m_server.Client.Call(program, m_server.Client.TranslateBrowsePathsToNodeIds("Resume", program));
             m_server.Client.Call(program, m_server.Client.TranslateBrowsePathsToNodeIds("Halt", program));
             Assert.Equal(4u, m_server.Client.Read(number));
             Assert.Empty((string[])m_server.Client.Read(m_server.Client.TranslateBrowsePathsToNodeIds("FoundMonitors", program)));

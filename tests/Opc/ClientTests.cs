@@ -76,6 +76,8 @@ namespace Tests.Opc
             Assert.Equal("DRAVAVAN Engineering", client.ReadByPath("/Objects/Server/ServerStatus/BuildInfo/ManufacturerName"));
             Assert.Equal("DRAVAVAN OPC Server", client.ReadByPath("BuildInfo/ProductName", ServerStatus, AttributeIds.Value));
             Assert.Equal(new QualifiedName("Server").Name, ((QualifiedName)client.Read(new NodeId(NodeIds.Server), AttributeIds.BrowseName)).Name);
+            // BaseVariableType (i=62) is abstract in the seed
+            Assert.Equal(true, client.Read(new NodeId(62, 0), AttributeIds.IsAbstract));
 
             (object value, StatusCodes status)[] all = client.Read(new NodeId(NodeIds.Server), true);
             Assert.Equal(Enum.GetValues(typeof(AttributeIds)).Length, all.Length);
@@ -141,6 +143,8 @@ namespace Tests.Opc
             {
                 uint subscription = client.CreateSubscription(100, 60, 5);
                 client.CreateMonitoredItems(subscription, new NodeId[] { EnabledFlag }, new uint[] { 7 }, 10);
+                // a namespace no store holds
+                Assert.Throws<OpcException>(() => client.CreateMonitoredItems(subscription, new NodeId[] { new NodeId(1, 9) }, new uint[] { 8 }, 10));
                 client.Write(EnabledFlag, true);
 
                 MonitoredItemNotification change = null;
@@ -177,6 +181,7 @@ namespace Tests.Opc
             OpcException error = Assert.Throws<OpcException>(() => client.Read(new NodeId(999999, 0)));
             // the SQLite store answers an id it doesn't hold with BadNodeIdInvalid
             Assert.Equal(StatusCodes.BadNodeIdInvalid, error.Status);
+            Assert.Equal(StatusCodes.BadNodeIdExists, Assert.Throws<OpcException>(() => client.Read(new NodeId(999999, 0), AttributeIds.DisplayName)).Status);
             client.Disconnect();
         }
 

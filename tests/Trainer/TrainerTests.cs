@@ -172,6 +172,15 @@ namespace Tests.Trainer
         }
 
         [Fact]
+        public void InputThatIsNotHexIsReportedInTheConsole()
+        {
+            StartTrainer(s_monitorPort);
+            OpenForm<TrainerDialog>();
+            OnUi(m_trainer, () => { m_trainer.EnterData("zz"); return null; });
+            WaitForConsole("Error in write");
+        }
+
+        [Fact]
         public void ConvertSelectionShowsBothByteOrders()
         {
             StartTrainer(s_monitorPort);
