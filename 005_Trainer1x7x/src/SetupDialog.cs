@@ -106,7 +106,7 @@ namespace Trainer1x7x
             // The adapters the D2XX driver lists; without a driver the serial is typed in.
             try
             {
-                m_UsbSerialCombo.Items.AddRange(DRAVAVAN.FDTI.GetFdtiPortsNative());
+                m_UsbSerialCombo.Items.AddRange(DRAVAVAN.Ftdi.GetFtdiPortsNative());
             }
             catch (Exception)
             {

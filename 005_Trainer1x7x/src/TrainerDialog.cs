@@ -27,7 +27,7 @@ namespace Trainer1x7x
         private Button m_ClearButton;
 
         private SerialPort m_port;
-        private UsbFdtiPort m_usb;
+        private UsbFtdiPort m_usb;
         private TcpClient m_client;
         private TcpListener m_server;
         private Thread m_thread;
@@ -256,7 +256,7 @@ namespace Trainer1x7x
                 }
                 else if (Trainer1x7x.Properties.Settings.Default.ComMode == 2)
                 {
-                    m_usb = new UsbFdtiPort(Trainer1x7x.Properties.Settings.Default.UsbSerial,
+                    m_usb = new UsbFtdiPort(Trainer1x7x.Properties.Settings.Default.UsbSerial,
                     Trainer1x7x.Properties.Settings.Default.UsbBaud);
                     m_usb.DataReceived += m_usb_DataReceived;
                     m_usb.Open();

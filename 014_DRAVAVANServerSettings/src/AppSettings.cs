@@ -388,7 +388,7 @@ namespace DRAVAVAN.ServerSettings
         public string ComProtocol { get; set; }
 
 		/// <summary>
-		/// The monitor's communication type, can be FDTI, TCP, etc.
+		/// The monitor's communication type, can be FTDI, TCP, etc.
 		/// </summary>
 		public string ComType { get; set; }
 

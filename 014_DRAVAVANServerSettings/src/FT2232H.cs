@@ -510,7 +510,7 @@ namespace FTDI
 		/// this vendor and product, so each two-channel chip is listed once; returns an empty array
 		/// when none match.
 		/// </summary>
-		public static string[] GetFdtiPorts()
+		public static string[] GetFtdiPorts()
 		{
 			System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string>();
 			System.Management.ManagementObjectSearcher managementObjectSearcher = new System.Management.ManagementObjectSearcher("SELECT * FROM Win32_PnPEntity WHERE Service = 'FTDIBUS'");

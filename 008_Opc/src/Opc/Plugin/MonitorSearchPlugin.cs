@@ -462,11 +462,11 @@ namespace Opc.Plugin
             string[] ports = null;
             try
             {
-                ports = DRAVAVAN.FDTI.GetFdtiPortsNative();
+                ports = DRAVAVAN.Ftdi.GetFtdiPortsNative();
             }
             catch
             {
-                ports = DRAVAVAN.FDTI.GetFdtiPortsWindows();
+                ports = DRAVAVAN.Ftdi.GetFtdiPortsWindows();
             }
 
             if (ports == null) return new Variant[] { new Variant(null) };

@@ -21,11 +21,11 @@ namespace Opc.Driver.IxraFen
                         // number.
                         if (!string.IsNullOrEmpty(config.UsbMac))
                         {
-                            transport = new UsbFdtiCommunication(config.UsbMac, config.ComBaudrate);
+                            transport = new UsbFtdiCommunication(config.UsbMac, config.ComBaudrate);
                         }
                         else
                         {
-                            transport = new UsbFdtiCommunication(config.ComPort, config.ComBaudrate);
+                            transport = new UsbFtdiCommunication(config.ComPort, config.ComBaudrate);
                         }
                         break;
                     case (CommunicationTypes.HTTP):

@@ -9,7 +9,7 @@ namespace Trainer1x7x
 	/// A serial link over the D2XX driver with a background thread that raises DataReceived
 	/// whenever the driver signals received data.
 	/// </summary>
-	public class UsbFdtiPort : IDisposable
+	public class UsbFtdiPort : IDisposable
 	{
 		private Thread m_eventThread;
 
@@ -30,13 +30,13 @@ namespace Trainer1x7x
 		/// <summary>
 		/// A non-empty serial takes precedence over the index in Open.
 		/// </summary>
-		public UsbFdtiPort(string usb_serial, int buad = 3000000)
+		public UsbFtdiPort(string usb_serial, int buad = 3000000)
 		{
 			m_serial = usb_serial;
 			m_baud = (uint)buad;
 		}
 
-		public UsbFdtiPort(int index, int buad = 3000000)
+		public UsbFtdiPort(int index, int buad = 3000000)
 		{
 			m_index = index;
 			m_baud = (uint)buad;
@@ -48,41 +48,41 @@ namespace Trainer1x7x
 			{
 				throw new ArgumentException("Serial and index is invalid");
 			}
-			FDTI.FT_STATUS status;
+			Ftdi.FT_STATUS status;
 			if (!string.IsNullOrEmpty(m_serial))
 			{
 				// 1 selects opening by serial number.
-				if ((status = FDTI.FT_OpenEx(m_serial, 1u, ref m_handle)) != 0)
+				if ((status = Ftdi.FT_OpenEx(m_serial, 1u, ref m_handle)) != 0)
 				{
 					m_handle = IntPtr.Zero;
 					throw new IOException("Couldn't open usb serial : " + m_serial + ", err: " + status);
 				}
 			}
-			else if ((status = FDTI.FT_Open((uint)m_index, ref m_handle)) != 0)
+			else if ((status = Ftdi.FT_Open((uint)m_index, ref m_handle)) != 0)
 			{
 				m_handle = IntPtr.Zero;
 				throw new IOException("Couldn't open usb serial : " + m_serial + ", err: " + status);
 			}
-			status = FDTI.FT_SetBaudRate(m_handle, m_baud);
+			status = Ftdi.FT_SetBaudRate(m_handle, m_baud);
 			if (status != 0)
 			{
 				Close();
 				throw new IOException("Couldn't set usb buad, err: " + status);
 			}
-			status = FDTI.FT_SetDataCharacteristics(m_handle, 8, 0, 0);
+			status = Ftdi.FT_SetDataCharacteristics(m_handle, 8, 0, 0);
 			if (status != 0)
 			{
 				Close();
 				throw new IOException("Couldn't set usb init, err: " + status);
 			}
-			status = FDTI.FT_SetFlowControl(m_handle, 0, 0, 0);
+			status = Ftdi.FT_SetFlowControl(m_handle, 0, 0, 0);
 			if (status != 0)
 			{
 				Close();
 				throw new IOException("Couldn't set usb flow, err: " + status);
 			}
 			// Zero timeouts make reads return at once; Read waits on the event instead.
-			status = FDTI.FT_SetTimeouts(m_handle, 0u, 0u);
+			status = Ftdi.FT_SetTimeouts(m_handle, 0u, 0u);
 			if (status != 0)
 			{
 				Close();
@@ -91,7 +91,7 @@ namespace Trainer1x7x
 			m_event = new AutoResetEvent(initialState: false);
 			// Mask 1 asks the driver to set the event when receive characters arrive; its status
 			// is not checked.
-			status = FDTI.FT_SetEventNotification(m_handle, 1u, m_event.SafeWaitHandle);
+			status = Ftdi.FT_SetEventNotification(m_handle, 1u, m_event.SafeWaitHandle);
 			m_eventThread = new Thread(EventThread);
 			// Background, so a thread still waiting does not keep the process alive.
 			m_eventThread.IsBackground = true;
@@ -131,7 +131,7 @@ namespace Trainer1x7x
 						m_event.Set();
 					}
 					m_event = null;
-					FDTI.FT_Close(m_handle);
+					Ftdi.FT_Close(m_handle);
 				}
 				catch (Exception)
 				{
@@ -148,7 +148,7 @@ namespace Trainer1x7x
 			}
 			try
 			{
-				FDTI.FT_Purge(m_handle, 1u);
+				Ftdi.FT_Purge(m_handle, 1u);
 			}
 			catch (Exception)
 			{
@@ -164,7 +164,7 @@ namespace Trainer1x7x
 					return 0;
 				}
 				uint dwRxBytes = 0u;
-				if (FDTI.FT_GetQueueStatus(m_handle, ref dwRxBytes) != 0)
+				if (Ftdi.FT_GetQueueStatus(m_handle, ref dwRxBytes) != 0)
 				{
 					return 0;
 				}
@@ -191,7 +191,7 @@ namespace Trainer1x7x
 				}
 				if (BytesToRead > 0)
 				{
-					if (FDTI.FT_Read(m_handle, buffer, (uint)Math.Min(BytesToRead, length), ref bytes_read) != 0)
+					if (Ftdi.FT_Read(m_handle, buffer, (uint)Math.Min(BytesToRead, length), ref bytes_read) != 0)
 					{
 						return -5;
 					}
@@ -203,7 +203,7 @@ namespace Trainer1x7x
 				{
 					return -138;
 				}
-				if (FDTI.FT_Read(m_handle, buffer, (uint)Math.Min(BytesToRead, length), ref bytes_read) != 0)
+				if (Ftdi.FT_Read(m_handle, buffer, (uint)Math.Min(BytesToRead, length), ref bytes_read) != 0)
 				{
 					return -5;
 				}
@@ -224,7 +224,7 @@ namespace Trainer1x7x
 				{
 					return -2;
 				}
-				if (FDTI.FT_Write(m_handle, buffer, length, ref bytes_written) != 0)
+				if (Ftdi.FT_Write(m_handle, buffer, length, ref bytes_written) != 0)
 				{
 					return -5;
 				}

@@ -9,7 +9,7 @@ namespace DRAVAVAN
     /// The binding to FTDI's D2XX driver (ftd2xx.dll on Windows, libftd2xx.so elsewhere). Every
     /// call returns FT_OK (0) on success.
     /// </summary>
-    public static class FDTI
+    public static class Ftdi
     {
         private const string D2XX = "ftd2xx";
 
@@ -83,7 +83,7 @@ namespace DRAVAVAN
         /// <summary>
         /// The serial numbers of the adapters the driver lists; throws when the driver is missing.
         /// </summary>
-        public static string[] GetFdtiPortsNative()
+        public static string[] GetFtdiPortsNative()
         {
             uint count = 0;
             if (FT_CreateDeviceInfoList(ref count) != FT_STATUS.FT_OK)
@@ -104,9 +104,9 @@ namespace DRAVAVAN
         /// <summary>
         /// The serial numbers of the interface-0 FTDI adapters that Windows' device manager lists.
         /// </summary>
-        public static string[] GetFdtiPortsWindows()
+        public static string[] GetFtdiPortsWindows()
         {
-            return FTDI.FT2232H.GetFdtiPorts();
+            return FTDI.FT2232H.GetFtdiPorts();
         }
     }
 }

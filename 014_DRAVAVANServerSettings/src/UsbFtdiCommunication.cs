@@ -9,7 +9,7 @@ namespace DRAVAVAN.ServerSettings
     /// by index; 8 data bits, no parity, one stop bit, no flow control. The driver sets the
     /// receive event when characters arrive.
     /// </summary>
-    public class UsbFdtiCommunication : IOpcTransport
+    public class UsbFtdiCommunication : IOpcTransport
     {
         private object m_sequenceLock = new object();
         private string m_serial = null;
@@ -22,13 +22,13 @@ namespace DRAVAVAN.ServerSettings
         public event DataEventHandler BeforeWrite;
         public event DataEventHandler AfterRead;
 
-        public UsbFdtiCommunication(string serial, int baud)
+        public UsbFtdiCommunication(string serial, int baud)
         {
             m_serial = serial;
             m_baud = (uint)baud;
         }
 
-        public UsbFdtiCommunication(int index, int baud)
+        public UsbFtdiCommunication(int index, int baud)
         {
             m_index = index;
             m_baud = (uint)baud;
@@ -59,7 +59,7 @@ namespace DRAVAVAN.ServerSettings
             get
             {
                 uint rx = 0;
-                if (!IsOpen || FDTI.FT_GetQueueStatus(m_handle, ref rx) != FDTI.FT_STATUS.FT_OK)
+                if (!IsOpen || Ftdi.FT_GetQueueStatus(m_handle, ref rx) != Ftdi.FT_STATUS.FT_OK)
                     return 0;
                 return (int)rx;
             }
@@ -70,19 +70,19 @@ namespace DRAVAVAN.ServerSettings
             if (IsOpen)
                 return;
             IntPtr handle = IntPtr.Zero;
-            FDTI.FT_STATUS status = !string.IsNullOrEmpty(m_serial) ? FDTI.FT_OpenEx(m_serial, 1u, ref handle) : FDTI.FT_Open((uint)m_index, ref handle);
-            if (status == FDTI.FT_STATUS.FT_OK)
+            Ftdi.FT_STATUS status = !string.IsNullOrEmpty(m_serial) ? Ftdi.FT_OpenEx(m_serial, 1u, ref handle) : Ftdi.FT_Open((uint)m_index, ref handle);
+            if (status == Ftdi.FT_STATUS.FT_OK)
             {
                 m_handle = handle;
-                if ((status = FDTI.FT_SetBaudRate(handle, m_baud)) == FDTI.FT_STATUS.FT_OK &&
-                    (status = FDTI.FT_SetDataCharacteristics(handle, 8, 0, 0)) == FDTI.FT_STATUS.FT_OK &&
-                    (status = FDTI.FT_SetFlowControl(handle, 0, 0, 0)) == FDTI.FT_STATUS.FT_OK &&
-                    (status = FDTI.FT_SetTimeouts(handle, 0u, 0u)) == FDTI.FT_STATUS.FT_OK)
+                if ((status = Ftdi.FT_SetBaudRate(handle, m_baud)) == Ftdi.FT_STATUS.FT_OK &&
+                    (status = Ftdi.FT_SetDataCharacteristics(handle, 8, 0, 0)) == Ftdi.FT_STATUS.FT_OK &&
+                    (status = Ftdi.FT_SetFlowControl(handle, 0, 0, 0)) == Ftdi.FT_STATUS.FT_OK &&
+                    (status = Ftdi.FT_SetTimeouts(handle, 0u, 0u)) == Ftdi.FT_STATUS.FT_OK)
                 {
-                    status = FDTI.FT_SetEventNotification(handle, 1u, m_rx_event.SafeWaitHandle);
+                    status = Ftdi.FT_SetEventNotification(handle, 1u, m_rx_event.SafeWaitHandle);
                 }
             }
-            if (status != FDTI.FT_STATUS.FT_OK)
+            if (status != Ftdi.FT_STATUS.FT_OK)
             {
                 m_lastError = status.ToString();
                 Close();
@@ -96,14 +96,14 @@ namespace DRAVAVAN.ServerSettings
             IntPtr handle = m_handle;
             m_handle = IntPtr.Zero;
             if (handle != IntPtr.Zero)
-                FDTI.FT_Close(handle);
+                Ftdi.FT_Close(handle);
             m_rx_event.Set();
         }
 
         public void FlushRead()
         {
             if (IsOpen)
-                FDTI.FT_Purge(m_handle, 1u);
+                Ftdi.FT_Purge(m_handle, 1u);
         }
 
         /// <summary>
@@ -127,7 +127,7 @@ namespace DRAVAVAN.ServerSettings
             }
             byte[] data = new byte[Math.Min(waiting, max_length)];
             uint read = 0;
-            if (FDTI.FT_Read(m_handle, data, (uint)data.Length, ref read) != FDTI.FT_STATUS.FT_OK)
+            if (Ftdi.FT_Read(m_handle, data, (uint)data.Length, ref read) != Ftdi.FT_STATUS.FT_OK)
                 return -5;
             Array.Copy(data, 0, buffer, offset, (int)read);
             source = DateTime.Now;
@@ -145,7 +145,7 @@ namespace DRAVAVAN.ServerSettings
             byte[] data = new byte[max_length];
             Array.Copy(buffer, offset, data, 0, max_length);
             uint written = 0;
-            if (FDTI.FT_Write(m_handle, data, max_length, ref written) != FDTI.FT_STATUS.FT_OK)
+            if (Ftdi.FT_Write(m_handle, data, max_length, ref written) != Ftdi.FT_STATUS.FT_OK)
                 return -1;
             return (int)written;
         }
@@ -193,7 +193,7 @@ namespace DRAVAVAN.ServerSettings
 
         public bool Equals(IOpcTransport other)
         {
-            UsbFdtiCommunication usb = other as UsbFdtiCommunication;
+            UsbFtdiCommunication usb = other as UsbFtdiCommunication;
             return usb != null && usb.m_index == m_index && string.Equals(usb.m_serial, m_serial);
         }
 
