@@ -73,12 +73,12 @@ namespace DRAVAVAN.ServerSettings
 				{
 					id.Add(m.ID);
 				}
-				int bot = 1;
-				while (id.Contains(bot))
+				int freeId = 1;
+				while (id.Contains(freeId))
 				{
-					bot++;
+					freeId++;
 				}
-				mon.ID = bot;
+				mon.ID = freeId;
 			}
 			// The array is rebuilt so that Monitors stays a plain array for XML serialization.
 			List<MonitorConfiguration> mons = new List<MonitorConfiguration>(this.Monitors);
@@ -120,13 +120,13 @@ namespace DRAVAVAN.ServerSettings
 		}
 		public void Save(string path)
 		{
-			XmlSerializer spl = new XmlSerializer(typeof(AppSettings));
+			XmlSerializer serializer = new XmlSerializer(typeof(AppSettings));
 
 			// FileMode.Create truncates an existing file, so a serialization failure part way
 			// leaves a partial file.
 			using (FileStream fsO = new FileStream(path, FileMode.Create, FileAccess.Write))
 			{
-				spl.Serialize(fsO, this);
+				serializer.Serialize(fsO, this);
 			}
         }
 
@@ -250,11 +250,11 @@ namespace DRAVAVAN.ServerSettings
 				// of Default must handle this.
 				throw new Exception("No AppSettings found");
 			}
-			XmlSerializer spl = new XmlSerializer(typeof(AppSettings));
+			XmlSerializer serializer = new XmlSerializer(typeof(AppSettings));
 
 			using (FileStream fsO = new FileStream(path, FileMode.Open, FileAccess.Read))
 			{
-				m_file = (AppSettings)spl.Deserialize(fsO);
+				m_file = (AppSettings)serializer.Deserialize(fsO);
 				m_file.FilePath = path;
 
 				return m_file;
@@ -289,19 +289,19 @@ namespace DRAVAVAN.ServerSettings
 		public static MonitorConfiguration ReloadMonitor(int id)
 		{
 			AppSettings cached = m_file;
-			AppSettings sett = AppSettings.Load();
+			AppSettings loaded = AppSettings.Load();
 			m_file = cached;
-			MonitorConfiguration ambmo = null;
+			MonitorConfiguration cachedMonitor = null;
 			MonitorConfiguration file_mo = null;
 
 			// If nothing has been cached yet, the freshly loaded settings become the cache. Both
 			// searches then find the same object, and the copy writes onto itself.
 			if (m_file == null)
 			{
-				m_file = sett;
+				m_file = loaded;
 			}
 
-			foreach (MonitorConfiguration _mon in sett.Monitors)
+			foreach (MonitorConfiguration _mon in loaded.Monitors)
 			{
 				if (_mon.ID == id)
 				{
@@ -314,47 +314,47 @@ namespace DRAVAVAN.ServerSettings
 			{
 				if (_mon.ID == id)
 				{
-					ambmo = _mon;
+					cachedMonitor = _mon;
 					break;
 				}
 			}
 
 			// ID is not copied, and both objects already share it. Every other stored property of
 			// MonitorConfiguration is copied here; a new property must be added here too.
-			if (file_mo != null && ambmo != null)
+			if (file_mo != null && cachedMonitor != null)
 			{
-				ambmo.ComBaudrate = file_mo.ComBaudrate;
-				ambmo.ComPort = file_mo.ComPort;
-				ambmo.ComProtocol = file_mo.ComProtocol;
-				ambmo.ComType = file_mo.ComType;
+				cachedMonitor.ComBaudrate = file_mo.ComBaudrate;
+				cachedMonitor.ComPort = file_mo.ComPort;
+				cachedMonitor.ComProtocol = file_mo.ComProtocol;
+				cachedMonitor.ComType = file_mo.ComType;
 
-				ambmo.MonitorAddress = file_mo.MonitorAddress;
+				cachedMonitor.MonitorAddress = file_mo.MonitorAddress;
 
-				ambmo.ResponseTimeoutInMilliseconds = file_mo.ResponseTimeoutInMilliseconds;
-				ambmo.Retries = file_mo.Retries;
+				cachedMonitor.ResponseTimeoutInMilliseconds = file_mo.ResponseTimeoutInMilliseconds;
+				cachedMonitor.Retries = file_mo.Retries;
 
-				ambmo.TcpUrl = file_mo.TcpUrl;
+				cachedMonitor.TcpUrl = file_mo.TcpUrl;
 
-				ambmo.ForceCCW = file_mo.ForceCCW;
+				cachedMonitor.ForceCCW = file_mo.ForceCCW;
 
-				ambmo.ComTypeOverride = file_mo.ComTypeOverride;
+				cachedMonitor.ComTypeOverride = file_mo.ComTypeOverride;
 
-				ambmo.ExtraOptions = file_mo.ExtraOptions;
+				cachedMonitor.ExtraOptions = file_mo.ExtraOptions;
 
-				ambmo.Password = file_mo.Password;
-				ambmo.Tag = file_mo.Tag;
+				cachedMonitor.Password = file_mo.Password;
+				cachedMonitor.Tag = file_mo.Tag;
 
-				ambmo.UsbMac = file_mo.UsbMac;
+				cachedMonitor.UsbMac = file_mo.UsbMac;
 
-				ambmo.Username = file_mo.Username;
+				cachedMonitor.Username = file_mo.Username;
 			}
-			else if (ambmo == null && file_mo != null)
+			else if (cachedMonitor == null && file_mo != null)
 			{
 				m_file.AddMonitor(file_mo, false);
-				ambmo = file_mo;
+				cachedMonitor = file_mo;
 			}
 
-			return ambmo;
+			return cachedMonitor;
 		}
 	}
 
@@ -426,8 +426,7 @@ namespace DRAVAVAN.ServerSettings
 
 			try
 			{
-				uint basin = Convert.ToUInt32("0x" + ccw, 16);
-				return basin != 0;
+				return Convert.ToUInt32("0x" + ccw, 16) != 0;
 			}
 			catch (Exception)
 			{
