@@ -175,21 +175,21 @@ namespace HardwareHelperLib
                 i = 0;
                 while (Native.SetupDiEnumDeviceInfo(hDevInfo, i, ref devInfoData))
                 {
-                    bool do_the_job = false;
+                    bool matches = false;
                     if (!String.IsNullOrEmpty(driver_name))
                     {
                         sb.Length = 0;
                         Native.SetupDiGetDeviceRegistryProperty(hDevInfo, ref devInfoData,
                                                          Native.SPDRP_DEVICEDESC, IntPtr.Zero,
                                                          sb, Convert.ToUInt32(sb.Capacity), IntPtr.Zero);
-                        if (sb.ToString().ToLower().Contains(driver_name.ToLower())) do_the_job = true;
+                        if (sb.ToString().ToLower().Contains(driver_name.ToLower())) matches = true;
                     }
                     else if (!String.IsNullOrEmpty(device_id))
                     {
                         string s = GetDeviceId(devInfoData);
                         if (s != null)
                         {
-                            do_the_job = s.StartsWith(device_id);
+                            matches = s.StartsWith(device_id);
                         }
                     }
                     else if(vid!=0 || pid!=0)
@@ -197,11 +197,11 @@ namespace HardwareHelperLib
                         uint dev_vid, dev_pid;
                         if (GetVID_PID(devInfoData, out dev_vid, out dev_pid))
                         {
-                            do_the_job = dev_vid == vid && dev_pid == pid;
+                            matches = dev_vid == vid && dev_pid == pid;
                         }
                     }
 
-                    if (do_the_job)
+                    if (matches)
                     {
                         found = true;
                         switch (action)

@@ -491,11 +491,11 @@ namespace DRAVAVAN.Protocol
                 ushort typ = BitConverter.ToUInt16(recbuf, 8);
                 ushort seriallow = BitConverter.ToUInt16(recbuf, 10);
                 ushort serialhigh = BitConverter.ToUInt16(recbuf, 12);
-                uint thirtytwo = BitConverter.ToUInt32(recbuf, 10);
+                uint serial32 = BitConverter.ToUInt32(recbuf, 10);
                 Protocol1x7x.Swap16(ref typ);
                 Protocol1x7x.Swap16(ref seriallow);
                 Protocol1x7x.Swap16(ref serialhigh);
-                Protocol1x7x.Swap32(ref thirtytwo);
+                Protocol1x7x.Swap32(ref serial32);
 
 
                 if (typ == 0)
@@ -506,14 +506,14 @@ namespace DRAVAVAN.Protocol
                 else if ((typ >= 0x0900 && typ <= 0x09FF) || (typ >= 1800 && typ <= 1899)) //VC
                 {
                     if (ccw >= 0x2000)
-                        ret = "VC-" + typ.ToString("D4") + "-" + thirtytwo.ToString("D8");
+                        ret = "VC-" + typ.ToString("D4") + "-" + serial32.ToString("D8");
                     else
                         ret = "VC-" + typ.ToString("X4") + "-" + seriallow.ToString("X4") + serialhigh.ToString("X4");
                 }
                 else
                 {
                     if (ccw >= 0x2000)
-                        ret = "DRAVAVAN" + typ.ToString("D4") + "-20" + thirtytwo.ToString("D8");
+                        ret = "DRAVAVAN" + typ.ToString("D4") + "-20" + serial32.ToString("D8");
                     else
                         ret = "DRAVAVAN" + typ.ToString("X4") + "-20" + seriallow.ToString("X4") + serialhigh.ToString("X4");
                 }
