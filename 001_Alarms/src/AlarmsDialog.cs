@@ -105,7 +105,7 @@ namespace Alarms
             // read initial value of the self test control node
             ushort value =(ushort) m_client.Read(m_selftestControlNode);
             // Any nonzero value counts as running, so 2 also shows "Stop self test".
-            this.m_selftestButtonState = ((ushort)value) > 0;
+            this.m_selftestButtonState = value > 0;
 
             if (m_selftestButtonState)
             {

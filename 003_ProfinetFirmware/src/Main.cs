@@ -1022,26 +1022,26 @@ namespace ProfinetFirmware
         private void YMinValue_ValueChanged(object sender, EventArgs e)
         {
             // Also fires when AddValueToStream sets the value in auto mode.
-            double value = (double)(Double)((NumericUpDown)sender).Value;
+            double value = (double)((NumericUpDown)sender).Value;
             m_StreamChart.ChartAreas[0].AxisY.Minimum = value;
         }
 
         private void YMaxValue_ValueChanged(object sender, EventArgs e)
         {
-            double value = (double)(Double)((NumericUpDown)sender).Value;
+            double value = (double)((NumericUpDown)sender).Value;
             m_StreamChart.ChartAreas[0].AxisY.Maximum = value;
 
         }
 
         private void XMinValue_ValueChanged(object sender, EventArgs e)
         {
-            double value = (double)(Double)((NumericUpDown)sender).Value;
+            double value = (double)((NumericUpDown)sender).Value;
             m_StreamChart.ChartAreas[0].AxisX.Minimum = value;
         }
 
         private void XMaxValue_ValueChanged(object sender, EventArgs e)
         {
-            double value = (double)(Double)((NumericUpDown)sender).Value;
+            double value = (double)((NumericUpDown)sender).Value;
             m_StreamChart.ChartAreas[0].AxisX.Maximum = value;
         }
         /// <summary>

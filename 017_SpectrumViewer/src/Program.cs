@@ -292,7 +292,7 @@ namespace SpectrumViewer
             
             UInt32 subscriptionId = m_client.CreateSubscription(1000, 60, 5);
             // Client handle 1 is how RunWorkerCompleted picks out this item's notifications.
-            m_client.CreateMonitoredItems((uint)subscriptionId, SpectrumNode, 1, 5u, 0, DataChangeTrigger.StatusValue, AttributeIds.Value);
+            m_client.CreateMonitoredItems(subscriptionId, SpectrumNode, 1, 5u, 0, DataChangeTrigger.StatusValue, AttributeIds.Value);
 
             if(m_eventFetcher != null)
             {

@@ -468,8 +468,7 @@ namespace UnitTest1026
             {
                 // Any missing key in the path makes OpenSubKey return null and the next call
                 // throw; the catch turns that into an empty string.
-                string installDir = (string)Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE").OpenSubKey("DRAVAVAN Engineering").OpenSubKey("OPC Server").GetValue("InstallDir");
-                return installDir;
+                return (string)Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE").OpenSubKey("DRAVAVAN Engineering").OpenSubKey("OPC Server").GetValue("InstallDir");
             }
             catch
             {

@@ -1123,8 +1123,7 @@ namespace bfin_flash
             // Only standard output is returned. Standard error is redirected but not read.
             using (Process p = Process.Start(pi))
             {
-                string str_output = p.StandardOutput.ReadToEnd();
-                return str_output;
+                return p.StandardOutput.ReadToEnd();
             }
         }
 

@@ -26,7 +26,7 @@ namespace Opc.Serializing
             var encodingMask = (ulong)DecodeByte(stream);
             var builtInType = (BuiltInType)(byte)(int)(encodingMask & 0x3F);
             var hasArrayDimensions = (encodingMask & 0x80) != 0;
-            var value = (object)null;
+            object value = null;
 
             if (hasArrayDimensions)
             {
@@ -639,7 +639,7 @@ namespace Opc.Serializing
             
             // encode the encoding mask.
             var encodingMask = (byte)((hasLocale ? 0x1 : 0x0) + ((hasText ? 0x1 : 0x0) << 1));
-            EncodeByte((byte)encodingMask, buffer, ref offset);
+            EncodeByte(encodingMask, buffer, ref offset);
 
             if (hasLocale)
             {
@@ -680,7 +680,7 @@ namespace Opc.Serializing
             
             // encode the encoding mask.
             var encodingMask = (byte)((hasLocale ? 0x1 : 0x0) + ((hasText ? 0x1 : 0x0) << 1));
-            EncodeByte((byte)encodingMask, stream);
+            EncodeByte(encodingMask, stream);
 
             if (hasLocale)
             {

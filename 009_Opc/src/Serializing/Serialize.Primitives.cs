@@ -22,7 +22,7 @@ namespace Opc.Serializing
             // The length prefix counts UTF-8 bytes, not characters. For example, "é" is one
             // character but has a prefix of 2.
             byte[] bytes = Encoding.UTF8.GetBytes(obj);
-            EncodeInt32((int)bytes.Length, buffer, ref offset);
+            EncodeInt32(bytes.Length, buffer, ref offset);
             
             Array.Copy(bytes, 0, buffer, offset, bytes.Length);
             offset += bytes.Length;
@@ -37,7 +37,7 @@ namespace Opc.Serializing
             }
 
             byte[] bytes = Encoding.UTF8.GetBytes(obj);
-            EncodeInt32((int)bytes.Length, stream);
+            EncodeInt32(bytes.Length, stream);
 
             stream.Write(bytes, 0, bytes.Length);
         }
@@ -60,7 +60,7 @@ namespace Opc.Serializing
                 return;
             }
 
-            EncodeInt32((int)obj.Length, buffer, ref offset);
+            EncodeInt32(obj.Length, buffer, ref offset);
             
             // The ByteString is written through its byte[] conversion, with the length taken from
             // the same object as the prefix.
@@ -76,7 +76,7 @@ namespace Opc.Serializing
                 return;
             }
 
-            EncodeInt32((int)obj.Length, stream);
+            EncodeInt32(obj.Length, stream);
             stream.Write((byte[])obj, 0, obj.Length);
         }
 
@@ -559,12 +559,12 @@ namespace Opc.Serializing
         {
             // Only the byte value 1 reads back as true. Any other value, including other nonzero
             // bytes, reads as false.
-            return (bool)(buffer[offset++] == 1);
+            return buffer[offset++] == 1;
         }
         
         public static bool DecodeBoolean(System.IO.Stream stream)
         {
-            return (bool)(DecodeByte(stream) == 1);
+            return DecodeByte(stream) == 1;
         }
         
         public static DateTime DecodeDateTime(byte[] buffer, ref int offset)

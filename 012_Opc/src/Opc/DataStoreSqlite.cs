@@ -425,16 +425,16 @@ namespace Opc
                         node.NodeId = NodeId.Parse(SQLite3Api.sqlite3_column_text(m_selectSql, 0));
                         node.NodeClass = nodeClass;
                         node.BrowseName = new QualifiedName();
-                        node.BrowseName.Name = SQLite3Api.sqlite3_column_text(m_selectSql, (int)2);
-                        node.DisplayName = (LocalizedText)SQLite3Api.sqlite3_column_text(m_selectSql, (int)3);
-                        node.Description = (LocalizedText)SQLite3Api.sqlite3_column_text(m_selectSql, (int)4);
-                        node.WriteMask = (UInt32)SQLite3Api.sqlite3_column_int(m_selectSql, (int)5);
-                        node.UserWriteMask = (UInt32)SQLite3Api.sqlite3_column_int(m_selectSql, (int)6);
+                        node.BrowseName.Name = SQLite3Api.sqlite3_column_text(m_selectSql, 2);
+                        node.DisplayName = (LocalizedText)SQLite3Api.sqlite3_column_text(m_selectSql, 3);
+                        node.Description = (LocalizedText)SQLite3Api.sqlite3_column_text(m_selectSql, 4);
+                        node.WriteMask = (UInt32)SQLite3Api.sqlite3_column_int(m_selectSql, 5);
+                        node.UserWriteMask = (UInt32)SQLite3Api.sqlite3_column_int(m_selectSql, 6);
 
                         pos = 0;
                         // Column 23 holds the reference list encoded in BindNodeValuesToSql. pos
                         // starts at 0 because decoding advances it through the blob.
-                        node.References = Serialize.DecodeList<ReferenceNode>(NodeIds.ReferenceNode_Encoding_DefaultBinary, (SQLite3Api.sqlite3_column_blob(m_selectSql, (int)23)), ref pos);
+                        node.References = Serialize.DecodeList<ReferenceNode>(NodeIds.ReferenceNode_Encoding_DefaultBinary, (SQLite3Api.sqlite3_column_blob(m_selectSql, 23)), ref pos);
                     }
                     else if (status != SqliteErrors.DONE)
                     {

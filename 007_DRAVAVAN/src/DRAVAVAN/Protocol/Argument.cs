@@ -483,7 +483,7 @@ namespace DRAVAVAN.Protocol
 							}
 							return values;
 						}
-						if (overflow) return (int)0;
+						if (overflow) return 0;
 						int temp = BitConverter.ToInt32(data_buffer, off);
 						if (do_swap) Protocol1x7x.Swap32(ref temp);
 						return temp;

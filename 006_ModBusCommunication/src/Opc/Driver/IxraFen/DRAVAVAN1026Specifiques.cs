@@ -557,7 +557,7 @@ namespace Opc.Driver.IxraFen
                 }
                 else
                 {
-                    Serialize.EncodeInt32((int)0, bs.String, ref index);
+                    Serialize.EncodeInt32(0, bs.String, ref index);
                 }
                 // The packed bytes are wrapped with the generic Structure type id, so clients must
                 // know the layout: UInt16 number, Int32 count, floats, Int32 count, floats.

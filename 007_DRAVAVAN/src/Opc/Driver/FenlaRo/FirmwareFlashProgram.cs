@@ -143,7 +143,7 @@ namespace Opc.Driver.FenlaRo
             {
                 int totalLength = 0;
                 foreach (byte[] b in m_bundleData)
-                    totalLength += (int)b.Length;
+                    totalLength += b.Length;
                 m_bundleContent = new byte[totalLength];
                 int cur_offset = 0;
                 foreach (byte[] b in m_bundleData)

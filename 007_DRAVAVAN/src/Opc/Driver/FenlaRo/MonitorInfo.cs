@@ -79,7 +79,7 @@ namespace Opc.Driver.FenlaRo
 			}
 
 			Trace.WriteLine("Monitor serial");
-			string result = Transport.FetchSerial((int)type, (Int16)(m_monitor.MonitorConfiguration.MonitorAddress), m_monitor.MonitorConfiguration.ResponseTimeoutInMilliseconds, m_monitor.MonitorConfiguration.Retries);
+			string result = Transport.FetchSerial(type, (Int16)(m_monitor.MonitorConfiguration.MonitorAddress), m_monitor.MonitorConfiguration.ResponseTimeoutInMilliseconds, m_monitor.MonitorConfiguration.Retries);
 			if (String.IsNullOrEmpty(result))
 				throw new OpcException("No response", StatusCodes.BadCommunicationError);
 
@@ -108,7 +108,7 @@ namespace Opc.Driver.FenlaRo
 			}
 
 			Trace.WriteLine("Monitor type");
-			string result = Transport.FetchType((int)type, (Int16)(m_monitor.MonitorConfiguration.MonitorAddress), m_monitor.MonitorConfiguration.ResponseTimeoutInMilliseconds, m_monitor.MonitorConfiguration.Retries);
+			string result = Transport.FetchType(type, (Int16)(m_monitor.MonitorConfiguration.MonitorAddress), m_monitor.MonitorConfiguration.ResponseTimeoutInMilliseconds, m_monitor.MonitorConfiguration.Retries);
 			if (String.IsNullOrEmpty(result))
 				throw new OpcException("No response", StatusCodes.BadCommunicationError);
 

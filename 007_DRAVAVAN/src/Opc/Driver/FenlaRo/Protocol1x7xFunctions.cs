@@ -412,7 +412,7 @@ namespace Opc.Driver.FenlaRo
                 // Progress is reported to the caller as 0, then counter/count*100 after each
                 // sector (3 of 8 gives 37), then a final 100.
                 if (progress_change != null)
-                    progress_change(transport, new ProgressChangedEventArgs((int)0, null));
+                    progress_change(transport, new ProgressChangedEventArgs(0, null));
 
                 foreach (FlashSector mse_sector in mse_ccw.FlashSectors.Values)
                 {
@@ -491,7 +491,7 @@ namespace Opc.Driver.FenlaRo
             }
 
             if (progress_change != null)
-                progress_change(transport, new ProgressChangedEventArgs((int)100, null));
+                progress_change(transport, new ProgressChangedEventArgs(100, null));
 
         }
 
@@ -643,7 +643,7 @@ namespace Opc.Driver.FenlaRo
             int count = ccw.FlashSectors.Count;
             int counter = 0;
             if(progress_change != null)
-                progress_change(transport, new ProgressChangedEventArgs((int)0, null));
+                progress_change(transport, new ProgressChangedEventArgs(0, null));
 
             string dravavan_type;
             try
@@ -703,7 +703,7 @@ namespace Opc.Driver.FenlaRo
             mse_content = Encoding.UTF8.GetString(mse_stream.ToArray());
 
             if(progress_change != null)
-                progress_change(transport, new ProgressChangedEventArgs((int)100, null));
+                progress_change(transport, new ProgressChangedEventArgs(100, null));
         }
     }
 }
