@@ -315,9 +315,9 @@ namespace FTDI
 			{
 				return -1;
 			}
-			// 19 is START_BIT | STOP_BIT | FAST_TRANSFER_BYTES (1 + 2 + 16), so each call is one
+			// Start and stop bits with fast transfer of bytes, so each call is one
 			// complete bus transaction.
-			status = I2C_DeviceRead(m_handle_ptr, deviceAddress, (uint)sizeToTransfer, buffer, ref sizeTransfered, 19u);
+			status = I2C_DeviceRead(m_handle_ptr, deviceAddress, (uint)sizeToTransfer, buffer, ref sizeTransfered, I2C_TRANSFER_OPTIONS_START_BIT | I2C_TRANSFER_OPTIONS_STOP_BIT | I2C_TRANSFER_OPTIONS_FAST_TRANSFER_BYTES);
 			if (status != 0)
 			{
 				// A failure returns the negated status, e.g. FT_IO_ERROR (4) gives -4; callers
@@ -337,7 +337,7 @@ namespace FTDI
 			{
 				return -1;
 			}
-			status = I2C_DeviceWrite(m_handle_ptr, deviceAddress, (uint)sizeToTransfer, buffer, ref sizeTransfered, 19u);
+			status = I2C_DeviceWrite(m_handle_ptr, deviceAddress, (uint)sizeToTransfer, buffer, ref sizeTransfered, I2C_TRANSFER_OPTIONS_START_BIT | I2C_TRANSFER_OPTIONS_STOP_BIT | I2C_TRANSFER_OPTIONS_FAST_TRANSFER_BYTES);
 			if (status != 0)
 			{
 				return -(int)status;
@@ -398,9 +398,9 @@ namespace FTDI
 			{
 				return -1;
 			}
-			// 6 is CHIPSELECT_ENABLE | CHIPSELECT_DISABLE (2 + 4) with sizes in bytes, so chip
+			// Chip select enabled and disabled, with sizes in bytes, so chip
 			// select wraps each whole call.
-			status = SPI_Write(m_handle_ptr, buffer, sizeToTransfer, ref sizeTransfered, 6u);
+			status = SPI_Write(m_handle_ptr, buffer, sizeToTransfer, ref sizeTransfered, SPI_TRANSFER_OPTIONS_SIZE_IN_BYTES | SPI_TRANSFER_OPTIONS_CHIPSELECT_ENABLE | SPI_TRANSFER_OPTIONS_CHIPSELECT_DISABLE);
 			if (status != 0)
 			{
 				return -(int)status;
@@ -416,7 +416,7 @@ namespace FTDI
 			{
 				return -1;
 			}
-			status = SPI_Read(m_handle_ptr, buffer, sizeToTransfer, ref sizeTransfered, 6u);
+			status = SPI_Read(m_handle_ptr, buffer, sizeToTransfer, ref sizeTransfered, SPI_TRANSFER_OPTIONS_SIZE_IN_BYTES | SPI_TRANSFER_OPTIONS_CHIPSELECT_ENABLE | SPI_TRANSFER_OPTIONS_CHIPSELECT_DISABLE);
 			if (status != 0)
 			{
 				return -(int)status;

@@ -230,7 +230,7 @@ namespace bfin_flash
         {
             int size = Encoding.ASCII.GetByteCount(message);
             byte[] data = new byte[5 + size];
-            data[1] = 5;
+            data[1] = (byte)Opcodes.Error;
             data[3] = (byte)err;
             Encoding.ASCII.GetBytes(message, 0, message.Length, data, 4);
             m_conn.SendTo(data, destination);
@@ -242,7 +242,7 @@ namespace bfin_flash
         private void SendAck(EndPoint destination, int block_no)
         {
             byte[] data = new byte[4];
-            data[1] = 4;
+            data[1] = (byte)Opcodes.Ack;
             data[2] = (byte)((block_no >> 8) & 0xFF);
             data[3] = (byte)((block_no >> 0) & 0xFF);
             m_conn.SendTo(data, destination);
@@ -255,7 +255,7 @@ namespace bfin_flash
         private void SendData(EndPoint destination, int block_no, byte[] data)
         {
             byte[] buffer = new byte[4 + data.Length];
-            buffer[1] = 3;
+            buffer[1] = (byte)Opcodes.Data;
             buffer[2] = (byte)((block_no >> 8) & 0xFF);
             buffer[3] = (byte)((block_no >> 0) & 0xFF);
             Array.Copy(data, 0, buffer, 4, data.Length);
@@ -271,7 +271,7 @@ namespace bfin_flash
             // Both terminating zeros come from the 4 + lengths sizing. Each name character is
             // assumed to take one ASCII byte.
             byte[] data = new byte[4 + s_tftpmode.Length + filename.Length];
-            data[1] = (byte)(is_read ? 1 : 2);
+            data[1] = (byte)(is_read ? Opcodes.Read : Opcodes.Write);
             Encoding.ASCII.GetBytes(filename, 0, filename.Length, data, 2);
             Encoding.ASCII.GetBytes(s_tftpmode, 0, s_tftpmode.Length, data, 2 + filename.Length + 1);
             m_conn.SendTo(data, destination);

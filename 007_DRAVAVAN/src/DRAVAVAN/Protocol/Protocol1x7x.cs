@@ -102,13 +102,13 @@ namespace DRAVAVAN.Protocol
         /// </summary>
         public static int GetHeaderSize(byte preamble)
         {
-            if (preamble == PREAMBLE_3) return 8 + 5;
-            else return 8;
+            if (preamble == PREAMBLE_3) return MINIMAL_HEADER_SIZE + 5;
+            else return MINIMAL_HEADER_SIZE;
         }
         public static int GetHeaderSizeByAddress(short communication_address)
         {
-            if (communication_address > 0xff) return 8 + 5;
-            else return 8;
+            if (communication_address > 0xff) return MINIMAL_HEADER_SIZE + 5;
+            else return MINIMAL_HEADER_SIZE;
         }
 
         /// <summary>
