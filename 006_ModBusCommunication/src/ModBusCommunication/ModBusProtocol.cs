@@ -159,14 +159,14 @@ namespace ModBusCommunication
             }
             int body;
             byte function = buffer[offset + 1];
-            int head = function == 0x22 ? 8 : (function == 0x21 ? 4 : 3);
+            int head = function == (byte)ModbusCommands.MODBUS_CMD_MASSSTORAGE ? 8 : (function == (byte)ModbusCommands.MODBUS_CMD_DEVICEFWINFO ? 4 : 3);
             if (head > 3 && !ReadExactly(ref buffer, offset + 3, head - 3, out source))
                 return 0;
             if ((function & 0x80) != 0)
                 body = 0;
-            else if (function == 0x10 || function == 0x20 || function == 0x23)
+            else if (function == (byte)ModbusCommands.MODBUS_CMD_PRESETMULTIPLEREGS || function == (byte)ModbusCommands.MODBUS_CMD_FLASH_VERSION1 || function == (byte)ModbusCommands.MODBUS_CMD_FLASH_VERSION2)
                 body = 3;
-            else if (function == 0x22)
+            else if (function == (byte)ModbusCommands.MODBUS_CMD_MASSSTORAGE)
                 body = (buffer[offset + 6] << 8) | buffer[offset + 7];
             else
                 body = buffer[offset + head - 1];
@@ -199,7 +199,7 @@ namespace ModBusCommunication
         public virtual byte[] GetDeviceId()
         {
             DateTime source;
-            byte[] response = Transact(0x11, new byte[0], out source);
+            byte[] response = Transact((byte)ModbusCommands.MODBUS_CMD_ID, new byte[0], out source);
             byte[] retval = new byte[Math.Max(response.Length - 3, 0)];
             Array.Copy(response, 3, retval, 0, retval.Length);
             return retval;
@@ -212,7 +212,7 @@ namespace ModBusCommunication
         {
             if (numregisters > 125)
                 return GetManyRegisters(registeraddr, numregisters, out source);
-            byte[] response = Transact(0x04, new byte[] {
+            byte[] response = Transact((byte)ModbusCommands.MODBUS_CMD_READINPUTREGISTERS, new byte[] {
                 (byte)((registeraddr >> 8) & 0xFF), (byte)(registeraddr & 0xFF),
                 (byte)((numregisters >> 8) & 0xFF), (byte)(numregisters & 0xFF) }, out source);
             byte[] retval = new byte[Math.Max(response.Length - 3, 0)];
@@ -252,7 +252,7 @@ namespace ModBusCommunication
             body[4] = (byte)(numregisters * 2);
             Array.Copy(data, 0, body, 5, numregisters * 2);
             DateTime source;
-            Transact(0x10, body, out source);
+            Transact((byte)ModbusCommands.MODBUS_CMD_PRESETMULTIPLEREGS, body, out source);
         }
 
         public ushort GetRegisterWord(int registeraddr)
@@ -312,14 +312,14 @@ namespace ModBusCommunication
             body.CopyTo(all, 0);
             data.CopyTo(all, body.Length);
             DateTime source;
-            Transact(oldVersion ? (byte)0x20 : (byte)0x23, all, out source);
+            Transact(oldVersion ? (byte)ModbusCommands.MODBUS_CMD_FLASH_VERSION1 : (byte)ModbusCommands.MODBUS_CMD_FLASH_VERSION2, all, out source);
         }
 
         public virtual byte[] GetDeviceFWInfo(byte target)
         {
             DateTime source;
             // reply: address, function, target, byte count, data
-            byte[] response = Transact(0x21, new byte[] { target }, out source);
+            byte[] response = Transact((byte)ModbusCommands.MODBUS_CMD_DEVICEFWINFO, new byte[] { target }, out source);
             byte[] retval = new byte[Math.Max(response.Length - 4, 0)];
             Array.Copy(response, 4, retval, 0, retval.Length);
             return retval;
@@ -328,7 +328,7 @@ namespace ModBusCommunication
         public virtual void SetMonitorFWState(bool oldVersion, byte command, byte dspBlock, ushort type)
         {
             DateTime source;
-            Transact(oldVersion ? (byte)0x20 : (byte)0x23, new byte[] { command, dspBlock, (byte)(type >> 8), (byte)type, 0 }, out source);
+            Transact(oldVersion ? (byte)ModbusCommands.MODBUS_CMD_FLASH_VERSION1 : (byte)ModbusCommands.MODBUS_CMD_FLASH_VERSION2, new byte[] { command, dspBlock, (byte)(type >> 8), (byte)type, 0 }, out source);
         }
 
         /// <summary>
@@ -336,7 +336,7 @@ namespace ModBusCommunication
         /// </summary>
         public virtual byte[] GetMassStorage(MassStorageStorage storage, MassStorageCommand command, short partNo, out DateTime source)
         {
-            return Transact(0x22, new byte[] { (byte)storage, (byte)((partNo >> 8) & 0xFF), (byte)(partNo & 0xFF), (byte)command }, out source);
+            return Transact((byte)ModbusCommands.MODBUS_CMD_MASSSTORAGE, new byte[] { (byte)storage, (byte)((partNo >> 8) & 0xFF), (byte)(partNo & 0xFF), (byte)command }, out source);
         }
 
         #endregion

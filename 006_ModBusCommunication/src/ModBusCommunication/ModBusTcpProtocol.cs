@@ -45,7 +45,7 @@ namespace ModBusCommunication
                     (byte)0x00, (byte)0x00,
                     (byte)0x00, (byte)0x02,
                     (byte)m_monitoraddress,
-                    (byte)0x11};
+                    (byte)ModbusCommands.MODBUS_CMD_ID};
             
             DateTime source;
             byte[] response = TransmitModBusMessage(msg, out source);
@@ -92,7 +92,7 @@ namespace ModBusCommunication
                     msg[4] = (byte)(((7 + data.Length) >> 8) & 0xFF);
                     msg[5] = (byte)((7 + data.Length) & 0xFF);
                     msg[6] = m_monitoraddress;
-                    msg[7] = 0x20;
+                    msg[7] = (byte)ModbusCommands.MODBUS_CMD_FLASH_VERSION1;
                     msg[8] = descr;
                     msg[9] = subIndex;
                     msg[10] = (byte)((segment >> 8) & 0xFF);
@@ -116,7 +116,7 @@ namespace ModBusCommunication
                 msg[4] = (byte)(((11 + data.Length) >> 8) & 0xFF);
                 msg[5] = (byte)((11 + data.Length) & 0xFF);
                 msg[6] = m_monitoraddress;
-                msg[7] = 0x23;
+                msg[7] = (byte)ModbusCommands.MODBUS_CMD_FLASH_VERSION2;
                 msg[8] = descr;
                 msg[9] = subIndex;
                 msg[10] = (byte)((segment >> 8) & 0xFF);
@@ -154,7 +154,7 @@ namespace ModBusCommunication
                     0x00, 0x00, 
                     0x00, 0x03,  
                     m_monitoraddress,
-                    0x21, 
+                    (byte)ModbusCommands.MODBUS_CMD_DEVICEFWINFO, 
                     target};
             DateTime source;
             byte[] response = TransmitModBusMessage(msg, out source);
@@ -193,7 +193,7 @@ namespace ModBusCommunication
                 (byte)0x00, (byte)0x00,
                 (byte)0x00, (byte)0x06,
                 (byte)m_monitoraddress,
-                0x04,
+                (byte)ModbusCommands.MODBUS_CMD_READINPUTREGISTERS,
                 (byte)((registeraddr >> 8)&0xFF), (byte)(registeraddr & 0xFF),
                 (byte)((numregisters >> 8)&0xFF), (byte)(numregisters & 0xFF)};
             byte[] response = TransmitModBusMessage(msg, out source);
@@ -341,7 +341,7 @@ namespace ModBusCommunication
             msg[4] = 0x00;
             msg[5] = 0x07;
             msg[6] = m_monitoraddress;
-            msg[7] = oldVersion ? (byte)0x20 : (byte)0x23;
+            msg[7] = oldVersion ? (byte)ModbusCommands.MODBUS_CMD_FLASH_VERSION1 : (byte)ModbusCommands.MODBUS_CMD_FLASH_VERSION2;
             msg[8] = command;
 
             msg[9] = dspBlock;
@@ -375,7 +375,7 @@ namespace ModBusCommunication
             msg[4] = (byte)0x00;
             msg[5] = (byte)(7 + numregisters * 2);
             msg[6] = m_monitoraddress;
-            msg[7] = 0x10;
+            msg[7] = (byte)ModbusCommands.MODBUS_CMD_PRESETMULTIPLEREGS;
             msg[8] = (byte)((registeraddr >> 8) & 0xFF);
             msg[9] = (byte)(registeraddr & 0xFF);
             msg[10] = (byte)((numregisters >> 8) & 0xFF);
@@ -405,7 +405,7 @@ namespace ModBusCommunication
                 (byte)0x00, (byte)0x00,
                 (byte)0x00, (byte)0x06,
                 (byte)m_monitoraddress,
-                0x22,
+                (byte)ModbusCommands.MODBUS_CMD_MASSSTORAGE,
                 (byte)storage,
                 (byte)((partNo >> 8) & 0xFF), 
                 (byte)(partNo & 0xFF), 

@@ -74,12 +74,12 @@ namespace ModBusCommunication
             int pdu, length;
             if (error_code != 0)
                 return true;
-            if (response == null || !Unframe(command, out pdu, out length) || command[pdu] != 0x04 || length != 5)
+            if (response == null || !Unframe(command, out pdu, out length) || command[pdu] != (byte)ModbusCommands.MODBUS_CMD_READINPUTREGISTERS || length != 5)
                 return false;
             int address = (command[pdu + 1] << 8) | command[pdu + 2];
             int count = (command[pdu + 3] << 8) | command[pdu + 4];
             int rpdu, rlength;
-            if (!Unframe(response, out rpdu, out rlength) || response[rpdu] != 0x04 || rlength != 2 + count * 2 || response[rpdu + 1] != count * 2 || address + count > m_image.Length)
+            if (!Unframe(response, out rpdu, out rlength) || response[rpdu] != (byte)ModbusCommands.MODBUS_CMD_READINPUTREGISTERS || rlength != 2 + count * 2 || response[rpdu + 1] != count * 2 || address + count > m_image.Length)
                 return false;
             lock (m_lockObject)
             {
@@ -124,7 +124,7 @@ namespace ModBusCommunication
             int count = length >= 5 ? (request[pdu + 3] << 8) | request[pdu + 4] : 0;
             switch (function)
             {
-                case 0x04:
+                case (byte)ModbusCommands.MODBUS_CMD_READINPUTREGISTERS:
                     if (length != 5 || count < 1 || count > 125 || address + count > m_image.Length)
                         return new byte[] { (byte)(function | 0x80), (byte)ModbusExceptions.MODBUS_ERR_ILLEGAL_DATA_ADDRESS };
                     byte[] read = new byte[2 + count * 2];
@@ -136,13 +136,13 @@ namespace ModBusCommunication
                         read[3 + i * 2] = (byte)m_image[address + i];
                     }
                     return read;
-                case 0x10:
+                case (byte)ModbusCommands.MODBUS_CMD_PRESETMULTIPLEREGS:
                     if (length < 6 || count < 1 || request[pdu + 5] != count * 2 || length != 6 + count * 2 || address + count > m_image.Length)
                         return new byte[] { (byte)(function | 0x80), (byte)ModbusExceptions.MODBUS_ERR_ILLEGAL_DATA_VALUE };
                     for (int i = 0; i < count; i++)
                         m_image[address + i] = (ushort)((request[pdu + 6 + i * 2] << 8) | request[pdu + 7 + i * 2]);
                     return new byte[] { function, request[pdu + 1], request[pdu + 2], request[pdu + 3], request[pdu + 4] };
-                case 0x11:
+                case (byte)ModbusCommands.MODBUS_CMD_ID:
                     // ID text (16), type, hardware revision, serial number (4), update information
                     // (bit3 simulation), update version, CCW, baby board config address
                     byte[] id = new byte[2 + 30];
