@@ -741,7 +741,7 @@ namespace ProfinetFirmware
             ProfinetConsoleApp.SetCyclicData(m_cyclic_output);
             if (m_StartCyclicOutputCheck.Checked)
             {
-                ProfinetConsoleApp.StartCyclicOutput(mac, 64, 0xC001);
+                ProfinetConsoleApp.StartCyclicOutput(mac, OUTPUT_CYCLE_TIME_MS, 0xC001);
             }
         }
         private void m_DisconnectIOButton_Click(object sender, EventArgs e)
