@@ -355,10 +355,19 @@ namespace Opc
             // The sampler is retuned only when the interval actually changed, and it takes the
             // fastest interval any client asked for on this node.
             if (oldSamplingInterval != item.SamplingInterval && m_valueSubscribers.TryGetValue(item.NodeId.Namespace, out subscriber)) {
-                double fastest = GetFastestSamplingInterval(item.NodeId, item.Attribute);
-                if (fastest < Double.MaxValue) {
-                    subscriber.SetFrequence (item.NodeId, fastest);
+                double fastest = item.SamplingInterval;
+                foreach (ConcurrentDictionary<uint, Subscription> clientData in m_Subscriptions.Values) {
+                    if (clientData == null) {
+                        continue;
+                    }
+                    foreach (var subscription in clientData.Values) {
+                        MonitoredItem found = subscription.GetItem(item.NodeId, item.Attribute);
+                        if (found != null) {
+                            fastest = Math.Min(fastest, found.SamplingInterval);
+                        }
+                    }
                 }
+                subscriber.SetFrequence (item.NodeId, fastest);
             }
 
             return result;
@@ -379,22 +388,6 @@ namespace Opc
                 }
             }
             return false;
-        }
-
-        private double GetFastestSamplingInterval(NodeId nodeId, AttributeIds attribute) {
-            double fastest = Double.MaxValue;
-            foreach (ConcurrentDictionary<uint, Subscription> clientData in m_Subscriptions.Values) {
-                if (clientData == null) {
-                    continue;
-                }
-                foreach (var subscription in clientData.Values) {
-                    MonitoredItem found = subscription.GetItem(nodeId, attribute);
-                    if (found != null) {
-                        fastest = Math.Min(fastest, found.SamplingInterval);
-                    }
-                }
-            }
-            return fastest;
         }
 
         public bool RemoveMonitoredItem(NodeId clientId, uint subscriptionId, uint itemId)
