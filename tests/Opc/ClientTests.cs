@@ -78,6 +78,10 @@ namespace Tests.Opc
             Assert.Equal(new QualifiedName("Server").Name, ((QualifiedName)client.Read(new NodeId(NodeIds.Server), AttributeIds.BrowseName)).Name);
             // BaseVariableType (i=62) is abstract in the seed
             Assert.Equal(true, client.Read(new NodeId(62, 0), AttributeIds.IsAbstract));
+            // names beyond ASCII come back whole from the SQLite store
+            NodeId unit = new NodeId("Test.Unit", 0);
+            m_server.Server.DataStore.CreateNode(new ObjectNode() { NodeId = unit, NodeClass = NodeClass.Object, BrowseName = "Einheit", DisplayName = "Drehzahl µm/s", References = new System.Collections.Generic.List<ReferenceNode>() });
+            Assert.Equal("Drehzahl µm/s", ((LocalizedText)client.Read(unit, AttributeIds.DisplayName)).Text);
 
             (object value, StatusCodes status)[] all = client.Read(new NodeId(NodeIds.Server), true);
             Assert.Equal(Enum.GetValues(typeof(AttributeIds)).Length, all.Length);

@@ -66,11 +66,13 @@ namespace System.Data.SQLite
         public static extern nint sqlite3_bind_parameter_name(nint stmt, int index);
 
         /// <summary>
-        /// The same destructor rule applies as for blobs. nlen counts bytes, and a negative value
-        /// reads up to the terminating NUL.
+        /// The same destructor rule applies as for blobs. SQLite reads the text as UTF-8: the first
+        /// nlen characters of value are passed as their UTF-8 bytes.
         /// </summary>
         [DllImport("sqlite3", CallingConvention = CallingConvention.Cdecl, EntryPoint = "sqlite3_bind_text")]
-        public static extern SqliteErrors sqlite3_bind_text(nint stmt, int index, string value, int nlen, nint pvReserved);
+        private static extern SqliteErrors sqlite3_bind_text_utf8(nint stmt, int index, byte[] value, int nlen, nint pvReserved);
+
+        public static SqliteErrors sqlite3_bind_text(nint stmt, int index, string value, int nlen, nint pvReserved) { byte[] utf8 = System.Text.Encoding.UTF8.GetBytes(value.Substring(0, nlen)); return sqlite3_bind_text_utf8(stmt, index, utf8, utf8.Length, pvReserved); }
 
         /// <summary>
         /// nlen counts bytes, not characters, so a 5-character string is 10 bytes.
@@ -248,7 +250,10 @@ namespace System.Data.SQLite
         public static extern SqliteErrors sqlite3_prepare(nint db, nint pSql, int nBytes, out nint stmt, out nint ptrRemain);
 
         [DllImport("sqlite3", CallingConvention = CallingConvention.Cdecl, EntryPoint = "sqlite3_prepare_v2")]
-        public static extern SqliteErrors sqlite3_prepare_v2(nint db, string zSql, int nByte, out nint ppStmpt, nint pzTail);
+        private static extern SqliteErrors sqlite3_prepare_v2_utf8(nint db, byte[] zSql, int nByte, out nint ppStmpt, nint pzTail);
+
+        // SQLite reads the SQL as UTF-8: the first nByte characters of zSql are passed as their UTF-8 bytes.
+        public static SqliteErrors sqlite3_prepare_v2(nint db, string zSql, int nByte, out nint ppStmpt, nint pzTail) { byte[] utf8 = System.Text.Encoding.UTF8.GetBytes(zSql.Substring(0, nByte)); return sqlite3_prepare_v2_utf8(db, utf8, utf8.Length, out ppStmpt, pzTail); }
 
         [DllImport("sqlite3", CallingConvention = CallingConvention.Cdecl, EntryPoint = "sqlite3_rekey")]
         public static extern int sqlite3_rekey(nint db, byte[] key, int keylen);
@@ -357,9 +362,10 @@ namespace System.Data.SQLite
             var size = sqlite3_column_bytes(stmt, index);
             // A NULL and empty text both return an empty string.
             if (size == 0) return "";
-            // The string is read up to the terminating NUL using the process ANSI code page. The
-            // size is used only for the empty case above.
-            return Marshal.PtrToStringAnsi(ptr);
+            // SQLite gives the text as UTF-8; size counts its bytes.
+            byte[] utf8 = new byte[size];
+            Marshal.Copy(ptr, utf8, 0, size);
+            return System.Text.Encoding.UTF8.GetString(utf8);
         }
     }
 }
