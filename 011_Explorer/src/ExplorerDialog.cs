@@ -756,7 +756,7 @@ namespace Explorer
 					// DisplayVariant already holds a typed value produced by
 					// DisplayVariantConverter.ConvertFrom, so the raw object is written unchanged.
 					case AttributeIds.Value: value = ((DisplayVariant)e.ChangedItem.Value).Value; break;
-					case AttributeIds.DataType: value = NodeId.Parse((string)e.ChangedItem.Value); break;
+					case AttributeIds.DataType: value = new NodeId((DataTypeIds)e.ChangedItem.Value); break;
 					case AttributeIds.ValueRank: value = (int)e.ChangedItem.Value; break;
 					case AttributeIds.ArrayDimensions: value = (uint[])e.ChangedItem.Value; break;
 					case AttributeIds.AccessLevel: value = (AccessLevels)e.ChangedItem.Value; break;

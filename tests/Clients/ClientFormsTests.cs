@@ -125,10 +125,12 @@ namespace Tests.Clients
     public class ClientFormsTests : IClassFixture<ClientsServer>
     {
         ModbusMonitor.Monitor m_device;
+        OpcTcpClient m_client;
 
         public ClientFormsTests(ClientsServer server)
         {
             m_device = server.Device;
+            m_client = server.Client;
         }
 
         [Fact]
@@ -191,6 +193,19 @@ namespace Tests.Clients
                     return null;
                 });
                 Assert.Equal(1234, m_device[0x104]);
+                // the edit of its DataType: the handler writes the type's NodeId (posted: a failure shows a box)
+                NodeId node = (NodeId)explorer.On(() =>
+                {
+                    GridItem dataType = grid.SelectedGridItem;
+                    while (dataType.Parent != null)
+                        dataType = dataType.Parent;
+                    dataType = dataType.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()).First(g => g.Label == "DataType");
+                    object old = dataType.Value;
+                    dataType.PropertyDescriptor.SetValue(grid.SelectedObject, DataTypeIds.Int32);
+                    grid.BeginInvoke((MethodInvoker)(() => typeof(PropertyGrid).GetMethod("OnPropertyValueChanged", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { new PropertyValueChangedEventArgs(dataType, old) })));
+                    return NodeId.Parse(((Explorer.ExplorerDialog.DisplayNodeAttributes)grid.SelectedObject).NodeId);
+                });
+                explorer.WaitFor(() => new NodeId(DataTypeIds.Int32).Equals(m_client.Read(node, AttributeIds.DataType)));
                 // an empty array value is shown as {}
                 Assert.Equal("{}", new Explorer.ExplorerDialog.DisplayVariant(new int[0]).ToString());
             }
