@@ -97,8 +97,7 @@ namespace Trainer1x7x
 
         /// <summary>
         /// Replaces each quoted part with the hex of its characters and then removes all spaces,
-        /// e.g. 01 "A" 02 gives "014102". Needs an even number of quotes; a lone quote makes
-        /// Substring throw.
+        /// e.g. 01 "A" 02 gives "014102". A lone quote is closed at the end of the line.
         /// </summary>
         public static string TrimInputString(string str)
         {
@@ -108,6 +107,8 @@ namespace Trainer1x7x
                 // get index of '"'
                 int first = str.IndexOf('\"');
                 // get end of string
+                if (str.IndexOf('\"', first + 1) < 0)
+                    str += "\"";
                 int last = str.IndexOf('\"', first + 1);
                 string hex = ConvertCharToHex(str.Substring(first + 1, last - first - 1));
 
