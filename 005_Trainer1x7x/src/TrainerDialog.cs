@@ -437,7 +437,7 @@ namespace Trainer1x7x
             if (use_hex)
                 return ConvertStringFromHex(bytes, offset, length);
             else
-                return System.Text.Encoding.UTF7.GetString(bytes, offset, length);
+                return System.Text.Encoding.GetEncoding("iso-8859-1").GetString(bytes, offset, length);
         }
         
         void m_port_DataReceived(object sender, SerialDataReceivedEventArgs e)
@@ -505,7 +505,7 @@ namespace Trainer1x7x
 
         public static byte[] ConvertCharFromString(string str)
         {
-            return System.Text.Encoding.UTF7.GetBytes(str);
+            return System.Text.Encoding.GetEncoding("iso-8859-1").GetBytes(str);
         }
         
         public static byte[] ConvertBytesFromString(string str, bool use_hex)

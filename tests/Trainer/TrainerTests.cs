@@ -153,6 +153,9 @@ namespace Tests.Trainer
             string done = RunScript("> 5501FA0200000002\r\n[0:12] 5501F3050004000100000000\r\n");
             Assert.True(done == "Done", done + Console());
             Assert.Equal("Expected result not correct. Continue?", RunScript("> 5501FA0200000002\r\n[0:12] 5501F3050004000100000001\r\n"));
+            // a lone quote is closed at the end of its line
+            done = RunScript("> 5501FA0200000002 \"\r\n[0:12] 5501F3050004000100000000\r\n");
+            Assert.True(done == "Done", done + Console());
         }
 
         /// <summary>
@@ -178,6 +181,26 @@ namespace Tests.Trainer
             OpenForm<TrainerDialog>();
             OnUi(m_trainer, () => { m_trainer.EnterData("zz"); return null; });
             WaitForConsole("Error in write");
+        }
+
+        [Fact]
+        public void CharFormatSendsAndShowsTheTypedCharacters()
+        {
+            TcpListener device = new TcpListener(IPAddress.Loopback, 0);
+            device.Start();
+            StartTrainer(((IPEndPoint)device.LocalEndpoint).Port);
+            using (TcpClient link = device.AcceptTcpClient())
+            {
+                OnUi(m_trainer, () => { Control<CheckBox>(m_trainer, "m_CharFormatCheck").Checked = true; m_trainer.EnterData("a+b"); return null; });
+                link.ReceiveTimeout = 5000;
+                byte[] sent = new byte[3];
+                for (int read = 0; read < sent.Length; )
+                    read += link.GetStream().Read(sent, read, sent.Length - read);
+                Assert.Equal("a+b", System.Text.Encoding.ASCII.GetString(sent));
+                link.GetStream().Write(sent, 0, sent.Length);
+                WaitForConsole("] a+b");
+            }
+            device.Stop();
         }
 
         [Fact]
