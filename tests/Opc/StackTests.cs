@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Xml.Serialization;
 using Opc;
 using Opc.Serializing;
 using Opc.Types;
@@ -96,6 +98,33 @@ namespace Tests.Opc
             Assert.Equal(new NodeId("Monitor.Speed", 2), item.ItemToMonitor.NodeId);
             Assert.Equal(250.0, item.RequestedParameters.SamplingInterval);
             Assert.Equal(DataChangeTrigger.StatusValueTimestamp, ((DataChangeFilter)item.RequestedParameters.Filter.GetObject()).Trigger);
+        }
+
+        [Fact]
+        public void StructuresEncodeInTheirStandardForm()
+        {
+            // DeleteEventDetails: the node, then a counted list of event ids
+            DeleteEventDetails delete = new DeleteEventDetails() { NodeId = new NodeId(1, 0), EventIds = new ByteString[] { new byte[] { 1 }, new byte[] { 2, 3 } } };
+            MemoryStream stream = new MemoryStream();
+            Serialize.Encode(delete.BinaryEncodingId, delete, stream);
+            Assert.Equal(2, BitConverter.ToInt32(stream.ToArray(), 2));
+            stream.Position = 0;
+            Assert.Equal(new byte[] { 2, 3 }, ((DeleteEventDetails)Serialize.Decode(NodeIds.DeleteEventDetails_Encoding_DefaultBinary, stream)).EventIds[1].String);
+
+            // an extension object names the structure's encoding, so it decodes back
+            stream = new MemoryStream();
+            Serialize.EncodeExtensionObject(new ExtensionObject(new SamplingIntervalDiagnosticsDataType() { SamplingInterval = 250, MonitoredItemCount = 3 }), stream);
+            stream.Position = 0;
+            Assert.Equal(3u, ((SamplingIntervalDiagnosticsDataType)Serialize.DecodeExtensionObject(stream).GetObject()).MonitoredItemCount);
+
+            // an extension object holding raw bytes encodes them again after its XML form is read back
+            XmlSerializer xml = new XmlSerializer(typeof(Variant));
+            StringWriter text = new StringWriter();
+            xml.Serialize(text, new Variant(new ExtensionObject((ByteString)new byte[] { 7, 8 }, new ExpandedNodeId(new NodeId(DataTypeIds.Structure)))));
+            stream = new MemoryStream();
+            Serialize.EncodeVariant((Variant)xml.Deserialize(new StringReader(text.ToString())), stream);
+            byte[] encoded = stream.ToArray();
+            Assert.Equal(new byte[] { 2, 0, 0, 0, 7, 8 }, encoded.Skip(encoded.Length - 6));
         }
 
         [Fact]

@@ -328,6 +328,8 @@ namespace Opc.Serializing
           return DecodeRepublishRequest(stream);
         case NodeIds.RepublishResponse_Encoding_DefaultBinary:
           return DecodeRepublishResponse(stream);
+        case NodeIds.SamplingIntervalDiagnosticsDataType_Encoding_DefaultBinary:
+          return DecodeSamplingIntervalDiagnosticsDataType(stream);
         case NodeIds.SemanticChangeStructureDataType_Encoding_DefaultBinary:
           return DecodeSemanticChangeStructureDataType(stream);
         case NodeIds.ServerDiagnosticsSummaryDataType_Encoding_DefaultBinary:

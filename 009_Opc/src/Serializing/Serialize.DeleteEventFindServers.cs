@@ -149,9 +149,17 @@ namespace Opc.Serializing
 			if (obj == null) obj = new DeleteEventDetails();
 
 			EncodeNodeId(obj.NodeId, stream);
-			// The event ids are written as a single byte string, not as a counted list, so the
-			// decoder below reads them with DecodeByteString.
-			EncodeByteString(obj.EventIds, stream);
+			// The event ids are a counted list of byte strings, as the decoder below reads them.
+			if(obj.EventIds == null) 
+			{
+				EncodeInt32(-1, stream);
+				return;
+			}
+			EncodeInt32(obj.EventIds.Length, stream);
+			for (int ii = 0; ii < obj.EventIds.Length; ii++)
+			{
+				EncodeByteString(obj.EventIds[ii], stream);
+			}
 		}
 
 		/// <summary>
@@ -162,7 +170,16 @@ namespace Opc.Serializing
 			#pragma warning disable 168
 			DeleteEventDetails value = new DeleteEventDetails();
 			value.NodeId = DecodeNodeId(stream);
-			value.EventIds = DecodeByteString(stream);
+			Int32 nEventIds = DecodeInt32(stream);
+			if (nEventIds > -1)
+			{
+				EnsureLengthFitsStream(nEventIds, stream);
+				value.EventIds = new ByteString[nEventIds];
+			}
+			for (int ii = 0; ii < nEventIds; ii++)
+			{
+				value.EventIds[ii] = DecodeByteString(stream);
+			}
 			return value;
 		}
 		#endregion

@@ -177,6 +177,7 @@ namespace Opc.Serializing
                 case NodeIds.RegisterServerResponse_Encoding_DefaultBinary: EncodeRegisterServerResponse((RegisterServerResponse)obj, stream); break;
                 case NodeIds.RepublishRequest_Encoding_DefaultBinary: EncodeRepublishRequest((RepublishRequest)obj, stream); break;
                 case NodeIds.RepublishResponse_Encoding_DefaultBinary: EncodeRepublishResponse((RepublishResponse)obj, stream); break;
+                case NodeIds.SamplingIntervalDiagnosticsDataType_Encoding_DefaultBinary: EncodeSamplingIntervalDiagnosticsDataType((SamplingIntervalDiagnosticsDataType)obj, stream); break;
                 case NodeIds.SemanticChangeStructureDataType_Encoding_DefaultBinary: EncodeSemanticChangeStructureDataType((SemanticChangeStructureDataType)obj, stream); break;
                 case NodeIds.ServerDiagnosticsSummaryDataType_Encoding_DefaultBinary: EncodeServerDiagnosticsSummaryDataType((ServerDiagnosticsSummaryDataType)obj, stream); break;
                 case NodeIds.ServerStatusDataType_Encoding_DefaultBinary: EncodeServerStatusDataType((ServerStatusDataType)obj, stream); break;

@@ -228,7 +228,7 @@ namespace Opc.Types
         /// <summary>
         /// Gets or sets the EventIds.
         /// </summary>
-        public virtual ByteString EventIds { get; set; }
+        public virtual ByteString[] EventIds { get; set; }
         #endregion
     }
 

@@ -7,10 +7,7 @@ namespace Opc.Types
 	/// </summary>
 	public class SamplingIntervalDiagnosticsDataType : IOpcObject
 	{		
-		/// <summary>
-		/// Returns Unspecified instead of a dedicated id, unlike the other types here.
-		/// </summary>
-		public NodeIds BinaryEncodingId { get { return NodeIds.Unspecified; } }
+		public NodeIds BinaryEncodingId { get { return NodeIds.SamplingIntervalDiagnosticsDataType_Encoding_DefaultBinary; } }
 		
 		#region Binary Encoded Properties
 		/// <summary>

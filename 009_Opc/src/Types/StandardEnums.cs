@@ -220,6 +220,7 @@ namespace Opc.Types
         DeleteSubscriptionsRequest_Encoding_DefaultBinary = 847,
         DeleteSubscriptionsResponse_Encoding_DefaultBinary = 850,
         RedundantServerDataType_Encoding_DefaultBinary = 855,
+        SamplingIntervalDiagnosticsDataType_Encoding_DefaultBinary = 858,
         ServerDiagnosticsSummaryDataType_Encoding_DefaultBinary = 861,
         ServerStatusDataType_Encoding_DefaultBinary = 864,
         SessionDiagnosticsDataType_Encoding_DefaultBinary = 867,

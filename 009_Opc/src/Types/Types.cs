@@ -922,7 +922,8 @@ namespace Opc.Types
         public ExpandedNodeId TypeId { get { return m_typeId; } }
 
         /// <summary>
-        /// Used by XML deserialization. It starts with an empty type id and the IOpcObject encoder.
+        /// Used by XML deserialization. It starts with an empty type id and the IOpcObject encoder;
+        /// ReadXml sets the ByteString encoder for a ByteString.
         /// </summary>
         private ExtensionObject()
         {
@@ -1020,6 +1021,10 @@ namespace Opc.Types
                 reader.ReadStartElement();
                 XmlSerializer serializer = new XmlSerializer(type);
                 m_object = serializer.Deserialize(reader);
+                if (m_object is ByteString)
+                {
+                    m_encodeFunction = EncodeByteString;
+                }
                 reader.ReadEndElement();
             }
             else
