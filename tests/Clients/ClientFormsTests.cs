@@ -156,6 +156,17 @@ namespace Tests.Clients
             return found;
         }
 
+        /// <summary>
+        /// The grid's item of the selected node's attribute (under its category).
+        /// </summary>
+        static GridItem Attribute(PropertyGrid grid, string label)
+        {
+            GridItem root = grid.SelectedGridItem;
+            while (root.Parent != null)
+                root = root.Parent;
+            return root.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()).First(g => g.Label == label);
+        }
+
         [Fact]
         public void ExplorerBrowsesFromTheRootAndWritesAnEditedValue()
         {
@@ -183,10 +194,7 @@ namespace Tests.Clients
 
                     // the grid's edit of AuthHHMM's Value: the converter parses the text, the handler writes it
                     tree.SelectedNode = Expand(Expand(Expand(objects, "Monitor"), "GeneralSetupAndStatus"), "AuthHHMM");
-                    GridItem value = grid.SelectedGridItem;
-                    while (value.Parent != null)
-                        value = value.Parent;
-                    value = value.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()).First(g => g.Label == "Value");
+                    GridItem value = Attribute(grid, "Value");
                     object old = value.Value;
                     value.PropertyDescriptor.SetValue(grid.SelectedObject, value.PropertyDescriptor.Converter.ConvertFrom((ITypeDescriptorContext)value, null, "1234"));
                     typeof(PropertyGrid).GetMethod("OnPropertyValueChanged", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { new PropertyValueChangedEventArgs(value, old) });
@@ -196,10 +204,7 @@ namespace Tests.Clients
                 // the edit of its DataType: the handler writes the type's NodeId (posted: a failure shows a box)
                 NodeId node = (NodeId)explorer.On(() =>
                 {
-                    GridItem dataType = grid.SelectedGridItem;
-                    while (dataType.Parent != null)
-                        dataType = dataType.Parent;
-                    dataType = dataType.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()).First(g => g.Label == "DataType");
+                    GridItem dataType = Attribute(grid, "DataType");
                     object old = dataType.Value;
                     dataType.PropertyDescriptor.SetValue(grid.SelectedObject, DataTypeIds.Int32);
                     grid.BeginInvoke((MethodInvoker)(() => typeof(PropertyGrid).GetMethod("OnPropertyValueChanged", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { new PropertyValueChangedEventArgs(dataType, old) })));
